@@ -1,0 +1,9 @@
+using XInputDotNetPure;
+using UnityEngine;
+
+/// <summary>
+/// An empty component with no behaviour.
+/// </summary>
+public class Gamepad : MonoBehaviour
+{
+}

@@ -441,6 +441,18 @@ public class Cam : MonoBehaviour
 		
 		PerformCatchup();
 	}
+	//hands back the present view in the form SetCameraTarget (above) takes, so it can be restored later
+	public void StoreCameraView ( out Vector3 targetPosition, out float minSpeed, out float maxSpeed, out float zoomTarget, out float zoomSpeed, out bool followX, out bool followY, out CameraBounds bound )
+	{
+		targetPosition = new Vector3(followPlayerX ? xOffset : cameraTarget.x, followPlayerY ? yOffset : cameraTarget.y, cameraTarget.z);
+		minSpeed = cameraMoveSpeedMin.x;
+		maxSpeed = cameraMoveSpeedMax.x;
+		zoomTarget = cameraZoomTarget;
+		zoomSpeed = cameraZoomSpeed;
+		followX = followPlayerX;
+		followY = followPlayerY;
+		bound = bounds;
+	}
 	
 	//fixed camera approach introduced
 	//used by cinematics and some locked boss camera (camz = 4) approaches

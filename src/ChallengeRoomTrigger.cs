@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using GameStats.Levels;
+using levelState = GameStats.Levels.levelState;
 
 /// <summary>
 /// Door trigger for a challenge room. An entry door is bought with coins and then loads the room.

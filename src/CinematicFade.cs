@@ -14,7 +14,7 @@ public class CinematicFade : MonoBehaviour
 	/// </summary>
 	public void Execute(bool fadeIn)
 	{   
-		FadeboxScript.fadebox.SetFadebox(fadeIn ? FadeboxScript.FadeboxState.FadeIn : FadeboxScript.FadeboxState.FadeOut, fadeTime);
+		FadeboxScript.fadebox.SetFadebox(fadeIn ? FadeboxScript.FadeboxState.fadingGameIn : FadeboxScript.FadeboxState.fadingGameOut, fadeTime);
 		manager.ExecuteComplete();
 	}
 }

@@ -84,11 +84,11 @@ public class CinematicQuestScript : MonoBehaviour {
                     if (instances[i].startMainQuest)
                         GameStats.stats.save.currentPrimaryQuest = instances[i].startQuests[0];
 
-                    UINotificationManager.NewNotification(instances[i].startMainQuest ? UINotificationManager.NotificationType.PrimaryQuestAccepted : UINotificationManager.NotificationType.QuestAccepted, instances[i].startQuestDisplay, instances[i].startQuests[0]);
+                    UINotificationManager.NewNotification(instances[i].startMainQuest ? UINotificationManager.NotificationType.PrimaryQuest : UINotificationManager.NotificationType.Quest, instances[i].startQuestDisplay, instances[i].startQuests[0]);
                 }
                 if (instances[i].completeQuests.Length > 0)
                 {
-                    UINotificationManager.NewNotification(instances[i].completeMainQuest ? UINotificationManager.NotificationType.PrimaryQuestCompleted : UINotificationManager.NotificationType.QuestCompleted, instances[i].completeQuestDisplay, instances[i].completeQuests[0]);
+                    UINotificationManager.NewNotification(instances[i].completeMainQuest ? UINotificationManager.NotificationType.PrimaryQuestComplete : UINotificationManager.NotificationType.QuestComplete, instances[i].completeQuestDisplay, instances[i].completeQuests[0]);
                 }
 
                 GameObject map = GameObject.FindGameObjectWithTag("MapManager");

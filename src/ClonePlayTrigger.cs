@@ -40,7 +40,7 @@ public class ClonePlayTrigger : MonoBehaviour {
         if (button) {
             button.Sprite.color = Color.clear;
             button.transform.localPosition = Vector3.up * 2;
-            button.Play(GameInputManager.GetButtonName("Interact"));
+            button.Play(GameInputManager.GetButtonName("Interact", true));
             // Detached in OnDestroy; the prompt swaps its icon when the displayed input type
             // changes.
             GameInputManager.AttachToDisplayChange(DisplayedInputChanged);
@@ -52,7 +52,7 @@ public class ClonePlayTrigger : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-        if(myCloneRecord.CurrentState == CloneRecordTrigger.CloneState.Off) {
+        if(myCloneRecord.CurrentState == CloneRecordTrigger.CloneStates.Empty) {
             return;
         }
 
@@ -84,7 +84,7 @@ public class ClonePlayTrigger : MonoBehaviour {
     void OnTriggerEnter(Collider other) {
         if (other.tag == "Player") {
             player.SetClonePlayTrigger = this;
-			if (myCloneRecord.CurrentState != CloneRecordTrigger.CloneState.Off) {
+			if (myCloneRecord.CurrentState != CloneRecordTrigger.CloneStates.Empty) {
 				displayButton = true;
                 if (button) {
                     button.Sprite.color = Color.white;
@@ -126,7 +126,7 @@ public class ClonePlayTrigger : MonoBehaviour {
     }
 
     private void DisplayedInputChanged() {
-        button.GetComponent<tk2dSpriteAnimator>().Play(GameInputManager.GetButtonName("Interact"));
+        button.GetComponent<tk2dSpriteAnimator>().Play(GameInputManager.GetButtonName("Interact", true));
     }
 
     private void OnDestroy() {

@@ -56,7 +56,7 @@ public class CrossGenParticle : MonoBehaviour {
 			
 			for(int i = 0; i < players.Length; i++){
 				// Every player is pushed, not only the one that entered.
-				players[i].ApplyExternalForce(new Vector3(mimicRight ? 7.5f : -7.5f, 12, 0), true);
+				players[i].ApplyExternalForce(new Vector3(mimicRight ? 7.5f : -7.5f, 12, 0), true, false);
 				animation.Play();
 			}
 			

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using UnityEngine;
+using SmoothMoves;
 
 /// <summary>
 /// A door whose blocking collider follows its open state, driven by switches, by its own start
@@ -146,7 +147,7 @@ public class DoorScript : MonoBehaviour
     /// clonePull only widens the window in which the second switch of a double-switch door must
     /// arrive.
     /// </summary>
-    public void Open(bool animate, bool clonePull)
+    public void Open(bool animate, bool clonePull = false)
     {
         if (!alreadyPermanentlySolved)
         {

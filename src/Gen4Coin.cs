@@ -32,7 +32,7 @@ public class Gen4Coin : Coin
 		lerp += Time.deltaTime / time;
 		// Blends from the outward path to the player path as lerp grows, so the coin bursts out
 		// and then curves in. At lerp 0.5 it sits halfway between the two paths' midpoints.
-		myTransform.position = Vector3.Lerp(position2: Vector3.Lerp(start, playerTrans.position, lerp), position1: Vector3.Lerp(start, target1, lerp), t: lerp);
+		myTransform.position = Vector3.Lerp(Vector3.Lerp(start, target1, lerp), Vector3.Lerp(start, playerTrans.position, lerp), lerp);
 	}
 
 	protected override void OnTriggerEnter(Collider other)

@@ -263,11 +263,11 @@ public class IntroNarrative : MonoBehaviour
 		yield return new WaitForSeconds (0.5f);
         if (introCinematic)
         {
-            GameStats.stats.EndLevel("IntroCinematic", "StartMenu", true, false, true);
+            GameStats.stats.EndLevel("IntroCinematic", "StartMenu", true, false, true, 0);
         }
         else
         {
-            GameStats.stats.EndLevel("OutroCinematic", "Credits", true, true, true);
+            GameStats.stats.EndLevel("OutroCinematic", "Credits", true, true, true, 0);
         }
     }
 

@@ -343,15 +343,15 @@ public class Item : MonoBehaviour {
 			}
 			
 			UINotificationManager.NewNotification(startQuestMain ? 
-                                                    UINotificationManager.NotificationType.NewMainQuest :
-                                                    UINotificationManager.NotificationType.NewSideQuest,
+                                                    UINotificationManager.NotificationType.PrimaryQuest :
+                                                    UINotificationManager.NotificationType.Quest,
                                                     startQuestTitle, startQuests[0]);
 		}
 		
 		if(completeQuests.Length > 0) 
 		{
-			UINotificationManager.NewNotification(completeQuestMain ? UINotificationManager.NotificationType.CompleteMainQuest : 
-				UINotificationManager.NotificationType.CompleteSideQuest, 
+			UINotificationManager.NewNotification(completeQuestMain ? UINotificationManager.NotificationType.PrimaryQuestComplete : 
+				UINotificationManager.NotificationType.QuestComplete, 
 				completeQuestTitle, completeQuests[0]);
 		}
 		

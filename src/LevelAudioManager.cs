@@ -232,8 +232,8 @@ public class LevelAudioManager : MonoBehaviour{
 	/// </summary>
 	/// <param name="index">Index.</param>
 	/// <param name="targetVolume">Target volume.</param>
-	/// <param name="speedToVolume">Speed to volume.</param>
-	static public void AdjustLoopingVolume(int index, float targetVolume, float speedToVolume)
+	/// <param name="speedToVolume">Speed to volume; negative (the default) sets it at once.</param>
+	static public void AdjustLoopingVolume(int index, float targetVolume, float speedToVolume = -1f)
 	{
 		if (levelAudioManager)
 		{

@@ -577,9 +577,9 @@ public class MainMenu : MonoBehaviour {
 
     void DisplayedInputChanged()
     {
-        selectButton.Play(GameInputManager.GetButtonName("Select"));
-        cancelButton.Play(GameInputManager.GetButtonName("Cancel"));
-        moveButton.Play(GameInputManager.GetButtonName("AllDirections"));
+        selectButton.Play(GameInputManager.GetButtonName("Select", false));
+        cancelButton.Play(GameInputManager.GetButtonName("Cancel", false));
+        moveButton.Play(GameInputManager.GetButtonName("AllDirections", false));
     }
 
     /// <summary>

@@ -201,6 +201,16 @@ public class MapManager : MonoBehaviour
 	}
 
 	/// <summary>
+	/// Names for the saved section states Section keeps as ints that let the player fast travel
+	/// there: its checkpoint was hit, with the gem still there (2) or with no gem left (4).
+	/// </summary>
+	public enum SectionState
+	{
+		CheckPointFound = 2,
+		Unlocked = 4
+	}
+
+	/// <summary>
 	/// Not really map sections, specific to a single map.
 	/// </summary>
 	[System.Serializable]
@@ -556,7 +566,7 @@ public class MapManager : MonoBehaviour
 			areaMuralRoomSprite = transform.FindChild("MainCam/Area Select/Area Select Objects/Mural Room Icon").GetComponent<tk2dSprite>();
 			if (!narrativeLevel)
 			{
-				muralRoomUnlocked = GameStats.stats.save.CheckLevelState("Gen4Core2") != GameStats.Levels.levelState.noState && Application.loadedLevelName != "Gen4Core2";
+				muralRoomUnlocked = GameStats.stats.save.CheckLevelState("Gen4Core2") != GameStats.Levels.levelState.locked && Application.loadedLevelName != "Gen4Core2";
 			}
 			else
 			{
@@ -3583,9 +3593,9 @@ public class MapManager : MonoBehaviour
 
 	private void DisplayedInputChanged()
 	{
-		selectButton.GetComponent<tk2dSpriteAnimator>().Play(GameInputManager.GetButtonName("Select"));
-		arrowButton.Play(GameInputManager.GetButtonName("AllDirections"));
-		cancelButton.Play(GameInputManager.GetButtonName("Cancel"));
+		selectButton.GetComponent<tk2dSpriteAnimator>().Play(GameInputManager.GetButtonName("Select", false));
+		arrowButton.Play(GameInputManager.GetButtonName("AllDirections", false));
+		cancelButton.Play(GameInputManager.GetButtonName("Cancel", false));
 	}
 
 

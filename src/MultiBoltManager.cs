@@ -135,9 +135,6 @@ public class MultiBoltManager : MonoBehaviour {
 					}
 				}
 				
-				ParticleSystem.Particle[] parts = new ParticleSystem.Particle[myPart2.particleCount];
-				myPart2.GetParticles(parts);
-				
 				//add flash
 				if(lerp >= 1){
 					LevelAudioManager.Play("Explosion From Laser");

@@ -532,11 +532,11 @@ public class Pause : MonoBehaviour {
 	}
 
 	private void DisplayedInputChanged() {
-		selectButton.Play(GameInputManager.GetButtonName("Select"));
+		selectButton.Play(GameInputManager.GetButtonName("Select", false));
 		if (!cinematicPause)
 		{
-			cancelButton.Play(GameInputManager.GetButtonName("Cancel"));
-			moveButton.Play(GameInputManager.GetButtonName("AllDirections"));
+			cancelButton.Play(GameInputManager.GetButtonName("Cancel", false));
+			moveButton.Play(GameInputManager.GetButtonName("AllDirections", false));
 		}
 	}
 

@@ -288,7 +288,7 @@ public class PlayAnimation : MonoBehaviour {
 	/// </summary>
 	private void CastleFX(){ // These effects occure at the particle emmitter near the top of the Castles Intro room
 			// Shakes by 0.125 units on x and y for 1.5.
-			cam.ShakeCamera(new Vector3(.125f, .125f, 0), 1.5f);
+			cam.ShakeCamera(new Vector3(.125f, .125f, 0), 1.5f, 0.02f, false, false);
 			if(particle != null){
 				particle.SetActive(true);
 			}

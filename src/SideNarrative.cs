@@ -620,14 +620,14 @@ public class SideNarrative : MonoBehaviour
                     // name, because index 0 is read before the count is checked.
                     if (currentEvent.StartMainQuest)
                         GameStats.stats.save.currentPrimaryQuest = currentEvent.questsToStart[0];
-                    UINotificationManager.NewNotification(currentEvent.StartMainQuest ? UINotificationManager.NotificationType.MainQuest : UINotificationManager.NotificationType.SideQuest, currentEvent.StartQuestDisplay, currentEvent.questsToStart[0]);
+                    UINotificationManager.NewNotification(currentEvent.StartMainQuest ? UINotificationManager.NotificationType.PrimaryQuest : UINotificationManager.NotificationType.Quest, currentEvent.StartQuestDisplay, currentEvent.questsToStart[0]);
                     if (currentEvent.questsToStart.Count > 0)
                         mapScript.SetNotificationsIcons(currentEvent.questsToStart.ToArray(), true);
                 }
                 if (currentEvent.questsToComplete.Count > 0)
                 {
                     mapScript.SetNotificationsIcons(currentEvent.questsToComplete.ToArray(), false);
-                    UINotificationManager.NewNotification(currentEvent.CompleteMainQuest ? UINotificationManager.NotificationType.MainQuestComplete : UINotificationManager.NotificationType.SideQuestComplete, currentEvent.CompleteQuestDisplay, currentEvent.questsToComplete[0]);
+                    UINotificationManager.NewNotification(currentEvent.CompleteMainQuest ? UINotificationManager.NotificationType.PrimaryQuestComplete : UINotificationManager.NotificationType.QuestComplete, currentEvent.CompleteQuestDisplay, currentEvent.questsToComplete[0]);
                 }
             }
             else

@@ -124,7 +124,7 @@ public class Switch : MonoBehaviour
 
 								// For these action types only the delays count, because they have
 								// no forward or backward movement to wait for.
-								if (Animations [i].type == SwitchAction2.SwitchType.collider || Animations [i].type == SwitchAction2.SwitchType.cloning || Animations [i].type == SwitchAction2.SwitchType.openDoor || Animations [i].type == SwitchAction2.SwitchType.particle) {
+								if (Animations [i].type == SwitchAction2.SwitchType.collider || Animations [i].type == SwitchAction2.SwitchType.openDoor || Animations [i].type == SwitchAction2.SwitchType.particle) {
 										currentMaxTime = Animations [i].Delay + Animations [i].FarDelay;
 								} else {
 										currentMaxTime = Animations [i].Delay + Animations [i].FarDelay + Animations [i].MovementTimeFwd + Animations [i].MovementTimeBkwd;

@@ -276,6 +276,6 @@ public class UINotification : MonoBehaviour
 
     private void InputChanged()
     {
-        button.Play(GameInputManager.GetButtonName("Map"));
+        button.Play(GameInputManager.GetButtonName("Map", false));
     }
 }

@@ -40,7 +40,7 @@ public class WhackAMushroom : MonoBehaviour {
 	void Start() {
 		anim = GetComponentInChildren<SmoothMoves.BoneAnimation>();
 		button = transform.FindChild("Button").GetComponent<tk2dSpriteAnimator>();
-		button.Play(GameInputManager.GetButtonName("Interact"));
+		button.Play(GameInputManager.GetButtonName("Interact", true));
 		button.renderer.enabled = false;
 		ChangeMushroomType();
 		PlayAnim("Idle");

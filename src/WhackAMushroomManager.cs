@@ -30,7 +30,7 @@ public class WhackAMushroomManager : MonoBehaviour {
 		
 		button.renderer.enabled = false;
 		button.transform.localPosition = Vector3.up * 2;
-		button.Play(GameInputManager.GetButtonName("Interact"));
+		button.Play(GameInputManager.GetButtonName("Interact", true));
 		
 		playerController = GameObject.FindWithTag("Player").GetComponent<PlayerController>();
 		
@@ -122,6 +122,6 @@ public class WhackAMushroomManager : MonoBehaviour {
 	
 	private void DisplayedInputChanged()
 	{
-		button.GetComponent<tk2dSpriteAnimator>().Play(GameInputManager.GetButtonName("Interact"));
+		button.GetComponent<tk2dSpriteAnimator>().Play(GameInputManager.GetButtonName("Interact", true));
 	}
 }

@@ -44,13 +44,8 @@ public class BloomCSharp : MonoBehaviour
 	public float bloomIntensity = 0.5f;
 }
 
-/// <summary>A polygon mesh drawn by the MeshRenderer beside it (added in Awake if missing, as RequireComponent would).</summary>
+/// <summary>A polygon mesh drawn by the MeshRenderer beside it.</summary>
 [RequireComponent(typeof(MeshRenderer))]
 public class PolyMesh : MonoBehaviour
 {
-	void Awake()
-	{
-		if (!GetComponent<Renderer>())
-			gameObject.AddComponent<MeshRenderer>();
-	}
 }

@@ -145,6 +145,9 @@ namespace UnityEngine
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(System.Type componentType)
 		{
+			foreach (RequireComponent r in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+				foreach (System.Type needed in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
+					if (needed != null && GetComponent(needed) == null) AddComponent(needed == typeof(Renderer) ? typeof(MeshRenderer) : needed);
 			Component c = Engine.CreateComponent(this, componentType);
 			Engine.FillSerializedDefaults(c);
 			Engine.Refresh(this, false);

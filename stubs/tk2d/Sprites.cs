@@ -36,16 +36,8 @@ public class tk2dSpriteCollectionData : MonoBehaviour
 	}
 }
 
-internal static class tk2dRendererUtil
-{
-	// In Unity a tk2d sprite or text mesh requires a MeshRenderer beside it.
-	internal static void Ensure(Component c)
-	{
-		GameObject go = c.gameObject;
-		if ((object)go != null && go.GetComponent<Renderer>() == null) go.AddComponent<MeshRenderer>();
-	}
-}
-
+// In Unity a tk2d sprite or text mesh requires a MeshRenderer beside it.
+[RequireComponent(typeof(MeshRenderer))]
 public class tk2dBaseSprite : MonoBehaviour
 {
 	public enum Anchor
@@ -59,8 +51,6 @@ public class tk2dBaseSprite : MonoBehaviour
 	[SerializeField] Color _color = Color.white;
 	[SerializeField] Vector3 _scale = Vector3.one;
 	[SerializeField] int _spriteId;
-
-	void Awake() { tk2dRendererUtil.Ensure(this); }
 
 	public tk2dSpriteCollectionData Collection { get { return collection; } set { collection = value; } }
 	public Color color { get { return _color; } set { _color = value; } }
@@ -150,14 +140,13 @@ public class tk2dTiledSprite : tk2dBaseSprite
 	public Vector2 dimensions = new Vector2(50f, 50f);
 }
 
+[RequireComponent(typeof(MeshRenderer))]
 public class tk2dTextMesh : MonoBehaviour
 {
 	[SerializeField] string _text = "";
 	[SerializeField] Color _color = Color.white;
 	[SerializeField] Vector3 _scale = Vector3.one;
 	[SerializeField] int _maxChars = 16;
-
-	void Awake() { tk2dRendererUtil.Ensure(this); }
 
 	// Readable at once; Commit only rebuilds the (absent) mesh.
 	public string text { get { return _text; } set { _text = value ?? ""; } }

@@ -63,8 +63,11 @@ public class GameTypesTests
 		levelManager.DoReset();
 		Assert.True(tile.activeSelf);
 		Assert.Equal(0f, tile.transform.position.y);
+		// The trigger's reset, reached through its ResetableObject's ExternalReset, stopped the tile.
+		Engine.RunSeconds(0.25f);
+		Assert.Equal(0f, tile.transform.position.y);
 
-		// The trigger was reset through ExternalReset, so the floor crumbles again.
+		// And it can crumble again.
 		player.position = new Vector3(0f, 0.5f, 0f);
 		Engine.RunSeconds(0.25f);
 		Assert.True(tile.transform.position.y < -0.1f);

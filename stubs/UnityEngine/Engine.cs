@@ -157,7 +157,15 @@ namespace UnityEngine
 
 		internal static Component CreateComponent(GameObject go, System.Type type)
 		{
-			Component c = (Component)System.Activator.CreateInstance(type, true);
+			Component c;
+			if (type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, System.Type.EmptyTypes, null) != null)
+				c = (Component)System.Activator.CreateInstance(type, true);
+			else
+			{
+				// A script with no parameterless constructor is created as Unity does: without running one.
+				c = (Component)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+				c.InitUnconstructed();
+			}
 			c.owner = go;
 			go.components.Add(c);
 			return c;

@@ -14,7 +14,7 @@ namespace UnityEngine
 		static int nextId;
 		internal string objectName = "";
 		internal bool destroyed;
-		readonly int instanceId = ++nextId;
+		int instanceId = ++nextId;
 
 		public HideFlags hideFlags;
 
@@ -25,6 +25,15 @@ namespace UnityEngine
 		}
 
 		public int GetInstanceID() { return instanceId; }
+
+		// What the engine's own field initializers would have set, for an object made without a constructor.
+		internal void InitUnconstructed()
+		{
+			instanceId = ++nextId;
+			objectName = "";
+			Behaviour b = this as Behaviour;
+			if (b != null) b.enabledValue = true;
+		}
 
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 		public override bool Equals(object other) { return other is Object ? this == (Object)other : (other == null && destroyed); }

@@ -1348,63 +1348,6 @@ namespace UnityEngine
 		}
 	}
 
-	[System.AttributeUsage(System.AttributeTargets.Field, Inherited = true, AllowMultiple = true)]
-	public class HeaderAttribute : System.Attribute
-	{
-		public readonly string header;
-
-		public HeaderAttribute(string header)
-		{
-			this.header = header;
-		}
-	}
-
-	[System.AttributeUsage(System.AttributeTargets.Field, Inherited = true, AllowMultiple = true)]
-	public class SpaceAttribute : System.Attribute
-	{
-		public readonly float height;
-
-		public SpaceAttribute() : this(8f)
-		{
-		}
-
-		public SpaceAttribute(float height)
-		{
-			this.height = height;
-		}
-	}
-
-	[System.AttributeUsage(System.AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
-	public class MultilineAttribute : System.Attribute
-	{
-		public readonly int lines;
-
-		public MultilineAttribute() : this(3)
-		{
-		}
-
-		public MultilineAttribute(int lines)
-		{
-			this.lines = lines;
-		}
-	}
-
-	[System.AttributeUsage(System.AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
-	public class TextAreaAttribute : System.Attribute
-	{
-		public readonly int minLines;
-		public readonly int maxLines;
-
-		public TextAreaAttribute() : this(3, 3)
-		{
-		}
-
-		public TextAreaAttribute(int minLines, int maxLines)
-		{
-			this.minLines = minLines; this.maxLines = maxLines;
-		}
-	}
-
 	[System.AttributeUsage(System.AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
 	public class HideInInspector : System.Attribute
 	{
@@ -1419,22 +1362,10 @@ namespace UnityEngine
 	public class RequireComponent : System.Attribute
 	{
 		public System.Type m_Type0;
-		public System.Type m_Type1;
-		public System.Type m_Type2;
 
 		public RequireComponent(System.Type requiredComponent)
 		{
 			m_Type0 = requiredComponent;
-		}
-
-		public RequireComponent(System.Type requiredComponent, System.Type requiredComponent2)
-		{
-			m_Type0 = requiredComponent; m_Type1 = requiredComponent2;
-		}
-
-		public RequireComponent(System.Type requiredComponent, System.Type requiredComponent2, System.Type requiredComponent3)
-		{
-			m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3;
 		}
 	}
 
@@ -1442,31 +1373,15 @@ namespace UnityEngine
 	public class AddComponentMenu : System.Attribute
 	{
 		public readonly string componentMenu;
-		public readonly int componentOrder;
 
-		public AddComponentMenu(string menuName) : this(menuName, 0)
+		public AddComponentMenu(string menuName)
 		{
-		}
-
-		public AddComponentMenu(string menuName, int order)
-		{
-			componentMenu = menuName; componentOrder = order;
+			componentMenu = menuName;
 		}
 	}
 
 	[System.AttributeUsage(System.AttributeTargets.Class, Inherited = false, AllowMultiple = false)]
 	public class ExecuteInEditMode : System.Attribute
 	{
-	}
-
-	[System.AttributeUsage(System.AttributeTargets.Method, Inherited = true, AllowMultiple = false)]
-	public class ContextMenu : System.Attribute
-	{
-		public readonly string menuItem;
-
-		public ContextMenu(string name)
-		{
-			menuItem = name;
-		}
 	}
 }

@@ -155,8 +155,7 @@ namespace UnityEngine
 		public Component AddComponent(System.Type componentType)
 		{
 			foreach (RequireComponent r in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (System.Type needed in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-					if (needed != null && GetComponent(needed) == null) AddComponent(needed == typeof(Renderer) ? typeof(MeshRenderer) : needed);
+				if (GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
 			Component c = Engine.CreateComponent(this, componentType);
 			Engine.FillSerializedDefaults(c);
 			Engine.Refresh(this, false);

@@ -24,7 +24,6 @@ public class ImageEffectBase : MonoBehaviour
 			if (m_Material == null)
 			{
 				m_Material = new Material(shader);
-				m_Material.hideFlags = HideFlags.HideAndDontSave;
 			}
 			return m_Material;
 		}

@@ -13,7 +13,6 @@ namespace SmoothMoves
 	[System.Serializable]
 	public class UserTriggerEvent
 	{
-		public string animationName = "";
 		public int frame;
 		public string tag = "";
 	}
@@ -83,7 +82,7 @@ namespace SmoothMoves
 		// ---- host / test set-up ----
 
 		/// <summary>Adds a blank clip of totalFrames frames at fps (length = totalFrames / fps).</summary>
-		public AnimationStateSM AddClip(string name, int totalFrames, float fps, WrapMode wrapMode = WrapMode.Loop)
+		public AnimationStateSM AddClip(string name, int totalFrames, float fps, WrapMode wrapMode)
 		{
 			AnimationStateSM state = new AnimationStateSM();
 			state.name = name;
@@ -98,20 +97,11 @@ namespace SmoothMoves
 		/// <summary>Sets a user trigger with the given tag on a frame of a clip.</summary>
 		public void AddUserTrigger(string clipName, int frame, string tag)
 		{
-			AnimationStateSM state = this[clipName];
-			if (state == null) throw new System.ArgumentException("No clip named " + clipName);
 			UserTriggerEvent trigger = new UserTriggerEvent();
-			trigger.animationName = clipName;
 			trigger.frame = frame;
 			trigger.tag = tag;
-			state.triggers.Add(trigger);
+			this[clipName].triggers.Add(trigger);
 		}
-
-		/// <summary>The last colour given to SetMeshColor.</summary>
-		public Color meshColor { get { return meshColorValue; } }
-
-		/// <summary>Whether HideBone last hid this bone.</summary>
-		public bool IsBoneHidden(string boneName) { return hiddenBones.Contains(boneName); }
 
 		// ---- the library's API ----
 
@@ -207,12 +197,6 @@ namespace SmoothMoves
 		/// <summary>Applies the enabled states' pose now (there are no poses in the stand-in).</summary>
 		public void Sample()
 		{
-		}
-
-		public bool IsPlaying(string name)
-		{
-			AnimationStateSM state = this[name];
-			return state != null && state.enabled;
 		}
 
 		/// <summary>The clip last started with Play or CrossFade (also once a one-shot clip has ended), or null.</summary>

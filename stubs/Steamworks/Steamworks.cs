@@ -1,6 +1,6 @@
 // Stand-in for Steamworks.NET (Steam client API): a small local Steam client for one run.
 // Stats and achievements are kept in memory; remote storage keeps its files in a local folder.
-// StoreStats and RequestCurrentStats answer at once through the registered Callback<T>s.
+// StoreStats answers at once through the registered Callback<T>s.
 // The client is off (every call fails, as without Steam) until SteamAPI.Init (SteamManager.StartStandIn).
 using System.Collections.Generic;
 using System.IO;
@@ -10,7 +10,6 @@ namespace Steamworks
 	public enum EResult
 	{
 		k_EResultOK = 1,
-		k_EResultFail = 2,
 		k_EResultInvalidParam = 8
 	}
 
@@ -19,22 +18,15 @@ namespace Steamworks
 		public uint m_AppId;
 
 		public AppId_t(uint value) { m_AppId = value; }
-
-		public static explicit operator uint(AppId_t that) { return that.m_AppId; }
-		public static explicit operator AppId_t(uint value) { return new AppId_t(value); }
-		public override string ToString() { return m_AppId.ToString(); }
 	}
 
 	public struct CGameID
 	{
 		public ulong m_GameID;
 
-		public CGameID(ulong gameID) { m_GameID = gameID; }
 		public CGameID(AppId_t appID) { m_GameID = appID.m_AppId; }
 
 		public static explicit operator ulong(CGameID that) { return that.m_GameID; }
-		public static explicit operator CGameID(ulong value) { return new CGameID(value); }
-		public override string ToString() { return m_GameID.ToString(); }
 	}
 
 	/// <summary>Answer to SteamUserStats.RequestCurrentStats.</summary>
@@ -55,7 +47,6 @@ namespace Steamworks
 	public struct UserAchievementStored_t
 	{
 		public ulong m_nGameID;
-		public bool m_bGroupAchievement;
 		public string m_rgchAchievementName;
 		public uint m_nCurProgress;
 		public uint m_nMaxProgress;
@@ -138,25 +129,13 @@ namespace Steamworks
 	{
 		static readonly Dictionary<string, bool> achievements = new Dictionary<string, bool>();
 		static readonly Dictionary<string, int> intStats = new Dictionary<string, int>();
-		static readonly Dictionary<string, float> floatStats = new Dictionary<string, float>();
 		static readonly List<string> unlockedSinceStore = new List<string>();
 
 		internal static void Clear()
 		{
 			achievements.Clear();
 			intStats.Clear();
-			floatStats.Clear();
 			unlockedSinceStore.Clear();
-		}
-
-		public static bool RequestCurrentStats()
-		{
-			if (!SteamAPI.IsSteamRunning()) return false;
-			UserStatsReceived_t received = new UserStatsReceived_t();
-			received.m_nGameID = SteamAPI.StandInAppId;
-			received.m_eResult = EResult.k_EResultOK;
-			SteamAPI.Dispatch(received);
-			return true;
 		}
 
 		/// <summary>Every achievement name exists (locked until set).</summary>
@@ -198,25 +177,10 @@ namespace Steamworks
 			return true;
 		}
 
-		public static bool GetStat(string pchName, out float pData)
-		{
-			pData = 0f;
-			if (!SteamAPI.IsSteamRunning() || pchName == null) return false;
-			floatStats.TryGetValue(pchName, out pData);
-			return true;
-		}
-
 		public static bool SetStat(string pchName, int nData)
 		{
 			if (!SteamAPI.IsSteamRunning() || pchName == null) return false;
 			intStats[pchName] = nData;
-			return true;
-		}
-
-		public static bool SetStat(string pchName, float fData)
-		{
-			if (!SteamAPI.IsSteamRunning() || pchName == null) return false;
-			floatStats[pchName] = fData;
 			return true;
 		}
 

@@ -5,16 +5,14 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8, Clamp = 1 }
+	public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8 }
 	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
-	public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
 
 	/// <summary>A placeholder clip: a name, a length and a wrap mode, no curves.</summary>
 	public class AnimationClip : Object
 	{
 		float lengthValue;
 		public WrapMode wrapMode;
-		public float frameRate = 60f;
 
 		/// <summary>Length in seconds (settable, for placeholders).</summary>
 		public float length
@@ -44,7 +42,6 @@ namespace UnityEngine
 			this.wrapMode = wrapMode;
 		}
 
-		public AnimationClip clip { get { return clipValue; } }
 		public float length { get { return clipValue == null ? 0f : clipValue.length; } }
 
 		public float normalizedTime
@@ -181,16 +178,14 @@ namespace UnityEngine
 			if (stateList != null) stateList.Add(NewState(clip, newName));
 		}
 
-		public bool Play() { return Play(PlayMode.StopSameLayer); }
-		public bool Play(PlayMode mode)
+		public bool Play()
 		{
 			if (defaultClip == null) return false;
-			return Play(defaultClip.name, mode);
+			return Play(defaultClip.name);
 		}
-		public bool Play(string animation) { return Play(animation, PlayMode.StopSameLayer); }
 
 		/// <summary>Plays the state and stops the others (all states share one layer). A playing state is not rewound.</summary>
-		public bool Play(string animation, PlayMode mode)
+		public bool Play(string animation)
 		{
 			AnimationState state = Find(animation);
 			if (state == null) return false;
@@ -201,7 +196,6 @@ namespace UnityEngine
 			return true;
 		}
 
-		public void CrossFade(string animation) { CrossFade(animation, 0.3f, PlayMode.StopSameLayer); }
 		public void CrossFade(string animation, float fadeLength) { CrossFade(animation, fadeLength, PlayMode.StopSameLayer); }
 
 		/// <summary>Fades the state in and the others out over fadeLength seconds; the others stop when faded out.</summary>
@@ -231,20 +225,18 @@ namespace UnityEngine
 			state.fadeRate = 1f / fadeLength;
 		}
 
-		public AnimationState PlayQueued(string animation) { return PlayQueued(animation, QueueMode.CompleteOthers); }
-
-		/// <summary>CompleteOthers: plays from the start once nothing else plays. PlayNow: starts it from the start now.</summary>
-		public AnimationState PlayQueued(string animation, QueueMode queue)
+		/// <summary>Plays from the start once nothing else plays.</summary>
+		public AnimationState PlayQueued(string animation)
 		{
 			AnimationState state = Find(animation);
 			if (state == null) return null;
 			touched = true;
-			if (queue == QueueMode.PlayNow || !isPlaying)
+			if (!isPlaying)
 			{
 				state.time = 0f;
 				state.Start();
 			}
-			else this.queue.Add(state);
+			else queue.Add(state);
 			return state;
 		}
 
@@ -254,15 +246,6 @@ namespace UnityEngine
 			queue.Clear();
 			List<AnimationState> states = States;
 			for (int i = 0; i < states.Count; i++) states[i].Halt();
-		}
-
-		public void Stop(string name)
-		{
-			AnimationState state = this[name];
-			if (state == null) return;
-			touched = true;
-			queue.Remove(state);
-			state.Halt();
 		}
 
 		/// <summary>Applies the current states to the object; there is no pose to apply here.</summary>
@@ -352,8 +335,6 @@ namespace UnityEngine
 		[NonSerialized] Dictionary<string, float> floats = new Dictionary<string, float>();
 
 		public void SetBool(string name, bool value) { bools[name] = value; }
-		public bool GetBool(string name) { bool v; return bools.TryGetValue(name, out v) && v; }
 		public void SetFloat(string name, float value) { floats[name] = value; }
-		public float GetFloat(string name) { float v; return floats.TryGetValue(name, out v) ? v : 0f; }
 	}
 }

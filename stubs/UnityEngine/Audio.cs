@@ -7,7 +7,6 @@ namespace UnityEngine
 	public class AudioClip : Object
 	{
 		int sampleCount;
-		int channelCount = 1;
 		int sampleRate = 44100;
 
 		AudioClip() { }
@@ -15,7 +14,6 @@ namespace UnityEngine
 		/// <summary>Length in seconds.</summary>
 		public float length { get { return sampleRate > 0 ? (float)sampleCount / sampleRate : 0f; } }
 		public int samples { get { return sampleCount; } }
-		public int channels { get { return channelCount; } }
 		public int frequency { get { return sampleRate; } }
 
 		/// <summary>Makes a blank clip of lengthSamples samples at frequency Hz.</summary>
@@ -24,7 +22,6 @@ namespace UnityEngine
 			AudioClip clip = new AudioClip();
 			clip.name = name;
 			clip.sampleCount = Math.Max(0, lengthSamples);
-			clip.channelCount = channels;
 			clip.sampleRate = frequency;
 			return clip;
 		}

@@ -117,7 +117,6 @@ namespace UnityEngine
 			ProcessDestroys();
 			if (pendingAsync != null) pendingAsync.Advance();
 			if (pendingLevel != null) DoLoadLevel();
-			Input.EndFrame();
 		}
 
 		// ---- scene ----
@@ -518,15 +517,11 @@ namespace UnityEngine
 
 		public static float timeScale = 1f;
 		public static float fixedDeltaTime = 0.02f;
-		public static float maximumDeltaTime = 0.3333333f;
 		public static int frameCount;
-		public static int captureFramerate;
 
 		public static float time { get { return inFixed ? fixedTimeValue : timeValue; } }
 		public static float deltaTime { get { return inFixed ? fixedDeltaTime : deltaValue; } }
-		public static float smoothDeltaTime { get { return deltaValue; } }
 		public static float unscaledDeltaTime { get { return unscaledDelta; } }
-		public static float unscaledTime { get { return realtime; } }
 		public static float fixedTime { get { return fixedTimeValue; } }
 		public static float realtimeSinceStartup { get { return realtime; } }
 		public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
@@ -552,20 +547,13 @@ namespace UnityEngine
 		internal static void LevelLoaded() { levelLoadTime = timeValue; }
 	}
 
-	public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor = 7, LinuxPlayer = 13 }
-
 	public static class Application
 	{
 		public static string loadedLevelName = "";
 		public static int loadedLevel;
 		public static int targetFrameRate = -1;
-		public static bool runInBackground;
 		public static bool isPlaying { get { return true; } }
-		public static bool isEditor { get { return false; } }
 		public static bool isLoadingLevel { get { return Engine.pendingAsync != null; } }
-		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
-		public static string dataPath { get { return System.AppContext.BaseDirectory; } }
-		public static string persistentDataPath { get { return System.IO.Directory.GetCurrentDirectory(); } }
 
 		public static void LoadLevel(string name) { Engine.RequestLevel(name); }
 		public static AsyncOperation LoadLevelAsync(string name)
@@ -575,7 +563,6 @@ namespace UnityEngine
 			return op;
 		}
 		public static void Quit() { Engine.quitRequested = true; }
-		public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
 	}
 
 	public class YieldInstruction { }

@@ -35,8 +35,6 @@ namespace UnityEngine
 		static Dictionary<string, KeyValuePair<KeyCode[], KeyCode[]>> axes;
 		static string[] joysticks = new string[0];
 
-		public static Vector3 mousePosition;
-
 		// ---- host API ----
 		/// <summary>Presses keys for the next frame only.</summary>
 		public static void Press(params KeyCode[] keys) { foreach (KeyCode k in keys) pressOnce.Add(k); }
@@ -61,7 +59,6 @@ namespace UnityEngine
 			held.UnionWith(pressOnce);
 			pressOnce.Clear();
 		}
-		internal static void EndFrame() { }
 
 		static Dictionary<string, KeyValuePair<KeyCode[], KeyCode[]>> Axes
 		{
@@ -99,18 +96,6 @@ namespace UnityEngine
 
 		public static bool GetKey(KeyCode key) { return held.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return held.Contains(key) && !heldBefore.Contains(key); }
-		public static bool GetKeyUp(KeyCode key) { return !held.Contains(key) && heldBefore.Contains(key); }
-		public static bool GetKey(string name) { return GetKey(KeyFromName(name)); }
-		public static bool GetKeyDown(string name) { return GetKeyDown(KeyFromName(name)); }
-		public static bool GetKeyUp(string name) { return GetKeyUp(KeyFromName(name)); }
-		static KeyCode KeyFromName(string name)
-		{
-			string n = name.Replace(" ", "");
-			if (n.Length == 1 && char.IsDigit(n[0])) n = "Alpha" + n;
-			if (n == "enter") n = "Return";
-			if (n == "up" || n == "down" || n == "left" || n == "right") n += "Arrow";
-			return (KeyCode)System.Enum.Parse(typeof(KeyCode), n, true);
-		}
 
 		public static bool anyKey { get { return held.Count > 0; } }
 		public static bool anyKeyDown { get { foreach (KeyCode k in held) if (!heldBefore.Contains(k)) return true; return false; } }
@@ -123,23 +108,12 @@ namespace UnityEngine
 			if (value == 0f && axisValues.TryGetValue(axisName, out set)) value = set;
 			return value;
 		}
-		public static float GetAxis(string axisName) { return GetAxisRaw(axisName); }
-		public static bool GetButton(string buttonName) { return Any(Axis(buttonName).Key, held); }
 		public static bool GetButtonDown(string buttonName)
 		{
 			KeyCode[] keys = Axis(buttonName).Key;
 			return Any(keys, held) && !Any(keys, heldBefore);
 		}
-		public static bool GetButtonUp(string buttonName)
-		{
-			KeyCode[] keys = Axis(buttonName).Key;
-			return !Any(keys, held) && Any(keys, heldBefore);
-		}
-		public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
-		public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-		public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
 		public static string[] GetJoystickNames() { return (string[])joysticks.Clone(); }
-		public static void ResetInputAxes() { held.Clear(); heldBefore.Clear(); }
 	}
 
 	public class UnityException : System.Exception
@@ -174,14 +148,12 @@ namespace UnityEngine
 			}
 		}
 		public static int NameToLayer(string layerName) { int n; return Layers.TryGetValue(layerName, out n) ? n : -1; }
-		public static string LayerToName(int layer) { foreach (KeyValuePair<string, int> p in Layers) if (p.Value == layer) return p.Key; return ""; }
-		public static int GetMask(params string[] layerNames) { int mask = 0; foreach (string n in layerNames) { int l = NameToLayer(n); if (l >= 0) mask |= 1 << l; } return mask; }
 	}
 
 	public static class PlayerPrefs
 	{
 		static Dictionary<string, string> values;
-		/// <summary>The file the preferences are kept in (the working folder unless the host says otherwise).</summary>
+		/// <summary>The file the preferences are kept in, in the working folder: one "key<tab>value" a line.</summary>
 		public static string file = "PlayerPrefs.txt";
 
 		static Dictionary<string, string> Values
@@ -194,57 +166,32 @@ namespace UnityEngine
 					foreach (string line in File.ReadAllLines(file))
 					{
 						int tab = line.IndexOf('\t');
-						if (tab > 0) values[line.Substring(0, tab)] = line.Substring(tab + 1).Replace("\\n", "\n");
+						if (tab > 0) values[line.Substring(0, tab)] = line.Substring(tab + 1);
 					}
 				return values;
 			}
 		}
-		/// <summary>Forgets what was read, so the file is read again (tests).</summary>
-		public static void Reload() { values = null; }
 
-		static void Set(string key, string value) { Values[key] = value; Save(); }
-		static string Get(string key) { string v; return Values.TryGetValue(key, out v) ? v : null; }
-
-		public static void SetInt(string key, int value) { Set(key, value.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
-		public static void SetFloat(string key, float value) { Set(key, value.ToString("R", System.Globalization.CultureInfo.InvariantCulture)); }
-		public static void SetString(string key, string value) { Set(key, value); }
-		public static int GetInt(string key) { return GetInt(key, 0); }
-		public static int GetInt(string key, int defaultValue) { int r; string v = Get(key); return v != null && int.TryParse(v, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out r) ? r : defaultValue; }
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
-		public static float GetFloat(string key, float defaultValue) { float r; string v = Get(key); return v != null && float.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out r) ? r : defaultValue; }
-		public static string GetString(string key) { return GetString(key, ""); }
-		public static string GetString(string key, string defaultValue) { return Get(key) ?? defaultValue; }
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-		public static void DeleteAll() { Values.Clear(); Save(); }
-		public static void Save()
+		public static int GetInt(string key, int defaultValue)
 		{
-			List<string> lines = new List<string>();
-			foreach (KeyValuePair<string, string> p in Values) lines.Add(p.Key + "\t" + p.Value.Replace("\n", "\\n"));
-			File.WriteAllLines(file, lines.ToArray());
+			int r;
+			string v;
+			return Values.TryGetValue(key, out v) && int.TryParse(v, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out r) ? r : defaultValue;
 		}
 	}
 
 	public class TextAsset : Object
 	{
 		string content;
-		public TextAsset() { content = ""; }
 		public TextAsset(string text) { content = text; }
 		public string text { get { return content; } }
-		public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(content); } }
 	}
 
 	public static class Resources
 	{
-		static readonly Dictionary<string, Object> registered = new Dictionary<string, Object>();
-
-		/// <summary>Registers an asset (a prefab made with Engine.NewPrefab, a blank clip...) under its Resources path.</summary>
-		public static void Register(string path, Object asset) { registered[path] = asset; }
-
+		/// <summary>A text asset the game ships in Resources/ beside the build, or null.</summary>
 		public static Object Load(string path)
 		{
-			Object asset;
-			if (registered.TryGetValue(path, out asset) && asset) return asset;
 			string dir = Path.Combine(System.AppContext.BaseDirectory, "Resources", Path.GetDirectoryName(path) ?? "");
 			if (!Directory.Exists(dir)) return null;
 			foreach (string file in Directory.GetFiles(dir, Path.GetFileName(path) + ".*"))
@@ -255,20 +202,12 @@ namespace UnityEngine
 			}
 			return null;
 		}
-		public static Object Load(string path, System.Type systemTypeInstance)
-		{
-			Object asset = Load(path);
-			return asset != null && systemTypeInstance.IsInstanceOfType(asset) ? asset : null;
-		}
-		public static T Load<T>(string path) where T : Object { return Load(path) as T; }
-		public static AsyncOperation UnloadUnusedAssets() { AsyncOperation op = new AsyncOperation(null); op.Done(); return op; }
 	}
 
 	public static class Debug
 	{
 		/// <summary>Every line logged, in order (the host and tests read it).</summary>
 		public static readonly List<string> lines = new List<string>();
-		public static bool isDebugBuild { get { return false; } }
 
 		static void Write(string prefix, object message)
 		{
@@ -282,13 +221,6 @@ namespace UnityEngine
 		public static void LogWarning(object message, Object context) { Write("Warning: ", message); }
 		public static void LogError(object message) { Write("Error: ", message); }
 		public static void LogError(object message, Object context) { Write("Error: ", message); }
-		public static void LogException(System.Exception exception) { Write("Exception: ", exception); }
 		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
-		public static void DrawLine(Vector3 start, Vector3 end) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-		public static void Break() { }
 	}
 }

@@ -18,10 +18,6 @@ namespace UnityEngine
 			public Vector3 velocity;
 			/// <summary>Seconds left to live.</summary>
 			public float lifetime;
-			public float startLifetime;
-			public float size;
-			public float rotation;
-			public Color32 color;
 		}
 
 		public float duration = 5f;
@@ -66,11 +62,10 @@ namespace UnityEngine
 			}
 		}
 
-		public void Stop() { Stop(true); }
-		/// <summary>Stops emitting; the living particles age out.</summary>
-		public void Stop(bool withChildren)
+		/// <summary>Stops emitting, here and in the systems below it; the living particles age out.</summary>
+		public void Stop()
 		{
-			foreach (ParticleSystem ps in Systems(withChildren))
+			foreach (ParticleSystem ps in Systems(true))
 			{
 				ps.touched = true;
 				ps.playing = false;
@@ -78,21 +73,9 @@ namespace UnityEngine
 			}
 		}
 
-		public void Pause() { Pause(true); }
-		/// <summary>Freezes emission and the particles.</summary>
-		public void Pause(bool withChildren)
+		public void Clear()
 		{
-			foreach (ParticleSystem ps in Systems(withChildren))
-			{
-				ps.touched = true;
-				if (ps.playing) ps.paused = true;
-			}
-		}
-
-		public void Clear() { Clear(true); }
-		public void Clear(bool withChildren)
-		{
-			foreach (ParticleSystem ps in Systems(withChildren)) ps.particles.Clear();
+			foreach (ParticleSystem ps in Systems(true)) ps.particles.Clear();
 		}
 
 		/// <summary>Emits count particles now, playing or not.</summary>
@@ -100,24 +83,20 @@ namespace UnityEngine
 		{
 			Vector3 origin = transform.position;
 			for (int i = 0; i < count && particles.Count < maxParticles; i++)
-				Add(origin, Random.onUnitSphere * startSpeed, startSize, startLifetime, startColor);
+				Add(origin, Random.onUnitSphere * startSpeed, startLifetime);
 		}
 
 		public void Emit(Vector3 position, Vector3 velocity, float size, float lifetime, Color32 color)
 		{
-			if (particles.Count < maxParticles) Add(position, velocity, size, lifetime, color);
+			if (particles.Count < maxParticles) Add(position, velocity, lifetime);
 		}
 
-		void Add(Vector3 position, Vector3 velocity, float size, float lifetime, Color32 color)
+		void Add(Vector3 position, Vector3 velocity, float lifetime)
 		{
 			Particle p = new Particle();
 			p.position = position;
 			p.velocity = velocity;
-			p.size = size;
 			p.lifetime = lifetime;
-			p.startLifetime = lifetime;
-			p.rotation = startRotation;
-			p.color = color;
 			particles.Add(p);
 		}
 

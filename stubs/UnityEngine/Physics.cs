@@ -110,14 +110,11 @@ namespace UnityEngine
 	{
 		internal ControllerColliderHit() { }
 
-		public CharacterController controller { get; internal set; }
 		public Collider collider { get; internal set; }
 		public GameObject gameObject { get { return collider.gameObject; } }
 		public Transform transform { get { return collider.transform; } }
 		public Vector3 point { get; internal set; }
 		public Vector3 normal { get; internal set; }
-		public Vector3 moveDirection { get; internal set; }
-		public float moveLength { get; internal set; }
 	}
 
 	// An upright capsule that moves only through Move, sliding along the faces of solid colliders.
@@ -126,15 +123,11 @@ namespace UnityEngine
 		public Vector3 center;
 		public float radius = 0.5f;
 		public float height = 2f;
-		public float slopeLimit = 45f;
-		public float stepOffset = 0.3f;
 
 		[System.NonSerialized] CollisionFlags flags;
-		[System.NonSerialized] Vector3 lastVelocity;
 
 		public CollisionFlags collisionFlags { get { return flags; } }
 		public bool isGrounded { get { return (flags & CollisionFlags.Below) != 0; } }
-		public Vector3 velocity { get { return lastVelocity; } }
 
 		internal override Bounds WorldBounds()
 		{
@@ -170,18 +163,14 @@ namespace UnityEngine
 			}
 			transform.position += moved;
 			flags = result;
-			lastVelocity = Time.deltaTime > 0f ? moved / Time.deltaTime : Vector3.zero;
 
 			foreach (Physics.Contact c in hits)
 			{
 				if (destroyed || !owner.activeInHierarchy) break;
 				ControllerColliderHit hit = new ControllerColliderHit();
-				hit.controller = this;
 				hit.collider = c.collider;
 				hit.normal = c.normal;
 				hit.point = c.collider.WorldBounds().ClosestPoint(box.center);
-				hit.moveDirection = motion.normalized;
-				hit.moveLength = motion.magnitude;
 				Engine.SendToEnabled(owner, "OnControllerColliderHit", hit);
 			}
 			return result;
@@ -238,10 +227,6 @@ namespace UnityEngine
 	public struct RaycastHit
 	{
 		public Collider collider { get; internal set; }
-		public Vector3 point { get; internal set; }
-		public Vector3 normal { get; internal set; }
-		public float distance { get; internal set; }
-		public Transform transform { get { return (object)collider == null ? null : collider.transform; } }
 	}
 
 	public struct RaycastHit2D
@@ -279,7 +264,6 @@ namespace UnityEngine
 			return x < y ? (x << 32) | (y & 0xffffffffL) : (y << 32) | (x & 0xffffffffL);
 		}
 
-		public static void IgnoreCollision(Collider collider1, Collider collider2) { IgnoreCollision(collider1, collider2, true); }
 		public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore)
 		{
 			if (!collider1 || !collider2) throw new System.NullReferenceException();
@@ -549,11 +533,7 @@ namespace UnityEngine
 				if (any && enter == best) continue;
 				best = enter;
 				any = true;
-				Vector3 centre = origin + dir * enter;
 				hitInfo.collider = c;
-				hitInfo.distance = enter;
-				hitInfo.normal = normal;
-				hitInfo.point = radius > 0f ? b.ClosestPoint(centre) : centre;
 			}
 			return any;
 		}

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-	public enum FilterMode { Point, Bilinear, Trilinear }
+	public enum TextureFormat { ARGB32 = 5 }
+	public enum FilterMode { Point, Bilinear }
 	public enum TextureWrapMode { Repeat, Clamp }
 
 	// A stand-in component whose drawn size is its own (a sprite, say) gives it to the Renderer beside it.
@@ -26,7 +26,6 @@ namespace UnityEngine
 		public Material sharedMaterial
 		{
 			get { return sharedMaterialsValue.Length > 0 ? sharedMaterialsValue[0] : null; }
-			set { SetSlot0(value); }
 		}
 
 		// Reading material gives this renderer its own copy of its material (made once), as Unity does.
@@ -236,8 +235,6 @@ namespace UnityEngine
 
 		Texture2D() { }
 
-		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
-
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
 		{
 			widthValue = width;
@@ -293,12 +290,6 @@ namespace UnityEngine
 	public class RenderTexture : Texture
 	{
 		RenderTexture() { }
-
-		public RenderTexture(int width, int height, int depth)
-		{
-			widthValue = width;
-			heightValue = height;
-		}
 	}
 
 	public static class Graphics
@@ -330,7 +321,6 @@ namespace UnityEngine
 	{
 		public int width;
 		public int height;
-		public int refreshRate;
 	}
 
 	public static class Screen
@@ -342,7 +332,7 @@ namespace UnityEngine
 		public static bool showCursor = true;
 		public static int width { get { return widthValue; } }
 		public static int height { get { return heightValue; } }
-		public static bool fullScreen { get { return fullScreenValue; } set { fullScreenValue = value; } }
+		public static bool fullScreen { get { return fullScreenValue; } }
 
 		// The display modes of the (absent) monitor, smallest first as Unity lists them.
 		public static Resolution[] resolutions
@@ -361,7 +351,6 @@ namespace UnityEngine
 			Resolution r = new Resolution();
 			r.width = w;
 			r.height = h;
-			r.refreshRate = 60;
 			return r;
 		}
 

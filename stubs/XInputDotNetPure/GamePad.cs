@@ -3,10 +3,7 @@ namespace XInputDotNetPure
 {
 	public enum PlayerIndex
 	{
-		One = 0,
-		Two = 1,
-		Three = 2,
-		Four = 3
+		One = 0
 	}
 
 	public static class GamePad
@@ -18,13 +15,6 @@ namespace XInputDotNetPure
 		{
 			leftMotors[(int)playerIndex] = leftMotor;
 			rightMotors[(int)playerIndex] = rightMotor;
-		}
-
-		/// <summary>The values last given to SetVibration for this player (0 until then).</summary>
-		public static void GetVibration(PlayerIndex playerIndex, out float leftMotor, out float rightMotor)
-		{
-			leftMotor = leftMotors[(int)playerIndex];
-			rightMotor = rightMotors[(int)playerIndex];
 		}
 
 		/// <summary>Forgets the vibration values (tests call it between runs).</summary>

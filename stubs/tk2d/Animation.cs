@@ -8,8 +8,6 @@ public class tk2dSpriteAnimationFrame
 	public int spriteId;
 	public bool triggerEvent;
 	public string eventInfo = "";
-	public int eventInt;
-	public float eventFloat;
 }
 
 [System.Serializable]
@@ -18,18 +16,13 @@ public class tk2dSpriteAnimationClip
 	public enum WrapMode
 	{
 		Loop,
-		LoopSection,
 		Once,
-		PingPong,
-		RandomFrame,
-		RandomLoop,
 		Single
 	}
 
 	public string name = "Default";
 	public tk2dSpriteAnimationFrame[] frames = new tk2dSpriteAnimationFrame[0];
 	public float fps = 30f;
-	public int loopStart;
 	public WrapMode wrapMode = WrapMode.Loop;
 
 	public tk2dSpriteAnimationFrame GetFrame(int frame) { return frames[frame]; }
@@ -160,12 +153,7 @@ public class tk2dSpriteAnimator : MonoBehaviour
 			{
 				case tk2dSpriteAnimationClip.WrapMode.Once:
 					return Mathf.Min(t, n - 1);
-				case tk2dSpriteAnimationClip.WrapMode.LoopSection:
-					return t < currentClip.loopStart ? t : currentClip.loopStart + (t - currentClip.loopStart) % Mathf.Max(1, n - currentClip.loopStart);
-				case tk2dSpriteAnimationClip.WrapMode.PingPong:
-					return PingPongFrame(t, n);
 				case tk2dSpriteAnimationClip.WrapMode.Single:
-				case tk2dSpriteAnimationClip.WrapMode.RandomFrame:
 					return previousFrame < 0 ? 0 : previousFrame;
 				default:
 					return t % n;
@@ -176,7 +164,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
 	public tk2dSpriteAnimationClip GetClipByName(string name) { return library == null ? null : library.GetClipByName(name); }
 
 	public bool IsPlaying(string name) { return Playing && currentClip != null && currentClip.name == name; }
-	public bool IsPlaying(tk2dSpriteAnimationClip clip) { return Playing && currentClip != null && currentClip == clip; }
 
 	/// <summary>Plays the current clip (not restarting it if it plays), or the default one.</summary>
 	public void Play()
@@ -211,7 +198,7 @@ public class tk2dSpriteAnimator : MonoBehaviour
 			return;
 		}
 		float fps = overrideFps > 0f ? overrideFps : clip.fps;
-		if (clipStartTime == 0f && IsPlaying(clip))
+		if (clipStartTime == 0f && Playing && currentClip != null && currentClip == clip)
 		{
 			clipFps = fps;
 			return;
@@ -219,7 +206,7 @@ public class tk2dSpriteAnimator : MonoBehaviour
 		state = State.Playing;
 		currentClip = clip;
 		clipFps = fps;
-		if (clip.wrapMode == tk2dSpriteAnimationClip.WrapMode.Single || clip.wrapMode == tk2dSpriteAnimationClip.WrapMode.RandomFrame)
+		if (clip.wrapMode == tk2dSpriteAnimationClip.WrapMode.Single)
 		{
 			WarpClipToLocalTime(clip, 0f);
 			state = State.Init;
@@ -244,12 +231,7 @@ public class tk2dSpriteAnimator : MonoBehaviour
 			state = State.Init;
 			return;
 		}
-		PlayFromFrame(clip, frame);
-	}
-
-	public void PlayFromFrame(tk2dSpriteAnimationClip clip, int frame)
-	{
-		if (clip == null || clip.fps <= 0f) return;
+		if (clip.fps <= 0f) return;
 		Play(clip, (frame + 0.001f) / clip.fps, 0f);
 	}
 
@@ -279,7 +261,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
 		switch (clip.wrapMode)
 		{
 			case tk2dSpriteAnimationClip.WrapMode.Loop:
-			case tk2dSpriteAnimationClip.WrapMode.RandomLoop:
 				frame %= n;
 				SetFrameInternal(frame);
 				if (frame < last)
@@ -288,36 +269,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
 					ProcessEvents(-1, frame, 1);
 				}
 				else ProcessEvents(last, frame, 1);
-				break;
-
-			case tk2dSpriteAnimationClip.WrapMode.LoopSection:
-				if (frame >= clip.loopStart)
-				{
-					int looped = clip.loopStart + (frame - clip.loopStart) % Mathf.Max(1, n - clip.loopStart);
-					SetFrameInternal(looped);
-					if (last < clip.loopStart)
-					{
-						ProcessEvents(last, clip.loopStart, 1);
-						ProcessEvents(clip.loopStart - 1, looped, 1);
-					}
-					else if (looped < last)
-					{
-						ProcessEvents(last, n - 1, 1);
-						ProcessEvents(clip.loopStart - 1, looped, 1);
-					}
-					else ProcessEvents(last, looped, 1);
-				}
-				else
-				{
-					SetFrameInternal(frame);
-					ProcessEvents(last, frame, 1);
-				}
-				break;
-
-			case tk2dSpriteAnimationClip.WrapMode.PingPong:
-				frame = PingPongFrame(frame, n);
-				SetFrameInternal(frame);
-				ProcessEvents(last, frame, frame < last ? -1 : 1);
 				break;
 
 			case tk2dSpriteAnimationClip.WrapMode.Once:
@@ -337,13 +288,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
 				}
 				break;
 		}
-	}
-
-	static int PingPongFrame(int t, int n)
-	{
-		if (n <= 1) return 0;
-		int f = t % (2 * n - 2);
-		return f >= n ? 2 * n - 2 - f : f;
 	}
 
 	void WarpClipToLocalTime(tk2dSpriteAnimationClip clip, float time)

@@ -21,19 +21,6 @@ public class tk2dSpriteCollectionData : MonoBehaviour
 			if (spriteDefinitions[i] != null && spriteDefinitions[i].name == name) return i;
 		return defaultValue;
 	}
-
-	/// <summary>Host/test helper: adds a collection of blank 1x1 sprites with these names to an object.</summary>
-	public static tk2dSpriteCollectionData CreateBlank(GameObject host, params string[] names)
-	{
-		tk2dSpriteCollectionData data = host.AddComponent<tk2dSpriteCollectionData>();
-		data.spriteDefinitions = new tk2dSpriteDefinition[names.Length];
-		for (int i = 0; i < names.Length; i++)
-		{
-			data.spriteDefinitions[i] = new tk2dSpriteDefinition();
-			data.spriteDefinitions[i].name = names[i];
-		}
-		return data;
-	}
 }
 
 // In Unity a tk2d sprite or text mesh requires a MeshRenderer beside it.
@@ -42,9 +29,8 @@ public class tk2dBaseSprite : MonoBehaviour
 {
 	public enum Anchor
 	{
-		LowerLeft, LowerCenter, LowerRight,
-		MiddleLeft, MiddleCenter, MiddleRight,
-		UpperLeft, UpperCenter, UpperRight
+		LowerLeft,
+		MiddleLeft, MiddleCenter
 	}
 
 	[SerializeField] tk2dSpriteCollectionData collection;
@@ -52,7 +38,6 @@ public class tk2dBaseSprite : MonoBehaviour
 	[SerializeField] Vector3 _scale = Vector3.one;
 	[SerializeField] int _spriteId;
 
-	public tk2dSpriteCollectionData Collection { get { return collection; } set { collection = value; } }
 	public Color color { get { return _color; } set { _color = value; } }
 	public Vector3 scale { get { return _scale; } set { _scale = value; } }
 

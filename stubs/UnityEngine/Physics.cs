@@ -148,20 +148,12 @@ namespace UnityEngine
 			}
 			List<Collider> solids = Physics.Solids(this);
 			Bounds box = WorldBounds();
-			Vector3 moved = Vector3.zero;
-			CollisionFlags result = CollisionFlags.None;
 			List<Physics.Contact> hits = new List<Physics.Contact>();
-			int[] order = { 1, 0, 2 };
-			foreach (int axis in order)
-			{
-				float delta = motion[axis];
-				if (delta == 0f) continue;
-				int before = hits.Count;
-				float done = Physics.SweepAxis(solids, ref box, axis, delta, hits);
-				moved[axis] = done;
-				if (hits.Count > before) result |= axis != 1 ? CollisionFlags.Sides : (delta < 0f ? CollisionFlags.Below : CollisionFlags.Above);
-			}
-			transform.position += moved;
+			int blocked;
+			transform.position += Physics.Sweep(solids, ref box, motion, hits, out blocked);
+			CollisionFlags result = CollisionFlags.None;
+			if ((blocked & 5) != 0) result |= CollisionFlags.Sides;
+			if ((blocked & 2) != 0) result |= motion.y < 0f ? CollisionFlags.Below : CollisionFlags.Above;
 			flags = result;
 
 			foreach (Physics.Contact c in hits)
@@ -209,18 +201,9 @@ namespace UnityEngine
 			Bounds box = mine[0].WorldBounds();
 			for (int i = 1; i < mine.Count; i++) box.Encapsulate(mine[i].WorldBounds());
 			List<Collider> solids = Physics.Solids(mine.ToArray());
-			Vector3 moved = Vector3.zero;
-			List<Physics.Contact> hits = new List<Physics.Contact>();
-			int[] order = { 1, 0, 2 };
-			foreach (int axis in order)
-			{
-				float delta = motion[axis];
-				if (delta == 0f) continue;
-				int before = hits.Count;
-				moved[axis] = Physics.SweepAxis(solids, ref box, axis, delta, hits);
-				if (hits.Count > before) velocity[axis] = 0f;
-			}
-			transform.position += moved;
+			int blocked;
+			transform.position += Physics.Sweep(solids, ref box, motion, new List<Physics.Contact>(), out blocked);
+			for (int axis = 0; axis < 3; axis++) if ((blocked & 1 << axis) != 0) velocity[axis] = 0f;
 		}
 	}
 
@@ -321,6 +304,23 @@ namespace UnityEngine
 				if (!skip) solids.Add(c);
 			}
 			return solids;
+		}
+
+		// Moves a box by motion one axis at a time (y, x, z), each stopped at the first solid in the way.
+		// Returns the distance moved; blocked gets a bit (1 << axis) for each axis that was stopped.
+		internal static Vector3 Sweep(List<Collider> solids, ref Bounds box, Vector3 motion, List<Contact> hits, out int blocked)
+		{
+			Vector3 moved = Vector3.zero;
+			blocked = 0;
+			foreach (int axis in new[] { 1, 0, 2 })
+			{
+				float delta = motion[axis];
+				if (delta == 0f) continue;
+				int before = hits.Count;
+				moved[axis] = SweepAxis(solids, ref box, axis, delta, hits);
+				if (hits.Count > before) blocked |= 1 << axis;
+			}
+			return moved;
 		}
 
 		// Moves box along one axis by up to delta; a solid that overlaps the box across the other two axes and

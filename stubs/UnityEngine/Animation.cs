@@ -89,10 +89,9 @@ namespace UnityEngine
 
 		[NonSerialized] List<AnimationState> stateList;
 		[NonSerialized] List<AnimationState> queue = new List<AnimationState>();
-		// live: enabled and updated on the previous frame; touched: played or stopped since the last update.
-		[NonSerialized] bool live;
+		// awakePending: enabled since the last update; touched: played or stopped since the last update.
+		[NonSerialized] bool awakePending;
 		[NonSerialized] bool touched;
-		[NonSerialized] int lastFrame = -2;
 
 		List<AnimationState> States
 		{
@@ -270,20 +269,18 @@ namespace UnityEngine
 			for (int i = 0; i < states.Count; i++) if (states[i] != keep && states[i].enabled) states[i].Halt();
 		}
 
+		internal override void EngineEnabledChanged(bool enabled) { awakePending = enabled; }
+
 		internal override void EngineUpdate()
 		{
-			int frame = Time.frameCount;
-			if (lastFrame < frame - 1) live = false;
-			lastFrame = frame;
 			if (!enabledValue)
 			{
-				live = false;
 				touched = false;
 				return;
 			}
-			if (!live)
+			if (awakePending)
 			{
-				live = true;
+				awakePending = false;
 				if (playAutomatically && !touched && defaultClip != null) Play();
 			}
 			touched = false;

@@ -44,10 +44,9 @@ namespace UnityEngine
 		[NonSerialized] bool playing;
 		[NonSerialized] bool paused;
 		[NonSerialized] float position;
-		// live: enabled and updated on the previous frame; touched: Play/Pause/Stop called since the last update.
-		[NonSerialized] bool live;
+		// awakePending: enabled since the last update; touched: Play/Pause/Stop called since the last update.
+		[NonSerialized] bool awakePending;
 		[NonSerialized] bool touched;
-		[NonSerialized] int lastFrame = -2;
 
 		/// <summary>Changing the clip stops the source and rewinds it.</summary>
 		public AudioClip clip
@@ -121,27 +120,23 @@ namespace UnityEngine
 			position = 0f;
 		}
 
+		// A source that is disabled, or whose object goes inactive, stops; enabled again, it plays on awake.
+		internal override void EngineEnabledChanged(bool enabled)
+		{
+			awakePending = enabled;
+			if (!enabled) Halt();
+		}
+
 		internal override void EngineUpdate()
 		{
-			int frame = Time.frameCount;
-			// Not updated last frame: the object was inactive (Unity stops its sources) or is new.
-			if (lastFrame < frame - 1)
-			{
-				if (live && !touched) Halt();
-				live = false;
-			}
-			lastFrame = frame;
 			if (!enabledValue)
 			{
-				// A disabled source stops.
-				Halt();
-				live = false;
 				touched = false;
 				return;
 			}
-			if (!live)
+			if (awakePending)
 			{
-				live = true;
+				awakePending = false;
 				if (playOnAwake && !touched && clipValue != null) Play();
 			}
 			touched = false;

@@ -291,6 +291,7 @@ namespace UnityEngine
 					if (c.IsEnabled && !c.enabledState)
 					{
 						c.enabledState = true;
+						c.EngineEnabledChanged(true);
 						if (c is MonoBehaviour)
 						{
 							Call(c, "OnEnable");
@@ -300,12 +301,14 @@ namespace UnityEngine
 					else if (!c.IsEnabled && c.enabledState)
 					{
 						c.enabledState = false;
+						c.EngineEnabledChanged(false);
 						if (c is MonoBehaviour) Call(c, "OnDisable");
 					}
 				}
 				else if (c.enabledState)
 				{
 					c.enabledState = false;
+					c.EngineEnabledChanged(false);
 					if (c is MonoBehaviour) Call(c, "OnDisable");
 				}
 				if (!go.activeInHierarchy && c is MonoBehaviour) Coroutines.Stop((MonoBehaviour)c, r => true);

@@ -285,6 +285,9 @@ namespace UnityEngine
 		// Called by the engine once a frame (after Update, before LateUpdate) on components of active objects:
 		// the stand-ins of animation, audio and the like advance their state here.
 		internal virtual void EngineUpdate() { }
+		// Called by the engine when the component starts or stops counting as enabled on an active object:
+		// what OnEnable and OnDisable are to scripts (audio sources play on awake here, and stop).
+		internal virtual void EngineEnabledChanged(bool enabled) { }
 		// Whether the component counts as enabled (Behaviour.enabled, Renderer.enabled, Collider.enabled).
 		internal virtual bool IsEnabled { get { return true; } }
 	}

@@ -37,10 +37,9 @@ namespace UnityEngine
 		[NonSerialized] bool paused;
 		[NonSerialized] float playTime;
 		[NonSerialized] float emitCarry;
-		// live: updated on the previous frame; touched: played, paused or stopped since the last update.
-		[NonSerialized] bool live;
+		// awakePending: active since the last update; touched: played, paused or stopped since the last update.
+		[NonSerialized] bool awakePending;
 		[NonSerialized] bool touched;
-		[NonSerialized] int lastFrame = -2;
 
 		public bool isPlaying { get { return playing && !paused; } }
 		public int particleCount { get { return particles.Count; } }
@@ -122,14 +121,13 @@ namespace UnityEngine
 			return new ParticleSystem[] { this };
 		}
 
+		internal override void EngineEnabledChanged(bool enabled) { awakePending = enabled; }
+
 		internal override void EngineUpdate()
 		{
-			int frame = Time.frameCount;
-			if (lastFrame < frame - 1) live = false;
-			lastFrame = frame;
-			if (!live)
+			if (awakePending)
 			{
-				live = true;
+				awakePending = false;
 				if (playOnAwake && !touched && !playing) Play(false);
 			}
 			touched = false;

@@ -113,6 +113,7 @@ namespace UnityEngine
 			RunStarts();
 			ForEachBehaviour("LateUpdate");
 			ProcessDestroys();
+			RenderImages();
 			Coroutines.Resume(Coroutines.Phase.EndOfFrame);
 			ProcessDestroys();
 			if (pendingAsync != null) pendingAsync.Advance();
@@ -189,7 +190,7 @@ namespace UnityEngine
 			for (System.Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
 			{
 				foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					if (m.Name == name && m.GetParameters().Length <= 1 && !m.IsGenericMethod) { found = m; break; }
+					if (m.Name == name && m.GetParameters().Length <= 2 && !m.IsGenericMethod) { found = m; break; }
 				if (found != null) break;
 			}
 			methodCache[key] = found;
@@ -197,13 +198,14 @@ namespace UnityEngine
 		}
 
 		/// <summary>Calls a message on one behaviour, as Unity does: a returned IEnumerator starts a coroutine.</summary>
-		internal static bool Call(Component c, string message, object arg = null)
+		internal static bool Call(Component c, string message, object arg = null, object arg2 = null)
 		{
 			MethodInfo m = FindMethod(c.GetType(), message);
 			if (m == null) return false;
 			try
 			{
-				object result = m.Invoke(c, m.GetParameters().Length == 0 ? null : new object[] { arg });
+				int count = m.GetParameters().Length;
+				object result = m.Invoke(c, count == 0 ? null : count == 1 ? new object[] { arg } : new object[] { arg, arg2 });
 				IEnumerator routine = result as IEnumerator;
 				MonoBehaviour mb = c as MonoBehaviour;
 				if (routine != null && mb != null) Coroutines.Start(mb, routine, null);
@@ -232,8 +234,15 @@ namespace UnityEngine
 			return any;
 		}
 
+		/// <summary>Sends a message to every behaviour of an active object, disabled ones too, as Unity sends
+		/// OnTriggerEnter and the like (used by the physics stand-in).</summary>
+		internal static void SendToActive(GameObject go, string message, object arg)
+		{
+			if (!go.destroyed && go.activeInHierarchy) Send(go, message, arg);
+		}
+
 		/// <summary>Sends a message to every enabled behaviour of the active objects that have it (used for
-		/// OnTriggerEnter and the like by the physics stand-in).</summary>
+		/// OnControllerColliderHit by the physics stand-in).</summary>
 		internal static void SendToEnabled(GameObject go, string message, object arg)
 		{
 			if (go.destroyed || !go.activeInHierarchy) return;
@@ -250,6 +259,22 @@ namespace UnityEngine
 					MonoBehaviour mb = c as MonoBehaviour;
 					if (mb == null || mb.destroyed || !mb.started || !mb.enabledValue || !go.activeInHierarchy) continue;
 					Call(mb, message);
+				}
+			}
+		}
+
+		// After the scene is drawn: each enabled camera hands its image to the enabled scripts on its object.
+		static void RenderImages()
+		{
+			foreach (GameObject go in SceneObjects())
+			{
+				Camera cam = go.GetComponent<Camera>();
+				if (cam == null || !cam.enabledValue || !go.activeInHierarchy) continue;
+				foreach (Component c in go.components.ToArray())
+				{
+					MonoBehaviour mb = c as MonoBehaviour;
+					if (mb != null && !mb.destroyed && mb.started && mb.enabledValue && go.activeInHierarchy)
+						Call(mb, "OnRenderImage", new RenderTexture(), new RenderTexture());
 				}
 			}
 		}
@@ -469,7 +494,7 @@ namespace UnityEngine
 			}
 			if (t.IsDefined(typeof(System.SerializableAttribute), false) && !typeof(System.Delegate).IsAssignableFrom(t) && !(value is IDictionary))
 			{
-				object copy = System.Activator.CreateInstance(t, true);
+				object copy = NewSerialized(t);
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
 					if (!f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && !typeof(System.Delegate).IsAssignableFrom(f.FieldType))
 						f.SetValue(copy, CopyValue(f.GetValue(value), map, engine, depth + 1));
@@ -503,13 +528,22 @@ namespace UnityEngine
 			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return System.Activator.CreateInstance(type);
 			if (type == typeof(AnimationCurve)) return new AnimationCurve();
 			if (typeof(Object).IsAssignableFrom(type) || type.IsAbstract || type.IsInterface || typeof(System.Delegate).IsAssignableFrom(type)) return null;
-			if (type.IsClass && type.IsDefined(typeof(System.SerializableAttribute), false) && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, System.Type.EmptyTypes, null) != null)
+			if (type.IsClass && type.IsDefined(typeof(System.SerializableAttribute), false))
 			{
-				object value = System.Activator.CreateInstance(type, true);
+				object value = NewSerialized(type);
 				FillSerializedDefaults(value, depth + 1);
 				return value;
 			}
 			return null;
+		}
+
+		// A serialized class as Unity's serializer makes one: by its parameterless constructor, or where it
+		// has none, with its fields at their defaults.
+		static object NewSerialized(System.Type type)
+		{
+			if (type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, System.Type.EmptyTypes, null) != null)
+				return System.Activator.CreateInstance(type, true);
+			return System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
 		}
 	}
 

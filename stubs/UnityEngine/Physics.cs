@@ -462,10 +462,10 @@ namespace UnityEngine
 		static void SendTo(Collider target, string message, Collider other)
 		{
 			if (target.destroyed || (object)target.owner == null) return;
-			Engine.SendToEnabled(target.gameObject, message, other);
+			Engine.SendToActive(target.gameObject, message, other);
 			Rigidbody body = target.Body;
 			if ((object)body != null && !body.destroyed && (object)body.gameObject != (object)target.gameObject)
-				Engine.SendToEnabled(body.gameObject, message, other);
+				Engine.SendToActive(body.gameObject, message, other);
 		}
 
 		// ---- queries ----

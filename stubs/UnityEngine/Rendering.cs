@@ -289,7 +289,7 @@ namespace UnityEngine
 
 	public class RenderTexture : Texture
 	{
-		RenderTexture() { }
+		internal RenderTexture() { }
 	}
 
 	public static class Graphics

@@ -1,0 +1,75 @@
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+// What the game's scripts get from the engine under issue 14: trigger messages to disabled scripts,
+// OnRenderImage on the camera, serialized classes that have no parameterless constructor.
+public class EngineMessageTests
+{
+	public EngineMessageTests()
+	{
+		Engine.Reset();
+	}
+
+	[Fact]
+	public void TheTutorialIsBackOnWhenTheHeroLeavesItsZoneAndEntersAgain()
+	{
+		CharacterController hero = null;
+		TutorialScript tutorial = null;
+		Engine.Build(delegate
+		{
+			GameObject player = new GameObject("Hero");
+			player.tag = "Player";
+			hero = player.AddComponent<CharacterController>();
+			GameObject zone = new GameObject("Tutorial");
+			zone.AddComponent<BoxCollider>().isTrigger = true;
+			tutorial = zone.AddComponent<TutorialScript>();
+			TutorialScript.TutorialEvent first = new TutorialScript.TutorialEvent();
+			first.minimumCondition = new TutorialScript.Condition();
+			first.moveOnCondition = new TutorialScript.Condition();
+			tutorial.events = new TutorialScript.TutorialEvent[] { first };
+		});
+		Engine.RunFrames(3);
+		hero.Move(new Vector3(10f, 0f, 0f));
+		Engine.RunFrames(3);
+		Assert.False(tutorial.enabled);
+
+		hero.Move(new Vector3(-10f, 0f, 0f));
+		Engine.RunFrames(3);
+		Assert.True(tutorial.enabled);
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void APostProcessScriptOnTheMainCameraSetsItsMaterialEachFrame()
+	{
+		CRT8BitPostProcessScript crt = null;
+		Engine.Build(delegate
+		{
+			GameObject camera = new GameObject("Main Camera");
+			camera.tag = "MainCamera";
+			crt = camera.AddComponent<CRT8BitPostProcessScript>();
+			crt.shader = Shader.Find("Custom/CRT");
+			crt.verts_force = 0.25f;
+		});
+		Engine.Frame();
+		Material mat = (Material)typeof(CRT8BitPostProcessScript).GetField("mat", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(crt);
+		Assert.Equal(0.75f, mat.GetFloat("_VertsColor"));
+		Assert.Equal(0.5f, mat.GetFloat("_ScansColour"));
+	}
+
+	[Fact]
+	public void ACamWhoseBoundsAreUnsetGetsAllZeroBoundsAndACopyGetsItsOwn()
+	{
+		GameObject prefab = Engine.NewPrefab("Main Camera");
+		prefab.AddComponent<Camera>();
+		Cam template = prefab.AddComponent<Cam>();
+		Assert.True(template.bounds.isEmpty);
+
+		template.bounds = new CameraBounds(5f, -5f, -20f, 20f);
+		Cam copy = (Cam)Object.Instantiate(template);
+		Assert.NotSame(template.bounds, copy.bounds);
+		Assert.Equal(-20f, copy.bounds.leftWall);
+		Assert.Equal(5f, copy.bounds.roof);
+	}
+}

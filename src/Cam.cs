@@ -61,7 +61,7 @@ public class Cam : MonoBehaviour
 	void Awake ()
 	{
 		// A level with no bounds set gets a 2000-unit box, so the clamps below still work.
-		if(bounds == CameraBounds.Empty)
+		if(bounds.isEmpty)
 		{
 			bounds = new CameraBounds(1000f, -1000f, -1000f, 1000f);
 		}

@@ -55,7 +55,7 @@ public class LightFlicker : MonoBehaviour
         {
             // The first frame at the target sets the hold time, and the following frames wait it
             // out.
-            hang = Time.time + HangAtTarget;
+            if (!hanging) hang = Time.time + HangAtTarget;
             hanging = true;
         }
     }

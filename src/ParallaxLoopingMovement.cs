@@ -101,7 +101,7 @@ public class ParallaxLoopingMovement : MonoBehaviour {
                             // 10.5 % 10 gives 0.5, so x becomes -9.5.
                             float overX = realPosition[i].x % extents.x;
                             realPosition[i] = new Vector3(-extents.x + overX, realPosition[i].y, realPosition[i].z);
-                        } else if (current.localPosition.x < -extents.x) {
+                        } else if (realPosition[i].x < -extents.x) {
                             float overX = realPosition[i].x % -extents.x;
                             realPosition[i] = new Vector3(extents.x + overX, realPosition[i].y, realPosition[i].z);
                         }
@@ -118,7 +118,7 @@ public class ParallaxLoopingMovement : MonoBehaviour {
                             realPosition[i] = new Vector3(realPosition[i].x, -extents.y + overY, realPosition[i].z);
                         } else if (realPosition[i].y < -extents.y) {
                             float overY = realPosition[i].y % -extents.y;
-                            realPosition[i] = new Vector3(realPosition[i].x, extents.y - overY, realPosition[i].z);
+                            realPosition[i] = new Vector3(realPosition[i].x, extents.y + overY, realPosition[i].z);
                         }
                         pos.y = Mathf.Round(pos.y * 100) / 100;
 

@@ -256,10 +256,18 @@ public class BuckingBacon : MonoBehaviour
 	
 	void OnTriggerEnter(Collider other)
 	{
+		if (other.tag == "Player") {
+			inTrigger = true;
+			button.renderer.enabled = true;
+		}
 	}
 	
 	void OnTriggerExit(Collider other)
 	{
+		if (other.tag == "Player") {
+			inTrigger = false;
+			button.renderer.enabled = false;
+		}
 	}
 	
 	private void GetNewForce()

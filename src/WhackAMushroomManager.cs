@@ -66,6 +66,8 @@ public class WhackAMushroomManager : MonoBehaviour {
 		if(prevTime != Mathf.RoundToInt(timer).ToString()) {
 			GameStats.stats.UI.BannerIn("Time Remaining: " + Mathf.RoundToInt(timer).ToString(), string.Empty, string.Empty, string.Empty);
 		}
+		if(timer <= 0)
+			StopWhacking();
 	}
 	
 	public void MushroomGotWhacked(int scoreChange) {
@@ -91,6 +93,9 @@ public class WhackAMushroomManager : MonoBehaviour {
 	
 	private void StopWhacking() {
 		whackingStarted = false;
+		mainCam.enabled = true;
+		mushroomCam.enabled = false;
+		playerController.PlayerLocked = false;
 	}
 	
 	private void ResetTimerAndScore() {

@@ -286,9 +286,10 @@ public class AutoPlatforms2 : MonoBehaviour {
 		// end and starts the chosen pause.
 		if(!SameDirection)
 		{
-			if(Forward && halfWay)
+			if(Forward && halfWay && (!waitForPartnersHalfWay || CheckPartnersHalf()))
             {
 				Forward = false; //go backwards
+				finished = 0;
 				if(ReturnDelay > 0)
 				{
 					delay = ReturnDelay;
@@ -297,11 +298,10 @@ public class AutoPlatforms2 : MonoBehaviour {
                 currentTimeForMovement = TimeForBkwd - overLerpVal;
                 lerpVal = 1;
             } 
-            else if(!Forward && finished > 0)
+            else if(!Forward && finished > 0 && (!waitForPartnersAtEnd || CheckPartnersFin()))
             {
                 Forward = true; //go forwards
 				halfWay = false;
-				finished = 0;
 				if(ActionDelay > 0)
 				{
 					delay = ActionDelay;

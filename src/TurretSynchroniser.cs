@@ -47,6 +47,10 @@ public class TurretSynchroniser : MonoBehaviour {
 
             if (timeToNextTick <= 0f)
             {
+                // A sequence starts on tick 0 with no repeats left over from the last one.
+                if (currentTick == 0 && repeatsLeft < 1)
+                    repeatsLeft = numberOfRepeats;
+
                 for (int i = 0; i < shotTimings.Count; i++)
                 {
                     if (shotTimings[i].timings[currentTick] == true)
@@ -57,16 +61,12 @@ public class TurretSynchroniser : MonoBehaviour {
 
                 timeToNextTick = secondsPerTick;
                 currentTick++;
-                // Counted down once per tick, not once per loop.
-                if (repeatsLeft > 0)
-                {
-                    repeatsLeft--;
-                }
 
                 // Wraps after tick ticksPerLoop - 1. Single, or Repeats with none left, also
                 // disables this component until Play.
                 if (currentTick > ticksPerLoop - 1)
                 {
+                    repeatsLeft--;
                     if (playType == PlayType.Single || (playType == PlayType.Repeats && repeatsLeft < 1))
                     {
                         playing = false;

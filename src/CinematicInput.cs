@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// Waits for the button chosen by the current instances entry, then tells the CinematicManager on
-/// this object to continue. instances needs at least one entry before Execute is called.
+/// this object to continue. instances needs one entry per Execute call, taken in order.
 /// </summary>
 public class CinematicInput : MonoBehaviour
 {
@@ -53,6 +53,7 @@ public class CinematicInput : MonoBehaviour
 				{
 					// Clearing waiting first means one press completes only one Execute call.
 					waiting = false;
+					eventCounter++;
 					manager.ExecuteComplete();
 				}
 				break;
@@ -60,6 +61,7 @@ public class CinematicInput : MonoBehaviour
 				if(player.PressedCancelButton)
 				{
 					waiting = false;
+					eventCounter++;
 					manager.ExecuteComplete();
 				}
 				break;
@@ -67,6 +69,7 @@ public class CinematicInput : MonoBehaviour
 				if(player.PressedSwitchButton)
 				{
 					waiting = false;
+					eventCounter++;
 					manager.ExecuteComplete();
 				}
 				break;
@@ -74,6 +77,7 @@ public class CinematicInput : MonoBehaviour
 				if(player.PressedJumpButton)
 				{
 					waiting = false;
+					eventCounter++;
 					manager.ExecuteComplete();
 				}
 				break;

@@ -1140,6 +1140,11 @@ public class CinematicManager : MonoBehaviour
 			stateSave.DoReset();
 		}
 		
+		if (statsWrite)
+		{
+			statsWrite.DoReset();
+		}
+		
 		if (cineQuest)
 		{
 			cineQuest.DoReset();

@@ -38,7 +38,7 @@ public class CinematicStatsWrite : MonoBehaviour {
 	public void Execute()
 	{
 		// Each Execute runs the next command in order, with no event numbers. This means there
-		// must be at least as many commands as Execute calls, until Reset is called.
+		// must be at least as many commands as Execute calls, until DoReset is called.
 		switch (commands[eventCounter])
 		{
 			case CommandType.ComputerUninteractableAndUnClosable :
@@ -99,7 +99,7 @@ public class CinematicStatsWrite : MonoBehaviour {
 		manager.ExecuteComplete();
 	}
 	
-	public void Reset()
+	public void DoReset()
 	{
 		eventCounter = 0;
 	}

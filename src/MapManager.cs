@@ -1305,15 +1305,27 @@ public class MapManager : MonoBehaviour
 				SetupMap();
 				SetupMapText();
 				SetChangingScreenFadeSprites(mapObjects);
+				if (EnteredMapArea != null)
+				{
+					EnteredMapArea();
+				}
 				break;
 			case MapStates.Inventory:
 				SetupInventoryItems();
 				SetupInventoryText();
 				SetChangingScreenFadeSprites(inventoryObjects);
+				if (EnteredInventoryArea != null)
+				{
+					EnteredInventoryArea();
+				}
 				break;
 			case MapStates.Memory:
 				SetupMemory();
 				SetChangingScreenFadeSprites(memoryObjects);
+				if (EnteredMemoryArea != null)
+				{
+					EnteredMemoryArea();
+				}
 				break;
 			case MapStates.Disabled:
 				CloseHomeScreen();
@@ -3669,31 +3681,40 @@ public class MapManager : MonoBehaviour
 
 	public void ForceMapOpen()
 	{
-
+		if (playerController.MapOn())
+		{
+			OpenAtScreen(MapStates.Map);
+		}
 	}
 
 
 	public void ForceInventoryOpen()
 	{
-
+		if (playerController.MapOn())
+		{
+			OpenAtScreen(MapStates.Inventory);
+		}
 	}
 
 
 	public void ForceInventoryClose()
 	{
-
+		ForceMapClose();
 	}
 
 
 	public void ForceMemoryOpen()
 	{
-
+		if (playerController.MapOn())
+		{
+			OpenAtScreen(MapStates.Memory);
+		}
 	}
 
 
 	public void ForceMemoryClose()
 	{
-
+		ForceMapClose();
 	}
 
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -11,16 +10,12 @@ public class CinematicTests
 		Engine.Reset();
 	}
 
-	// What the hero reaches (input, the stats with the interface, kept inactive), the main camera, and the hero.
+	// The master object (input and the stats, whose Awake loads the level names), the main camera, and the hero.
 	static void HeroAndCamera()
 	{
-		new GameObject("Input").AddComponent<GameInputManager>();
-		GameObject stats = new GameObject("GameStats");
-		stats.SetActive(false);
-		GameStats.stats = stats.AddComponent<GameStats>();
-		GameStats.stats.UI = stats.AddComponent<Interface>();
-		typeof(Interface).GetField("newlyCollectedCoinsText", BindingFlags.Instance | BindingFlags.NonPublic)
-			.SetValue(GameStats.stats.UI, new GameObject("Newly Collected Coin Text").AddComponent<tk2dTextMesh>());
+		GameObject master = new GameObject("GameStats");
+		master.AddComponent<GameInputManager>();
+		master.AddComponent<GameStats>();
 		GameObject camera = new GameObject("Main Camera");
 		camera.tag = "MainCamera";
 		camera.AddComponent<Camera>();
@@ -32,6 +27,7 @@ public class CinematicTests
 		hero.AddComponent<PlayerAudio>();
 		hero.AddComponent<PlayerMechanics>();
 		hero.AddComponent<Animations>();
+		hero.AddComponent<PlayerInventory>();
 		hero.AddComponent<PlayerController>();
 	}
 
@@ -89,6 +85,123 @@ public class CinematicTests
 			Assert.Equal(run, completed);
 			Assert.False(map.GotMap);
 		}
+		Assert.Empty(Engine.exceptions);
+	}
+
+	static T At<T>(Transform root, string path) where T : Component
+	{
+		foreach (string name in path.Split('/'))
+		{
+			Transform child = root.FindChild(name);
+			if (!child) { child = new GameObject(name).transform; child.parent = root; }
+			root = child;
+		}
+		T found = root.GetComponent<T>();
+		return found ? found : root.gameObject.AddComponent<T>();
+	}
+
+	// The phone as a level without a map screen holds it: the objects its Start, area select, inventory and
+	// memory screens look up, with its camera off until it opens.
+	static MapManager Phone()
+	{
+		new GameObject("Notifications").AddComponent<UINotificationManager>();
+		GameObject phone = new GameObject("MapManager");
+		phone.tag = "MapManager";
+		MapManager map = phone.AddComponent<MapManager>();
+		map.mapAccessible = false;
+		Transform root = phone.transform;
+		At<Camera>(root, "MainCam").enabled = false;
+		foreach (string empty in new[] { "Static Objects/Static Outline Sprites", "Inventory/Inventory Outline Sprites", "Memory/Memory Outline Sprites", "Inventory/Inventory Objects/Inventory Item Select Sprite", "Memory/Memory Objects/Memory Select Sprite" })
+			At<Transform>(root, "MainCam/" + empty);
+		At<tk2dSlicedSprite>(root, "MainCam/Area Select/Area Select Outline");
+		foreach (string text in new[] { "Static Objects/Static Objects/Arrow Text", "Static Objects/Static Objects/Select Text", "Static Objects/Static Objects/Cancel Text", "Static Objects/Static Objects/Title Text",
+			"Inventory/Inventory Objects/Selected Item Name Text", "Inventory/Inventory Objects/Selected Item Desc Text", "Inventory/Inventory Objects/Selected Item Notification Text",
+			"Memory/Memory Objects/Lore Text", "Memory/Memory Objects/Plate Name", "Memory/Memory Objects/Overall Gems Count Text", "Memory/Memory Objects/Overall Gems Remaining Text",
+			"Memory/Memory Objects/Upgrade Gems Target Count", "Memory/Memory Objects/Upgrade Available Text", "Memory/Memory Objects/Upgrade Gems Support Text" })
+			At<tk2dTextMesh>(root, "MainCam/" + text);
+		At<tk2dSprite>(root, "MainCam/Static Objects/Static Objects/Select Button");
+		foreach (string button in new[] { "Select Button", "Arrow Button", "Cancel Button" })
+			At<tk2dSpriteAnimator>(root, "MainCam/Static Objects/Static Objects/" + button);
+		foreach (string icon in new[] { "Map", "Inventory", "Memory", "Hub", "Mural Room" })
+		{
+			At<tk2dSprite>(root, "MainCam/Area Select/Area Select Objects/" + icon + " Icon");
+			At<tk2dSprite>(root, "MainCam/Area Select/Area Select Objects/" + icon + " Icon/Lock Icon");
+		}
+		foreach (string icon in new[] { "Map", "Inventory", "Memory" })
+			At<ParticleSystem>(root, "MainCam/Area Select/Area Select Objects/" + icon + " Icon/" + icon + " Particle System");
+		foreach (string sprite in new[] { "Area Select/Area Select Objects/Area Select Icon", "Inventory/Inventory Objects/Selected Item Notification",
+			"Memory/Memory Objects/Plate Navigate Arrow 1", "Memory/Memory Objects/Plate Navigate Arrow 2" })
+			At<tk2dSprite>(root, "MainCam/" + sprite);
+		for (int gem = 1; gem <= 8; gem++) At<tk2dSprite>(root, "MainCam/Memory/Memory Objects/Plate/Gem " + gem);
+		// The inventory slots show blank art: the empty slot's sprite, selected or not.
+		tk2dSpriteCollectionData items = phone.AddComponent<tk2dSpriteCollectionData>();
+		items.spriteDefinitions = new[] { new tk2dSpriteDefinition { name = "UI_ITEM_EMPTY" }, new tk2dSpriteDefinition { name = "UI_ITEM_EMPTY_SELECTED" } };
+		At<tk2dSprite>(root, "MainCam/Inventory/Inventory Objects/Selected Item Sprite").SetSprite(items, 0);
+		for (int slot = 0; slot < 16; slot++) At<tk2dSprite>(root, "MainCam/Inventory/Inventory Objects/Inventory Item Sprite " + slot).SetSprite(items, 0);
+		return map;
+	}
+
+	[Fact]
+	public void OpeningTheInventoryOnThePhoneCompletesAWaitForEnteredInventory()
+	{
+		CinematicManager manager = null;
+		Engine.Build(() =>
+		{
+			HeroAndCamera();
+			MapManager map = Phone();
+			GameObject scene = new GameObject("Cutscene");
+			manager = scene.AddComponent<CinematicManager>();
+			manager.calledByEvent = true;
+			manager.events = Steps(CinematicManager.eventTypes.WaitForAction);
+			manager.animActionWait = scene.AddComponent<CinematicWaitForAction>();
+			CinematicWaitForAction.ObjectInfo wait = new CinematicWaitForAction.ObjectInfo { eventNumber = 1, type = CinematicWaitForAction.ListenType.EnteredInventory };
+			wait.listenObjects.Add(map.gameObject);
+			manager.animActionWait.instances = new[] { wait };
+		});
+		GameStats.stats.save.inventoryUnlocked = true;
+		Engine.RunSeconds(1.1f);
+		bool complete = false;
+		manager.OnCinematicComplete += () => { complete = true; };
+		manager.StartCinematic();
+
+		// M opens the area select, right picks Inventory, Return opens it.
+		Press(KeyCode.M);
+		Engine.RunSeconds(0.5f);
+		Assert.False(complete);
+		Press(KeyCode.RightArrow);
+		Press(KeyCode.Return);
+		Engine.RunSeconds(0.7f);
+		Assert.True(complete);
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void StatsWriteOpenMemoryThenCloseMemoryOpensAndClosesThePhoneAtTheMemoryScreen()
+	{
+		CinematicManager manager = null;
+		MapManager map = null;
+		Engine.Build(() =>
+		{
+			HeroAndCamera();
+			map = Phone();
+			GameObject scene = new GameObject("Cutscene");
+			manager = scene.AddComponent<CinematicManager>();
+			manager.calledByEvent = true;
+			manager.events = Steps(CinematicManager.eventTypes.StatsWriteCommand, CinematicManager.eventTypes.StatsWriteCommand);
+			manager.events[1].preEventDelay = 1f;
+			manager.statsWrite = scene.AddComponent<CinematicStatsWrite>();
+			manager.statsWrite.commands = new[] { CinematicStatsWrite.CommandType.OpenMemory, CinematicStatsWrite.CommandType.CloseMemory };
+		});
+		Engine.RunSeconds(1.1f);
+		manager.StartCinematic();
+
+		Camera phoneCamera = map.transform.FindChild("MainCam").GetComponent<Camera>();
+		Engine.RunSeconds(0.5f);
+		Assert.Equal(MapManager.MapStates.Memory, map.MapState);
+		Assert.True(phoneCamera.enabled);
+		Engine.RunSeconds(1f);
+		Assert.Equal(MapManager.MapStates.Disabled, map.MapState);
+		Assert.False(phoneCamera.enabled);
 		Assert.Empty(Engine.exceptions);
 	}
 }

@@ -125,7 +125,7 @@ public class DLCStore : MonoBehaviour
 			storeItems[i].tick = optionParentTransform.FindChild(storeItems[i].internalTag + "/Tick").GetComponent<tk2dSprite>();
 			changingScreenSprites.Add(storeItems[i].tick);
 			
-			storeItems[i].tick.renderer.enabled = GameStats.stats.save.CheckSolve(storeItems[i].internalTag);
+			storeItems[i].tick.renderer.enabled = storeItems[i].itemEnabled = GameStats.stats.save.CheckSolve(storeItems[i].internalTag);
 			
 			storeItems[i].lockIcon = optionParentTransform.FindChild(storeItems[i].internalTag + "/Lock").GetComponent<tk2dSprite>();
 			changingScreenSprites.Add(storeItems[i].lockIcon);

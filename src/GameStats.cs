@@ -718,6 +718,8 @@ public class GameStats : MonoBehaviour
         if (Application.loadedLevelName 
             != "LoadScene" && stats && stats == this)
 		{
+			// The loading screen has handed over to this scene, so a seamless load is over.
+			SeamlessLoadFinished();
 			CalculateGeneration();
 			HologramShader();
 			// Static value, reset on every scene load so no letterbox carries over.

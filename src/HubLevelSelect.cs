@@ -462,9 +462,9 @@ public class HubLevelSelect : MonoBehaviour {
 
                                     // Only stages recorded in levelsCompleted as unlocked or
                                     // completed respond to Select. Locked or unrecorded stages do
-                                    // nothing.
+                                    // nothing. Gen4Core2 is left to its own branch above.
                                     for (int a = 0; a < GameStats.stats.save.levelsCompleted.Count; a++) {
-                                        if (GameStats.stats.save.levelsCompleted[a].levelName == currentLevelSelect.levelName) {
+                                        if (GameStats.stats.save.levelsCompleted[a].levelName == currentLevelSelect.levelName && currentLevelSelect.levelName != "Gen4Core2") {
                                             if (GameStats.stats.save.levelsCompleted[a].state == GameStats.Levels.levelState.unlocked || GameStats.stats.save.levelsCompleted[a].state == GameStats.Levels.levelState.completed) {
                                                 // With a fast-travel section available the map
                                                 // opens. Otherwise the stage loads straight away.

@@ -411,6 +411,7 @@ public class NameInput : MonoBehaviour {
     void InputComplete()
     {
         // File name and contents are both the text without its cursor slot.
+        SaveLoad.CreateFolderIfNotFound("Challenge Room Winners");
         SaveLoad.WriteToTextFile("Challenge Room Winners//" + playerName.text.Remove(playerName.text.ToCharArray().Length - 1), playerName.text.Remove(playerName.text.ToCharArray().Length - 1));
 
         inputActive = false;

@@ -1,4 +1,3 @@
-using System.Reflection;
 using SmoothMoves;
 using UnityEngine;
 using Xunit;
@@ -20,17 +19,8 @@ public class BoneAnimationTests
 		Engine.Build(delegate
 		{
 			// What the hero reaches: input, and the stats with the interface (inactive: only members are called).
-			new GameObject("Input").AddComponent<GameInputManager>();
-			GameObject stats = new GameObject("GameStats");
-			stats.SetActive(false);
-			GameStats.stats = stats.AddComponent<GameStats>();
-			GameStats.stats.UI = stats.AddComponent<Interface>();
-			typeof(Interface).GetField("newlyCollectedCoinsText", BindingFlags.Instance | BindingFlags.NonPublic)
-				.SetValue(GameStats.stats.UI, new GameObject("Newly Collected Coin Text").AddComponent<tk2dTextMesh>());
-
-			GameObject ground = new GameObject("Ground");
-			ground.transform.position = new Vector3(0f, -0.5f, 0f);
-			ground.AddComponent<BoxCollider>().size = new Vector3(20f, 1f, 1f);
+			TestScene.Set(TestScene.InactiveStats(), "newlyCollectedCoinsText", new GameObject("Newly Collected Coin Text").AddComponent<tk2dTextMesh>());
+			TestScene.Ground(20f);
 
 			// The hero 1.5 above the ground, its bone model a child.
 			GameObject go = new GameObject("Hero");

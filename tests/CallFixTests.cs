@@ -22,10 +22,7 @@ public class CallFixTests
 			p.transform.position = new Vector3(10f, 0f, 0f);
 			player = p.transform;
 
-			GameObject c = new GameObject("Main Camera");
-			c.tag = "MainCamera";
-			c.AddComponent<Camera>();
-			cam = c.AddComponent<Cam>();
+			cam = TestScene.MainCamera().gameObject.AddComponent<Cam>();
 		});
 		// What Cam.Start does first; the frames themselves need the whole level around them.
 		cam.FindPlayer();

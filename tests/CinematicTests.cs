@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static TestScene;
 
 // Cutscenes: a CinematicManager with its step components on one object, as a level holds them.
 public class CinematicTests
@@ -16,9 +17,7 @@ public class CinematicTests
 		GameObject master = new GameObject("GameStats");
 		master.AddComponent<GameInputManager>();
 		master.AddComponent<GameStats>();
-		GameObject camera = new GameObject("Main Camera");
-		camera.tag = "MainCamera";
-		camera.AddComponent<Camera>();
+		MainCamera();
 		GameObject hero = new GameObject("Hero");
 		hero.tag = "Player";
 		hero.AddComponent<CharacterController>().center = new Vector3(0f, 1f, 0f);
@@ -88,18 +87,6 @@ public class CinematicTests
 		Assert.Empty(Engine.exceptions);
 	}
 
-	static T At<T>(Transform root, string path) where T : Component
-	{
-		foreach (string name in path.Split('/'))
-		{
-			Transform child = root.FindChild(name);
-			if (!child) { child = new GameObject(name).transform; child.parent = root; }
-			root = child;
-		}
-		T found = root.GetComponent<T>();
-		return found ? found : root.gameObject.AddComponent<T>();
-	}
-
 	// The phone as a level without a map screen holds it: the objects its Start, area select, inventory and
 	// memory screens look up, with its camera off until it opens.
 	static MapManager Phone()
@@ -110,34 +97,34 @@ public class CinematicTests
 		MapManager map = phone.AddComponent<MapManager>();
 		map.mapAccessible = false;
 		Transform root = phone.transform;
-		At<Camera>(root, "MainCam").enabled = false;
+		Part<Camera>(root, "MainCam").enabled = false;
 		foreach (string empty in new[] { "Static Objects/Static Outline Sprites", "Inventory/Inventory Outline Sprites", "Memory/Memory Outline Sprites", "Inventory/Inventory Objects/Inventory Item Select Sprite", "Memory/Memory Objects/Memory Select Sprite" })
-			At<Transform>(root, "MainCam/" + empty);
-		At<tk2dSlicedSprite>(root, "MainCam/Area Select/Area Select Outline");
+			Part<Transform>(root, "MainCam/" + empty);
+		Part<tk2dSlicedSprite>(root, "MainCam/Area Select/Area Select Outline");
 		foreach (string text in new[] { "Static Objects/Static Objects/Arrow Text", "Static Objects/Static Objects/Select Text", "Static Objects/Static Objects/Cancel Text", "Static Objects/Static Objects/Title Text",
 			"Inventory/Inventory Objects/Selected Item Name Text", "Inventory/Inventory Objects/Selected Item Desc Text", "Inventory/Inventory Objects/Selected Item Notification Text",
 			"Memory/Memory Objects/Lore Text", "Memory/Memory Objects/Plate Name", "Memory/Memory Objects/Overall Gems Count Text", "Memory/Memory Objects/Overall Gems Remaining Text",
 			"Memory/Memory Objects/Upgrade Gems Target Count", "Memory/Memory Objects/Upgrade Available Text", "Memory/Memory Objects/Upgrade Gems Support Text" })
-			At<tk2dTextMesh>(root, "MainCam/" + text);
-		At<tk2dSprite>(root, "MainCam/Static Objects/Static Objects/Select Button");
+			Part<tk2dTextMesh>(root, "MainCam/" + text);
+		Part<tk2dSprite>(root, "MainCam/Static Objects/Static Objects/Select Button");
 		foreach (string button in new[] { "Select Button", "Arrow Button", "Cancel Button" })
-			At<tk2dSpriteAnimator>(root, "MainCam/Static Objects/Static Objects/" + button);
+			Part<tk2dSpriteAnimator>(root, "MainCam/Static Objects/Static Objects/" + button);
 		foreach (string icon in new[] { "Map", "Inventory", "Memory", "Hub", "Mural Room" })
 		{
-			At<tk2dSprite>(root, "MainCam/Area Select/Area Select Objects/" + icon + " Icon");
-			At<tk2dSprite>(root, "MainCam/Area Select/Area Select Objects/" + icon + " Icon/Lock Icon");
+			Part<tk2dSprite>(root, "MainCam/Area Select/Area Select Objects/" + icon + " Icon");
+			Part<tk2dSprite>(root, "MainCam/Area Select/Area Select Objects/" + icon + " Icon/Lock Icon");
 		}
 		foreach (string icon in new[] { "Map", "Inventory", "Memory" })
-			At<ParticleSystem>(root, "MainCam/Area Select/Area Select Objects/" + icon + " Icon/" + icon + " Particle System");
+			Part<ParticleSystem>(root, "MainCam/Area Select/Area Select Objects/" + icon + " Icon/" + icon + " Particle System");
 		foreach (string sprite in new[] { "Area Select/Area Select Objects/Area Select Icon", "Inventory/Inventory Objects/Selected Item Notification",
 			"Memory/Memory Objects/Plate Navigate Arrow 1", "Memory/Memory Objects/Plate Navigate Arrow 2" })
-			At<tk2dSprite>(root, "MainCam/" + sprite);
-		for (int gem = 1; gem <= 8; gem++) At<tk2dSprite>(root, "MainCam/Memory/Memory Objects/Plate/Gem " + gem);
+			Part<tk2dSprite>(root, "MainCam/" + sprite);
+		for (int gem = 1; gem <= 8; gem++) Part<tk2dSprite>(root, "MainCam/Memory/Memory Objects/Plate/Gem " + gem);
 		// The inventory slots show blank art: the empty slot's sprite, selected or not.
 		tk2dSpriteCollectionData items = phone.AddComponent<tk2dSpriteCollectionData>();
 		items.spriteDefinitions = new[] { new tk2dSpriteDefinition { name = "UI_ITEM_EMPTY" }, new tk2dSpriteDefinition { name = "UI_ITEM_EMPTY_SELECTED" } };
-		At<tk2dSprite>(root, "MainCam/Inventory/Inventory Objects/Selected Item Sprite").SetSprite(items, 0);
-		for (int slot = 0; slot < 16; slot++) At<tk2dSprite>(root, "MainCam/Inventory/Inventory Objects/Inventory Item Sprite " + slot).SetSprite(items, 0);
+		Part<tk2dSprite>(root, "MainCam/Inventory/Inventory Objects/Selected Item Sprite").SetSprite(items, 0);
+		for (int slot = 0; slot < 16; slot++) Part<tk2dSprite>(root, "MainCam/Inventory/Inventory Objects/Inventory Item Sprite " + slot).SetSprite(items, 0);
 		return map;
 	}
 

@@ -1,6 +1,7 @@
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static TestScene;
 
 // The data the game loads beside its code (src/Resources, src/ProjectSettings, src/SceneData), read
 // through the game's own readers.
@@ -25,11 +26,6 @@ public class DataTests
 		});
 		stats.save.levelsCompleted = TitleScene.LevelList();
 		return stats;
-	}
-
-	static void Set(object target, string field, object value)
-	{
-		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
 	}
 
 	[Fact]

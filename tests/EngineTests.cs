@@ -16,9 +16,7 @@ public class EngineTests
 		Engine.Build(() =>
 		{
 			new GameObject("GameStats").AddComponent<GameStats>();
-			GameObject go = new GameObject("Fadebox");
-			go.AddComponent<tk2dSprite>();
-			fadebox = go.AddComponent<FadeboxScript>();
+			fadebox = TestScene.Fadebox();
 			fadebox.fadeboxState = state;
 			fadebox.initialDelay = initialDelay;
 			fadebox.fadeTime = 0.5f;

@@ -81,9 +81,7 @@ public class GameTypesTests
 		Animation levelAnimation = null;
 		Engine.Build(() =>
 		{
-			GameObject camera = new GameObject("Main Camera");
-			camera.tag = "MainCamera";
-			camera.AddComponent<Camera>();
+			TestScene.MainCamera();
 
 			GameObject level = new GameObject("LevelAnimation");
 			levelAnimation = level.AddComponent<Animation>();

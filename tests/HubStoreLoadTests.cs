@@ -1,6 +1,7 @@
 using System.IO;
 using UnityEngine;
 using Xunit;
+using static TestScene;
 
 // Jobs mended under issue 19: loads after a seamless one, the hub's store and Gen4 terminal, the winners' names.
 public class HubStoreLoadTests : System.IDisposable
@@ -9,7 +10,7 @@ public class HubStoreLoadTests : System.IDisposable
 	{
 		Engine.Reset();
 		SteamManager.StopStandIn();
-		if (File.Exists("Saves\\APS-SaveSlot1.dat")) { File.SetAttributes("Saves\\APS-SaveSlot1.dat", FileAttributes.Normal); File.Delete("Saves\\APS-SaveSlot1.dat"); }
+		DeleteSave();
 		if (Directory.Exists("Challenge Room Winners")) Directory.Delete("Challenge Room Winners", true);
 	}
 
@@ -22,19 +23,6 @@ public class HubStoreLoadTests : System.IDisposable
 	{
 		Input.Press(key);
 		Engine.Frame();
-	}
-
-	// The child at path under root (made where missing), with a T on it.
-	static T Part<T>(Transform root, string path) where T : Component
-	{
-		foreach (string name in path.Split('/'))
-		{
-			Transform child = root.Find(name);
-			if (!child) { child = new GameObject(name).transform; child.parent = root; }
-			root = child;
-		}
-		T found = root.GetComponent<T>();
-		return found ? found : root.gameObject.AddComponent<T>();
 	}
 
 	// A hub terminal's trigger (returned) and what it reaches: the stats and input, the hero standing in the
@@ -148,7 +136,7 @@ public class HubStoreLoadTests : System.IDisposable
 			marker.tag = "ReturnMarker";
 			level.gen1Player.GetComponent<PlayerMechanics>().cache.cachebackMarker = marker;
 			new GameObject("Gen1Core1MapManager").AddComponent<MapManager>().enabled = false;
-			new GameObject("Fadebox").AddComponent<tk2dSprite>().gameObject.AddComponent<FadeboxScript>().fadeboxState = FadeboxScript.FadeboxState.idle;
+			Fadebox().fadeboxState = FadeboxScript.FadeboxState.idle;
 
 			select = terminal.AddComponent<HubLevelSelect>();
 			select.level = level;
@@ -196,14 +184,8 @@ public class HubStoreLoadTests : System.IDisposable
 		NameInput wheel = null;
 		Engine.Build(delegate
 		{
-			new GameObject("Input").AddComponent<GameInputManager>();
-			GameObject stats = new GameObject("GameStats");
-			stats.SetActive(false);
-			GameStats.stats = stats.AddComponent<GameStats>();
-			GameStats.stats.ui = stats.AddComponent<Interface>();
-			GameObject ground = new GameObject("Ground");
-			ground.transform.position = new Vector3(0f, -0.5f, 0f);
-			ground.AddComponent<BoxCollider>().size = new Vector3(20f, 1f, 1f);
+			InactiveStats();
+			Ground(20f);
 			GameObject hero = new GameObject("Hero");
 			hero.tag = "Player";
 			hero.AddComponent<CharacterController>().center = new Vector3(0f, 1f, 0f);

@@ -1,6 +1,6 @@
-using System.IO;
 using UnityEngine;
 using Xunit;
+using static TestScene;
 
 // Issue 21, first part: one test per job, through the game's own scripts as a scene holds them (art blank).
 public class JobTestsA
@@ -10,28 +10,7 @@ public class JobTestsA
 		Engine.Reset();
 		SteamManager.StopStandIn();
 		GameInputManager.displayedControlMethod = GameInputManager.ControlMethods.Keyboard;   // a static the engine's reset leaves
-		if (File.Exists("Saves\\APS-SaveSlot1.dat")) { File.SetAttributes("Saves\\APS-SaveSlot1.dat", FileAttributes.Normal); File.Delete("Saves\\APS-SaveSlot1.dat"); }
-	}
-
-	static void Press(params KeyCode[] keys)
-	{
-		foreach (KeyCode key in keys)
-		{
-			Input.Press(key);
-			Engine.Frame();
-			Engine.RunSeconds(0.5f);
-		}
-	}
-
-	static T Part<T>(Transform parent, string path) where T : Component
-	{
-		foreach (string name in path.Split('/'))
-		{
-			Transform child = parent.Find(name);
-			if (!child) { child = new GameObject(name).transform; child.parent = parent; }
-			parent = child;
-		}
-		return parent.GetComponent<T>() ?? parent.gameObject.AddComponent<T>();
+		DeleteSave();
 	}
 
 	// A sprite with blank clips by name: idle, run and fall loop, the rest play once.
@@ -45,21 +24,6 @@ public class JobTestsA
 		tk2dSpriteAnimator animator = host.GetComponent<tk2dSpriteAnimator>() ?? host.AddComponent<tk2dSpriteAnimator>();
 		animator.Library = tk2dSpriteAnimation.CreateBlank(host, clips);
 		return animator;
-	}
-
-	// What a level keeps from the title: the input manager and the stats with their save.
-	static void Managers()
-	{
-		GameObject master = new GameObject("GameStats");
-		master.AddComponent<GameInputManager>();
-		master.AddComponent<GameStats>().save.levelsCompleted = TitleScene.LevelList();
-	}
-
-	static void Ground(float width)
-	{
-		GameObject ground = new GameObject("Ground");
-		ground.transform.position = new Vector3(0f, -0.5f, 0f);
-		ground.AddComponent<BoxCollider>().size = new Vector3(width, 1f, 1f);
 	}
 
 	// The hero as the levels hold it: feet at its position, a 2-high controller above them.
@@ -84,15 +48,8 @@ public class JobTestsA
 	// and the gem panel's eight slots (a Gen1 level's gems play the yellow clip).
 	static Interface Hud()
 	{
-		GameObject go = new GameObject("Interface");
-		go.tag = "Interface";
-		Transform t = go.transform;
-		Part<tk2dCamera>(t, "UICamera");
-		Part<tk2dTextMesh>(t, "UICamera/Anchor (UpperRight)/Coins/Coin Text");
-		Part<tk2dTextMesh>(t, "UICamera/Anchor (UpperRight)/EndTab/Newly Collected Coin Text");
-		Part<Transform>(t, "UICamera/Anchor (MiddleCenter)/FinalGem");
-		Interface ui = go.AddComponent<Interface>();
-		ui.coinSprite = Part<tk2dSprite>(t, "UICamera/Anchor (UpperRight)/Coins/Coin Sprite");
+		Interface ui = TestScene.Hud();
+		Transform t = ui.transform;
 		ui.gemHolderSprite = Part<tk2dSprite>(t, "UICamera/Anchor (UpperLeft)/Chip Asset/Gems");
 		ui.chipAsset = ui.gemHolderSprite.gameObject;
 		for (int i = 1; i <= 8; i++) Clips(Part<tk2dSprite>(ui.chipAsset.transform, "ChipSprite" + i).gameObject, "YellowGemCollect");
@@ -180,7 +137,7 @@ public class JobTestsA
 		PlayerController hero = null;
 		Engine.Build(delegate
 		{
-			Managers();
+			Stats();
 			Ground(40f);
 			hero = Hero(0f);
 			// The pause menu with the children it looks up (its settings panel kept shut: not opened here).
@@ -227,7 +184,7 @@ public class JobTestsA
 		Interface ui = null;
 		Engine.RegisterScene("Gen1Core1", delegate
 		{
-			if (!GameStats.stats) Managers();
+			if (!GameStats.stats) Stats();
 			Ground(40f);
 			Hero(0f);
 			ui = Hud();
@@ -281,10 +238,10 @@ public class JobTestsA
 		DoorScript door = null;
 		Engine.Build(delegate
 		{
-			Managers();
+			Stats();
 			Ground(40f);
 			hero = Hero(0f);
-			new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+			MainCamera();
 			new GameObject("LevelManager") { tag = "LevelManager" }.AddComponent<LevelManager>();
 			new GameObject("Notifications").AddComponent<UINotificationManager>();
 
@@ -355,13 +312,11 @@ public class JobTestsA
 		GameObject clone = null;
 		Engine.RegisterScene("Gen3Core1", delegate
 		{
-			Managers();
+			Stats();
 			Ground(60f);
 			Hero(3f);   // the sprite hero: the machine itself looks up only its clone's model
 			Hud();
-			GameObject camera = new GameObject("Main Camera") { tag = "MainCamera" };
-			camera.AddComponent<Camera>();
-			camera.AddComponent<Cam>().bounds = new CameraBounds(100f, -100f, -100f, 100f);
+			MainCamera().gameObject.AddComponent<Cam>().bounds = new CameraBounds(100f, -100f, -100f, 100f);
 
 			// The clone machine: its record area (where the hero stands), its chamber (the clone steps out at 6),
 			// its play pad (at 0), and the clone, a gen3 model parked out of the level until it runs.

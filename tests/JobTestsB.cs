@@ -1,8 +1,7 @@
 using System.Collections.Generic;
-using System.IO;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static TestScene;
 
 // Issue 21, second half: the HUD, the hub's level select, the mural room, quick-time events and the intro,
 // each through the game's own scripts with the objects a level holds for them (art blank).
@@ -18,21 +17,7 @@ public class JobTestsB : System.IDisposable
 	// A load from the hub saves the game: no save is left for the next test.
 	public void Dispose()
 	{
-		if (File.Exists("Saves\\APS-SaveSlot1.dat")) { File.SetAttributes("Saves\\APS-SaveSlot1.dat", FileAttributes.Normal); File.Delete("Saves\\APS-SaveSlot1.dat"); }
-	}
-
-	// The child at path under root (made as needed), with a T on it.
-	static T Part<T>(Transform root, string path) where T : Component
-	{
-		Transform t = root;
-		foreach (string name in path.Split('/'))
-		{
-			Transform child = t.Find(name);
-			if (!child) { child = new GameObject(name).transform; child.parent = t; }
-			t = child;
-		}
-		T found = t.GetComponent<T>();
-		return found ? found : t.gameObject.AddComponent<T>();
+		DeleteSave();
 	}
 
 	// A button prompt: a blank sprite and its animator, with the clips given.
@@ -44,34 +29,11 @@ public class JobTestsB : System.IDisposable
 		return animator;
 	}
 
-	// The managers every scene keeps: input and the stats with the level list on their save.
-	static GameStats Stats()
-	{
-		GameObject master = new GameObject("GameStats");
-		master.AddComponent<GameInputManager>();
-		GameStats stats = master.AddComponent<GameStats>();
-		stats.save.levelsCompleted = TitleScene.LevelList();
-		return stats;
-	}
-
-	static void Fadebox()
-	{
-		GameObject fadebox = new GameObject("Fadebox");
-		fadebox.AddComponent<tk2dSprite>();
-		fadebox.AddComponent<FadeboxScript>();
-	}
-
-	// The HUD (Interface) with the parts it looks up by path and the ones a level sets on it.
+	// The HUD (Interface) with the panels, chat box and banner a level sets on it.
 	static Interface Hud()
 	{
-		GameObject go = new GameObject("Interface");
-		go.tag = "Interface";
-		Transform t = go.transform;
-		Part<tk2dCamera>(t, "UICamera");
-		Part<tk2dTextMesh>(t, "UICamera/Anchor (UpperRight)/Coins/Coin Text");
-		Part<tk2dTextMesh>(t, "UICamera/Anchor (UpperRight)/EndTab/Newly Collected Coin Text");
-		Part<Transform>(t, "UICamera/Anchor (MiddleCenter)/FinalGem");
-		Interface ui = go.AddComponent<Interface>();
+		Interface ui = TestScene.Hud();
+		Transform t = ui.transform;
 		string left = "UICamera/Anchor (UpperLeft)/", right = "UICamera/Anchor (UpperRight)/", mid = "UICamera/Anchor (MiddleCenter)/";
 		ui.notificationSprite = Part<tk2dSprite>(t, left + "Notification");
 		ui.greyedOutNotification = Part<tk2dSprite>(t, left + "Greyed Notification");
@@ -82,7 +44,6 @@ public class JobTestsB : System.IDisposable
 		ui.leftTab2 = Part<tk2dSprite>(t, left + "Tab2");
 		ui.leftBody = Part<tk2dSlicedSprite>(t, left + "Body");
 		ui.leftEnd = Part<tk2dSprite>(t, left + "End");
-		ui.coinSprite = Part<tk2dSprite>(t, right + "Coins/Coin Sprite");
 		ui.rightTab1 = Part<tk2dSprite>(t, right + "Tab1");
 		ui.rightBody = Part<tk2dSlicedSprite>(t, right + "Body");
 		ui.rightEnd = Part<tk2dSprite>(t, right + "EndTab");
@@ -96,20 +57,12 @@ public class JobTestsB : System.IDisposable
 		ui.banner = Part<tk2dSlicedSprite>(t, mid + "Banner").transform;
 		tk2dTextMesh text = Part<tk2dTextMesh>(ui.banner, "Text");
 		text.color = Color.clear;
-		typeof(Interface).GetField("text", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(ui, text);
+		Set(ui, "text", text);
 		ui.symbol = Part<tk2dTextMesh>(ui.banner, "Symbol");
 		ui.button = Prompt(ui.banner, "Button");
 		ui.button2 = Prompt(ui.banner, "Button2");
 		ui.questIcon = Prompt(ui.banner, "Quest Icon");
 		return ui;
-	}
-
-	static Transform Box(float x, float top, float width)
-	{
-		GameObject go = new GameObject("Ground");
-		go.transform.position = new Vector3(x, top - 0.5f, 0f);
-		go.AddComponent<BoxCollider>().size = new Vector3(width, 1f, 1f);
-		return go.transform;
 	}
 
 	// The hero as the levels hold it (feet at its position) with the cache-back marker it leaves on blipping out.
@@ -275,7 +228,7 @@ public class JobTestsB : System.IDisposable
 			Fadebox();
 			// The hub's map manager is only asked for the quest text here.
 			new GameObject("Gen1Core1MapManager").AddComponent<MapManager>().enabled = false;
-			Box(0f, 0f, 20f);
+			Ground(20f);
 			hero = Hero(0f, 0f);
 			hub = new GameObject("Hub").AddComponent<HubGenerationSelect>();
 			Prompt(hub.transform, "Button");
@@ -370,10 +323,8 @@ public class JobTestsB : System.IDisposable
 			stats.save.SetSolve("MuralPlateEntry");
 			Hud();
 			Fadebox();
-			GameObject camera = new GameObject("Main Camera");
-			camera.tag = "MainCamera";
-			camera.AddComponent<Camera>();
-			Box(0f, 0f, 40f);
+			GameObject camera = MainCamera().gameObject;
+			Ground(40f);
 			PlayerController hero = Hero(0f, 0f);
 			Cam cam = camera.AddComponent<Cam>();
 			cam.bounds = new CameraBounds(50f, -50f, -50f, 50f);

@@ -1,6 +1,6 @@
-using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static TestScene;
 
 // Issue 17: the hero walking into a map section's area tells the level's MapManager, so the checkpoints it
 // touches there become fast-travel points on the phone's map.
@@ -9,11 +9,6 @@ public class MapSectionTests
 	public MapSectionTests()
 	{
 		Engine.Reset();
-	}
-
-	static void Set(object target, string field, object value)
-	{
-		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
 	}
 
 	// The object at path under root, made with its parents where missing.
@@ -115,20 +110,6 @@ public class MapSectionTests
 		return map;
 	}
 
-	static PlayerController Hero(float x)
-	{
-		GameObject hero = new GameObject("Hero");
-		hero.tag = "Player";
-		hero.transform.position = new Vector3(x, 0f, 0f);
-		hero.AddComponent<CharacterController>().center = new Vector3(0f, 1f, 0f);
-		hero.AddComponent<tk2dSprite>();
-		Animator(hero, "idleHatless", "runHatless", "jumpHatless", "fallHatless", "landHatless", "spawnHatless");
-		hero.AddComponent<PlayerAudio>();
-		hero.AddComponent<PlayerMechanics>();
-		hero.AddComponent<Animations>();
-		return hero.AddComponent<PlayerController>();
-	}
-
 	[Fact]
 	public void SectionsWalkedIntoOfferTheirTouchedCheckpointsForFastTravel()
 	{
@@ -144,18 +125,15 @@ public class MapSectionTests
 			GameStats.stats.save.currentPrimaryQuest = "Gen1Core1_A_DEFAULT_PRIMARY_QUEST";
 			GameStats.stats.UI = stats.AddComponent<Interface>();
 			Set(GameStats.stats.UI, "uiCamera", new GameObject("UICamera").AddComponent<tk2dCamera>());
-			GameObject camera = new GameObject("Main Camera");
-			camera.tag = "MainCamera";
-			camera.AddComponent<Camera>();
-			camera.AddComponent<Cam>().enabled = false;
-			new GameObject("Fadebox").AddComponent<tk2dSprite>().gameObject.AddComponent<FadeboxScript>();
+			MainCamera().gameObject.AddComponent<Cam>().enabled = false;
+			Fadebox();
 
 			GameObject pose = Engine.NewPrefab("PlayerPose");
 			Animator(pose, "idleHatless");
 			pose.AddComponent<tk2dSprite>();
 			Box("Ground", 10f, -0.5f, 40f, 1f, false);
 			Box("Wall", 18f, 2f, 1f, 4f, false);
-			hero = Hero(-3f);
+			hero = Hero(-3f, "idleHatless", "runHatless", "jumpHatless", "fallHatless", "landHatless", "spawnHatless");
 			first = PlacedCheckpoint("Checkpoint", 5f, pose);
 			Checkpoint second = PlacedCheckpoint("Checkpoint", 16f, pose);
 			PhoneMap(first, second);

@@ -1,6 +1,6 @@
-using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static TestScene;
 
 // Issue 18: the hero walks into a minigame's trigger and presses Interact (E).
 public class MinigameTests
@@ -34,31 +34,11 @@ public class MinigameTests
 	// hero at x 0, and the minigame's trigger at x 5 with its own camera (off).
 	GameObject Level(string name)
 	{
-		new GameObject("Input").AddComponent<GameInputManager>();
-		GameObject stats = new GameObject("GameStats");
-		stats.SetActive(false);
-		GameStats.stats = stats.AddComponent<GameStats>();
-		GameStats.stats.UI = stats.AddComponent<Interface>();
-		typeof(Interface).GetField("uiCamera", BindingFlags.Instance | BindingFlags.NonPublic)
-			.SetValue(GameStats.stats.UI, new GameObject("UICamera").AddComponent<tk2dCamera>());
-		GameObject fade = new GameObject("Fadebox");
-		fade.AddComponent<tk2dSprite>();
-		fade.AddComponent<FadeboxScript>();
-		GameObject cam = new GameObject("Main Camera");
-		cam.tag = "MainCamera";
-		mainCam = cam.AddComponent<Camera>();
-		GameObject ground = new GameObject("Ground");
-		ground.transform.position = new Vector3(0f, -0.5f, 0f);
-		ground.AddComponent<BoxCollider>().size = new Vector3(40f, 1f, 1f);
-
-		GameObject go = new GameObject("Hero");
-		go.tag = "Player";
-		go.AddComponent<CharacterController>().center = new Vector3(0f, 1f, 0f);
-		Animator(go, "idleHatless", "runHatless", "jumpHatless", "fallHatless", "landHatless");
-		go.AddComponent<PlayerAudio>();
-		go.AddComponent<PlayerMechanics>();
-		go.AddComponent<Animations>();
-		hero = go.AddComponent<PlayerController>();
+		Set(InactiveStats(), "uiCamera", new GameObject("UICamera").AddComponent<tk2dCamera>());
+		Fadebox();
+		mainCam = MainCamera();
+		Ground(40f);
+		hero = Hero(0f, "idleHatless", "runHatless", "jumpHatless", "fallHatless", "landHatless");
 
 		GameObject game = new GameObject(name);
 		game.transform.position = new Vector3(5f, 1f, 0f);

@@ -1,4 +1,3 @@
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -15,14 +14,7 @@ public class PhysicsTests
 	// of the interface (kept inactive: only their members are called here).
 	static void Managers()
 	{
-		new GameObject("Input").AddComponent<GameInputManager>();
-		GameObject stats = new GameObject("GameStats");
-		stats.SetActive(false);
-		GameStats.stats = stats.AddComponent<GameStats>();
-		Interface ui = stats.AddComponent<Interface>();
-		tk2dTextMesh counter = new GameObject("Newly Collected Coin Text").AddComponent<tk2dTextMesh>();
-		typeof(Interface).GetField("newlyCollectedCoinsText", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(ui, counter);
-		GameStats.stats.UI = ui;
+		TestScene.Set(TestScene.InactiveStats(), "newlyCollectedCoinsText", new GameObject("Newly Collected Coin Text").AddComponent<tk2dTextMesh>());
 	}
 
 	// A solid box whose top face is at y = top.

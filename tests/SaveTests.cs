@@ -9,7 +9,7 @@ public class SaveTests
 		Engine.Reset();
 		SteamManager.StopStandIn();
 		if (Directory.Exists("Saves")) foreach (string f in Directory.GetFiles("Saves")) { File.SetAttributes(f, FileAttributes.Normal); File.Delete(f); }
-		if (File.Exists("Saves\\APS-SaveSlot1.dat")) { File.SetAttributes("Saves\\APS-SaveSlot1.dat", FileAttributes.Normal); File.Delete("Saves\\APS-SaveSlot1.dat"); }
+		TestScene.DeleteSave();
 	}
 
 	[Fact]

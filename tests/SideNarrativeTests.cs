@@ -1,6 +1,6 @@
-using System.IO;
 using UnityEngine;
 using Xunit;
+using static TestScene;
 
 // An NPC's side narrative reading its lines from the shipped narrative script (issue 20).
 public class SideNarrativeTests
@@ -9,33 +9,14 @@ public class SideNarrativeTests
 	{
 		Engine.Reset();
 		SteamManager.StopStandIn();
-		if (File.Exists("Saves\\APS-SaveSlot1.dat")) { File.SetAttributes("Saves\\APS-SaveSlot1.dat", FileAttributes.Normal); File.Delete("Saves\\APS-SaveSlot1.dat"); }
-	}
-
-	// The child at path under root (made where missing), with a T on it.
-	static T Part<T>(Transform root, string path) where T : Component
-	{
-		foreach (string name in path.Split('/'))
-		{
-			Transform child = root.Find(name);
-			if (!child) { child = new GameObject(name).transform; child.parent = root; }
-			root = child;
-		}
-		T found = root.GetComponent<T>();
-		return found ? found : root.gameObject.AddComponent<T>();
+		DeleteSave();
 	}
 
 	// The level's interface with the parts its Awake and chat box reach; the panels share blank sprites.
 	static void Interface()
 	{
-		Transform t = new GameObject("Interface").transform;
-		t.tag = "Interface";
-		Interface ui = t.gameObject.AddComponent<Interface>();
-		Part<tk2dCamera>(t, "UICamera");
-		ui.coinSprite = Part<tk2dSprite>(t, "UICamera/Anchor (UpperRight)/Coins/Coin Sprite");
-		Part<tk2dTextMesh>(t, "UICamera/Anchor (UpperRight)/Coins/Coin Text");
-		Part<tk2dTextMesh>(t, "UICamera/Anchor (UpperRight)/EndTab/Newly Collected Coin Text");
-		Part<Transform>(t, "UICamera/Anchor (MiddleCenter)/FinalGem");
+		Interface ui = Hud();
+		Transform t = ui.transform;
 		ui.notificationSprite = ui.greyedOutNotification = ui.leftTab1 = ui.leftTab2 = ui.leftEnd = ui.rightTab1 = ui.rightEnd = Part<tk2dSprite>(t, "Tab");
 		ui.leftBody = ui.rightBody = Part<tk2dSlicedSprite>(t, "Body");
 		ui.gemHolderSprite = Part<tk2dSprite>(t, "Gems");
@@ -53,22 +34,6 @@ public class SideNarrativeTests
 		ui.button = ui.button2 = Part<tk2dSpriteAnimator>(t, "Banner Button");
 	}
 
-	static PlayerController Hero()
-	{
-		GameObject hero = new GameObject("Hero");
-		hero.tag = "Player";
-		hero.AddComponent<CharacterController>().center = new Vector3(0f, 1f, 0f);
-		hero.AddComponent<tk2dSprite>();
-		tk2dSpriteAnimator sprite = hero.AddComponent<tk2dSpriteAnimator>();
-		sprite.Library = tk2dSpriteAnimation.CreateBlank(hero,
-			tk2dSpriteAnimationClip.Blank("idleHatless", 4, 10f, tk2dSpriteAnimationClip.WrapMode.Loop),
-			tk2dSpriteAnimationClip.Blank("runHatless", 4, 10f, tk2dSpriteAnimationClip.WrapMode.Loop));
-		hero.AddComponent<PlayerAudio>();
-		hero.AddComponent<PlayerMechanics>();
-		hero.AddComponent<Animations>();
-		return hero.AddComponent<PlayerController>();
-	}
-
 	[Fact]
 	public void AnNpcsEventLinesAppearInTurnAndTheEndFreesTheHero()
 	{
@@ -80,12 +45,10 @@ public class SideNarrativeTests
 			managers.AddComponent<GameStats>();
 			managers.AddComponent<UINotificationManager>();
 			managers.AddComponent<LevelManager>().tag = "LevelManager";
-			new GameObject("Main Camera").AddComponent<Camera>().tag = "MainCamera";
+			MainCamera();
 			Interface();
-			GameObject ground = new GameObject("Ground");
-			ground.transform.position = new Vector3(0f, -0.5f, 0f);
-			ground.AddComponent<BoxCollider>().size = new Vector3(40f, 1f, 1f);
-			hero = Hero();
+			Ground(40f);
+			hero = Hero(0f, "idleHatless", "runHatless");
 
 			// The NPC stands at x 3 inside its narrative's trigger; its first event reads event 1's lines.
 			GameObject talk = new GameObject("Villager Talk");

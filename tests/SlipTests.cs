@@ -24,10 +24,7 @@ public class SlipTests
 			player.tag = "Player";
 			player.AddComponent<PlayerController>().enabled = false;   // the test moves the hero
 			hero = player.transform;
-			GameObject camera = new GameObject("Main Camera");
-			camera.tag = "MainCamera";
-			camera.AddComponent<Camera>();
-			cam = camera.AddComponent<Cam>();
+			cam = TestScene.MainCamera().gameObject.AddComponent<Cam>();
 		});
 		for (int i = 0; i < 60; i++)
 		{

@@ -1,6 +1,6 @@
-using System.IO;
 using UnityEngine;
 using Xunit;
+using static TestScene;
 
 // The title scene the start builds, driven through the game's own MainMenu as the start drives it.
 public class StartTests
@@ -9,16 +9,9 @@ public class StartTests
 	{
 		Engine.Reset();
 		SteamManager.StopStandIn();
-		if (File.Exists("Saves\\APS-SaveSlot1.dat")) { File.SetAttributes("Saves\\APS-SaveSlot1.dat", FileAttributes.Normal); File.Delete("Saves\\APS-SaveSlot1.dat"); }
+		DeleteSave();
 		TitleScene.Register();
 		Engine.LoadScene(TitleScene.Name);
-		Engine.RunSeconds(0.5f);
-	}
-
-	static void Press(KeyCode key)
-	{
-		Input.Press(key);
-		Engine.Frame();
 		Engine.RunSeconds(0.5f);
 	}
 

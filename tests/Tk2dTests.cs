@@ -29,9 +29,7 @@ public class Tk2dTests
 		GameObject player = null;
 		Engine.Build(() =>
 		{
-			GameObject cam = new GameObject("Main Camera");
-			cam.tag = "MainCamera";
-			cam.AddComponent<Camera>();
+			TestScene.MainCamera();
 
 			GameObject pad = new GameObject("BouncePad");
 			pad.AddComponent<BoxCollider>().isTrigger = true;

@@ -79,6 +79,7 @@ public class WhackAMushroomManager : MonoBehaviour {
 	/// covered.
 	/// </summary>
 	IEnumerator StartWhacking() {
+		ResetTimerAndScore();
 		playerController.PlayerLocked = true;
 		playerController.ChangeAnimation("idle");
 		FadeboxScript.fadebox.SetFadebox(FadeboxScript.FadeboxState.fadingGameOutIn,2.0f);

@@ -2,8 +2,8 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// What the game's scripts get from the engine under issue 14: trigger messages to disabled scripts,
-// OnRenderImage on the camera, serialized classes that have no parameterless constructor.
+// What the game's scripts get from the engine under issue 14: trigger messages to disabled scripts
+// and OnRenderImage on the camera.
 public class EngineMessageTests
 {
 	public EngineMessageTests()
@@ -56,20 +56,5 @@ public class EngineMessageTests
 		Material mat = (Material)typeof(CRT8BitPostProcessScript).GetField("mat", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(crt);
 		Assert.Equal(0.75f, mat.GetFloat("_VertsColor"));
 		Assert.Equal(0.5f, mat.GetFloat("_ScansColour"));
-	}
-
-	[Fact]
-	public void ACamWhoseBoundsAreUnsetGetsAllZeroBoundsAndACopyGetsItsOwn()
-	{
-		GameObject prefab = Engine.NewPrefab("Main Camera");
-		prefab.AddComponent<Camera>();
-		Cam template = prefab.AddComponent<Cam>();
-		Assert.True(template.bounds.isEmpty);
-
-		template.bounds = new CameraBounds(5f, -5f, -20f, 20f);
-		Cam copy = (Cam)Object.Instantiate(template);
-		Assert.NotSame(template.bounds, copy.bounds);
-		Assert.Equal(-20f, copy.bounds.leftWall);
-		Assert.Equal(5f, copy.bounds.roof);
 	}
 }

@@ -112,6 +112,16 @@ public class MinigameTests
 		Assert.False(hero.PlayerLocked);
 		Assert.False(gameCam.enabled);
 		Assert.Same(mainCam, Camera.main);
+
+		// The hero is still in the zone: a second game runs its own thirty seconds.
+		Assert.True(button.renderer.enabled);
+		Input.Press(KeyCode.E);
+		Engine.RunSeconds(30.5f);
+		Assert.True(hero.PlayerLocked);
+		Assert.True(gameCam.enabled);
+		Engine.RunSeconds(1f);
+		Assert.False(hero.PlayerLocked);
+		Assert.Same(mainCam, Camera.main);
 		Assert.Empty(Engine.exceptions);
 	}
 }

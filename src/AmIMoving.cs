@@ -49,7 +49,7 @@ public class AmIMoving : MonoBehaviour
         {
             for (int i = 0; i < objectsInScene.Length; i++)
             {
-                objectsInScene = FindObjectsOfType(typeof(GameObject)) as GameObject[];
+                if (objectsInScene[i] == null) continue;
                 if (objectsInScene[i].transform.position != startingPositions[i])
                 {
 					// Only objects that have a Collider and no Rigidbody are recorded as moved.

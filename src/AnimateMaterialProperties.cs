@@ -33,7 +33,7 @@ public class AnimateMaterialProperties : MonoBehaviour
 
     void ColorChange()
     {
-        mat.color = mainColour;
+        mat.SetColor("_MainColor", mainColour);
     }
 
     void HSVChange()

@@ -195,7 +195,7 @@ public class Animations : MonoBehaviour
                 }
                 break;
             case "fall":
-                if (animState != animationState.fall || animState != animationState.jump)
+                if (animState != animationState.fall)
                 {
                     SetAnimation(animationState.fall);
                 }

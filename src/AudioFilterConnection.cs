@@ -38,13 +38,13 @@ public class AudioFilterConnection : MonoBehaviour
 	
 	public void AudioFiltersOn()
 	{
-		distortionFilter.enabled = true;
-		lowPassFilter.enabled = true;
+		if(distortionFilter) distortionFilter.enabled = true;
+		if(lowPassFilter) lowPassFilter.enabled = true;
 	}
 	
 	public void AudioFiltersOff()
 	{
-		distortionFilter.enabled = false;
-		lowPassFilter.enabled = false;
+		if(distortionFilter) distortionFilter.enabled = false;
+		if(lowPassFilter) lowPassFilter.enabled = false;
 	}
 }

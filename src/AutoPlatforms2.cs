@@ -203,9 +203,10 @@ public class AutoPlatforms2 : MonoBehaviour {
                     Debug.LogError("Both dynamicX and dynamicY active");
 
 				//if moving forward, and not at end
-				if(Forward && lerpVal < 1)
+				if(Forward && (lerpVal < 1 || Rotation != 0))
 				{
-					lerpVal += Time.fixedDeltaTime / currentTimeForMovement;
+					if(Rotation == 0)
+						lerpVal += Time.fixedDeltaTime / currentTimeForMovement;
 					if(lerpVal > 1)
 					{
 						overLerpVal = (lerpVal - 1) * currentTimeForMovement;
@@ -220,9 +221,10 @@ public class AutoPlatforms2 : MonoBehaviour {
 				}
 				
 				//if moving back and not back at start
-				else if(!Forward && lerpVal > 0)
+				else if(!Forward && (lerpVal > 0 || Rotation != 0))
 				{
-					lerpVal -= Time.fixedDeltaTime / currentTimeForMovement;
+					if(Rotation == 0)
+						lerpVal -= Time.fixedDeltaTime / currentTimeForMovement;
 					if(lerpVal < 0)
 					{
 						overLerpVal = -(lerpVal * currentTimeForMovement);
@@ -265,6 +267,11 @@ public class AutoPlatforms2 : MonoBehaviour {
 				if(lerpVal <= 0 && !Forward)
 				{
 					finished = 2;
+				}
+				if(SameDirection && lerpVal >= 1)
+				{
+					backPos = myTransform.position;
+					forwardPos = myTransform.position + Movement;
 				}
 			}
 			#endregion
@@ -361,6 +368,12 @@ public class AutoPlatforms2 : MonoBehaviour {
 
         this.myTransform.position = savedInfo.startPos;
         this.myTransform.rotation = savedInfo.startRot;
+        oldPos = savedInfo.startPos;
+
+        backPos = savedInfo.startPos;
+        forwardPos = savedInfo.startPos + Movement;
+        backRot = savedInfo.startRot;
+        forwardRot = Quaternion.Euler(0, 0, savedInfo.startRot.eulerAngles.z + Rotation);
 
         this.Forward = savedInfo.wasFwd;
         this.halfWay = savedInfo.wasHalfWay;

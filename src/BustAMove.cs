@@ -84,7 +84,7 @@ public class BustAMove : MonoBehaviour
 		{
 			if (_padControl && GameInputManager.JumpInput) {
 				busted = lane1Button.ButtonBusted();
-			} else if (GameInputManager.CancelInput) {
+			} else if (!_padControl && GameInputManager.CancelInput) {
 				busted = lane1Button.ButtonBusted();
 			}
 		}
@@ -92,7 +92,7 @@ public class BustAMove : MonoBehaviour
 		{
 			if (_padControl && GameInputManager.CancelInput) {
 				busted = lane2Button.ButtonBusted();
-			} else if (GameInputManager.CacheInput) {
+			} else if (!_padControl && GameInputManager.CacheInput) {
 				busted = lane2Button.ButtonBusted();
 			}
 		}
@@ -108,7 +108,7 @@ public class BustAMove : MonoBehaviour
 		{
 			if (_padControl && GameInputManager.CacheInput) {
 				busted = lane4Button.ButtonBusted();
-			} else if (GameInputManager.RecordInput) {
+			} else if (!_padControl && GameInputManager.RecordInput) {
 				busted = lane4Button.ButtonBusted();
 			}
 		}

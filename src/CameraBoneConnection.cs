@@ -37,6 +37,7 @@ public class CameraBoneConnection : MonoBehaviour {
 	public void ReplaceCamera(Cam theCamera)
 	{
 		camScript = theCamera;
+		cam = theCamera.GetComponent<Camera>();
 		controlCamera = true;
 	}
 	public void DetachMainCamera()

@@ -227,14 +227,17 @@ public class ChallengeRoomTrigger : MonoBehaviour
             {
                 // The prompt is repositioned every frame to follow the door on screen, 3.5 units
                 // above it.
-                button.transform.position = GameStats.stats.ui.WorldToUICameraLocal(transform, new Vector2(0.0f, 0.5f), Vector3.up * 3.5f)[0];
-                button.Sprite.color = Color.white;
+                if (button)
+                {
+                    button.transform.position = GameStats.stats.ui.WorldToUICameraLocal(transform, new Vector2(0.0f, 0.5f), Vector3.up * 3.5f)[0];
+                    button.Sprite.color = Color.white;
+                }
                 if (!challengeRoomExitDoor)
                 {
                     GameStats.stats.ui.WholeUIIn();
                 }
             }
-            else button.Sprite.color = Color.clear;
+            else if (button) button.Sprite.color = Color.clear;
 
             // A press only counts while the player is grounded and CanInteractChange last allowed
             // interaction.
@@ -283,7 +286,7 @@ public class ChallengeRoomTrigger : MonoBehaviour
                         // Clearing inTrigger stops Update from handling more presses while the
                         // level exit runs.
                         inTrigger = false;
-                        button.Sprite.color = Color.clear;
+                        if (button) button.Sprite.color = Color.clear;
                         player.LockInput(0.1f, true);
                         loadNewLevel.SetUpLevelExit();
                     }
@@ -303,7 +306,7 @@ public class ChallengeRoomTrigger : MonoBehaviour
                         if (!IsDoorAnimating())
                         {
                             inTrigger = false;
-                            button.Sprite.color = Color.clear;
+                            if (button) button.Sprite.color = Color.clear;
                             player.LockInput(0.1f, true);
 
                             if (loadNewLevel.endOfLevel)

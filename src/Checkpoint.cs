@@ -93,8 +93,9 @@ public class Checkpoint : MonoBehaviour {
 				player.transform.position = this.transform.position;
 				player.GetComponent<Animations>().ChangeAnimation("spawn");
 
-				// map is only looked up for visible checkpoints, so this line needs a map.
-				map.SetSectionWithCheckpoint(this);
+				// map is only looked up for visible checkpoints, so it may be null here.
+				if (map != null)
+					map.SetSectionWithCheckpoint(this);
 			}
 			else
 			{

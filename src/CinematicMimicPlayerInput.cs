@@ -72,14 +72,17 @@ public class CinematicMimicPlayerInput : MonoBehaviour {
         {
             switch(executingCommands[a].command)
             {
-                // One-shot presses are sent for a single frame and always report completion, even
-                // when finishExecuteAtStart already reported it.
+                // One-shot presses are sent for a single frame and report completion unless
+                // finishExecuteAtStart already reported it.
                 case CommandType.cancel:
                     for (int i = 0; i < playerScripts.Length; i++)
                     {
                         playerScripts[i].SetInput(false, false, false, false, true, false);
                     }
-                    manager.ExecuteComplete();
+                    if (!executingCommands[a].finishExecuteAtStart)
+                    {
+                        manager.ExecuteComplete();
+                    }
                     executingCommands.RemoveAt(a);
                     if(executingCommands.Count==0)
                     {
@@ -91,7 +94,10 @@ public class CinematicMimicPlayerInput : MonoBehaviour {
                     {
                         playerScripts[i].SetInput(false, false, false, false, false, true);
                     }
-                    manager.ExecuteComplete();
+                    if (!executingCommands[a].finishExecuteAtStart)
+                    {
+                        manager.ExecuteComplete();
+                    }
                     executingCommands.RemoveAt(a);
                     if (executingCommands.Count == 0)
                     {
@@ -103,7 +109,10 @@ public class CinematicMimicPlayerInput : MonoBehaviour {
                     {
                         playerScripts[i].SetInput(true, false, false, false, false, false);
                     }
-                    manager.ExecuteComplete();
+                    if (!executingCommands[a].finishExecuteAtStart)
+                    {
+                        manager.ExecuteComplete();
+                    }
                     executingCommands.RemoveAt(a);
                     if (executingCommands.Count == 0)
                     {
@@ -115,7 +124,10 @@ public class CinematicMimicPlayerInput : MonoBehaviour {
                     {
                         playerScripts[i].SetInput(false, false, false, true, false, false);
                     }
-                    manager.ExecuteComplete();
+                    if (!executingCommands[a].finishExecuteAtStart)
+                    {
+                        manager.ExecuteComplete();
+                    }
                     executingCommands.RemoveAt(a);
                     if (executingCommands.Count == 0)
                     {
@@ -127,23 +139,22 @@ public class CinematicMimicPlayerInput : MonoBehaviour {
                     for(int i = 0; i < playerScripts.Length; i++)
                     {
                         // A player still needs to move if it is outside leeway in world x, or,
-                        // with localMovement, in local x as well; both must be within leeway to
-                        // count as arrived.
-                        if (Mathf.Abs(players[i].position.x-executingCommands[a].navigateXPoint) > executingCommands[a].leeway 
-                            || (executingCommands[a].localMovement && Mathf.Abs(players[i].localPosition.x-executingCommands[a].navigateXPoint) > executingCommands[a].leeway))
+                        // with localMovement, in local x instead.
+                        if (Mathf.Abs((executingCommands[a].localMovement ? players[i].localPosition.x : players[i].position.x)-executingCommands[a].navigateXPoint) > executingCommands[a].leeway)
                         {
-                            if (players[i].position.x < executingCommands[a].navigateXPoint || (executingCommands[a].localMovement && players[i].localPosition.x < executingCommands[a].navigateXPoint))
+                            if ((executingCommands[a].localMovement ? players[i].localPosition.x : players[i].position.x) < executingCommands[a].navigateXPoint)
                             {
                                 playerScripts[i].SetInput(false, false, true, false, false, false);
                                 // mimicMovementXPoint is set alongside the direction press so the
-                                // movement code knows where to stop; it is cleared once all
+                                // movement code knows where to stop; it is a world x, so a local
+                                // target is shifted by the parent's offset. It is cleared once all
                                 // players arrive.
-                                playerScripts[i].characterMovement.mimicMovementXPoint = executingCommands[a].navigateXPoint;
+                                playerScripts[i].characterMovement.mimicMovementXPoint = executingCommands[a].navigateXPoint + (executingCommands[a].localMovement ? players[i].position.x - players[i].localPosition.x : 0f);
                             }
-                            else if(players[i].position.x > executingCommands[a].navigateXPoint || (executingCommands[a].localMovement && players[i].localPosition.x > executingCommands[a].navigateXPoint))
+                            else if((executingCommands[a].localMovement ? players[i].localPosition.x : players[i].position.x) > executingCommands[a].navigateXPoint)
                             {
                                 playerScripts[i].SetInput(false, true, false, false, false, false);
-                                playerScripts[i].characterMovement.mimicMovementXPoint = executingCommands[a].navigateXPoint;
+                                playerScripts[i].characterMovement.mimicMovementXPoint = executingCommands[a].navigateXPoint + (executingCommands[a].localMovement ? players[i].position.x - players[i].localPosition.x : 0f);
                             }
                             finished = false;
                         }
@@ -182,9 +193,10 @@ public class CinematicMimicPlayerInput : MonoBehaviour {
                         {
                             for (int i = 0; i < playerScripts.Length; i++)
                             {
-                                Vector3 temp =players[i].position;
+                                Vector3 temp =executingCommands[a].localMovement ? players[i].localPosition : players[i].position;
                                 temp.x = executingCommands[a].navigateXPoint;
-                                players[i].position=temp;
+                                if (executingCommands[a].localMovement) players[i].localPosition=temp;
+                                else players[i].position=temp;
                             }
                             
                                 if (!executingCommands[a].finishExecuteAtStart)

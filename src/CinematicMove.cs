@@ -12,6 +12,7 @@ public class CinematicMove : MonoBehaviour
     public ObjectInfo[] instances;
     private List<ObjectInfo> currentObjects = new List<ObjectInfo>();
     private SavedInfo savedInfo;
+    private List<Vector3> savedTargets = new List<Vector3>();
     void Start()
     {
         manager = GetComponent<CinematicManager>();
@@ -64,16 +65,16 @@ public class CinematicMove : MonoBehaviour
                 }
                 // Target becomes an offset from the object's current position, or from the first
                 // Player-tagged object, e.g. target (0,2,0) from (5,1,0) gives (5,3,0). The offset
-                // is added into targetPosition itself, so running the same entry again adds it a
-                // second time.
+                // is added to the target saved at Start, so running the same entry again does not
+                // add it a second time.
                 if(instances[a].localMovement)
                 {
-                    instances[a].targetPosition += instances[a].objects.transform.position;
+                    instances[a].targetPosition = savedTargets[a] + instances[a].objects.transform.position;
                 }
                  else if(instances[a].inRelationToPlayer)
                 {
                     GameObject location= GameObject.FindGameObjectWithTag("Player");
-                    instances[a].targetPosition += location.transform.position;
+                    instances[a].targetPosition = savedTargets[a] + location.transform.position;
                 }
 
                 currentObjects.Add(instances[a]);
@@ -137,6 +138,7 @@ public class CinematicMove : MonoBehaviour
         List<Vector3> originalPositions = new List<Vector3>();
         for(int a=0;a<instances.Length;a++)
         {
+            savedTargets.Add(instances[a].targetPosition);
             if(instances[a].objects)
             {
                 originalPositions.Add(instances[a].objects.transform.position);

@@ -344,7 +344,7 @@ public class ClimbScript : MonoBehaviour {
 			weightedAudioIndex = -1;
 		}
 		for(int i = 0; i < currentEnemies.Length; i++){
-			currentEnemies[i].localPosition = new Vector3(-2, -1, 0);
+			radarEnemyEntities[i].localPosition = new Vector3(-2, -1, 0);
 		}
 		for(int i = 0; i < radarLaserEntities.Length; i++){
 			radarLaserEntities[i].localPosition = new Vector3(-2, -1, 0);
@@ -460,7 +460,7 @@ public class ClimbScript : MonoBehaviour {
 		inAnimation = false;
 		currentIndex++;
 		for(int i = 0; i < currentEnemies.Length; i++){
-			currentEnemies[i].localPosition = new Vector3(-2, -1, 0);
+			radarEnemyEntities[i].localPosition = new Vector3(-2, -1, 0);
 		}
 		for(int i = 0; i < radarLaserEntities.Length; i++){
 			radarLaserEntities[i].localPosition = new Vector3(-2, -1, 0);

@@ -293,7 +293,7 @@ public class CloneRecordTrigger : MonoBehaviour
 		cloneMovement.LockInput(1, true);
 		cloneMovement.characterMovement.velocity = Vector3.zero;
 		clone.transform.parent = transform;
-		clone.transform.position = cloneSpawnPosition;
+		clone.transform.position = cloneSpawnPosition - Vector3.forward*100;
 		cloneRenderer.enabled = false;
         cloneMechanics.ColliderEnabled = true;
 		cloneMechanics.CloneCacheReset();

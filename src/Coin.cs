@@ -117,13 +117,13 @@ public class Coin : MonoBehaviour
 
 		tk2dSpriteAnimator spriteAnim = GetComponentInChildren<tk2dSpriteAnimator>();
 		// When GenInt is 3 a particle replaces the collect animation; otherwise the sprite
-		// animator has to exist.
+		// animator plays it if one exists.
 		if (spriteAnim && GameStats.stats.GenInt == 3)
 		{
 			if (particle)
                 Instantiate(particle, myTransform.position, Quaternion.identity);
 		}
-		else
+		else if (spriteAnim)
 		{
 			spriteAnim.Play("CoinCollect");
     		yield return new WaitForSeconds(0.5f);

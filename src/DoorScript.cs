@@ -193,6 +193,12 @@ public class DoorScript : MonoBehaviour
                         collider.enabled = false;
                     }
                     open = true;
+
+                    if (ReturnState != null)
+                    {
+                        ReturnState(open);
+                        ReturnState = null;
+                    }
                 }
                 else
                 {

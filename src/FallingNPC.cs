@@ -52,7 +52,7 @@ public class FallingNPC : MonoBehaviour {
         myTransform = this.transform;
         fallerSprite = this.GetComponentInChildren<tk2dSprite>();
         // Waypoints are authored relative to the parent, so they are converted once here;
-        // positions below are then read in local space when parented.
+        // positions below are then read in world space as well.
         if (myTransform.parent != null) {
             //convert points into worldspace if the object is a child object
             parented = true;
@@ -60,7 +60,7 @@ public class FallingNPC : MonoBehaviour {
             for (int index = 0; index < points.Count; index++)
                 points[index] = parentTran.TransformPoint(points[index]);
         }
-        if (parented) lastPoint = myTransform.localPosition;
+        if (parented) lastPoint = myTransform.position;
         else lastPoint = myTransform.position;
         // Setup must run before the first FixedUpdate, since DirectionPointCheck calls DoCompare
         // and would throw on a null delegate.
@@ -70,7 +70,7 @@ public class FallingNPC : MonoBehaviour {
 	void FixedUpdate () {
         if (falling) {
             //get position
-            if (parented) position = myTransform.localPosition;
+            if (parented) position = myTransform.position;
             else position = myTransform.position;
             //move in the correct direction
             switch (currentDirection) {
@@ -112,12 +112,18 @@ public class FallingNPC : MonoBehaviour {
                     cinematic.StartCinematic();
                 return;
             }
-            // Interpolation always uses the y axis, so for Left and Right this ratio comes from
-            // vertical values; it reads the transform position, not the local position used above.
-            lerp = Mathf.InverseLerp(lastPoint.y, points[currentPointIndex].y, myTransform.position.y);
-            // SmoothStep eases x between waypoints; with lastPoint.x 0, next x 4 and lerp 0.5 the
-            // result is 2.
-            position.x = Mathf.SmoothStep(lastPoint.x, points[currentPointIndex].x, lerp);
+            // Interpolation uses the movement axis: Up and Down take the ratio from y and ease x,
+            // Left and Right take it from x and ease y; it reads the transform position.
+            if (currentDirection == MovementDirection.Left || currentDirection == MovementDirection.Right) {
+                lerp = Mathf.InverseLerp(lastPoint.x, points[currentPointIndex].x, myTransform.position.x);
+                position.y = Mathf.SmoothStep(lastPoint.y, points[currentPointIndex].y, lerp);
+            }
+            else {
+                lerp = Mathf.InverseLerp(lastPoint.y, points[currentPointIndex].y, myTransform.position.y);
+                // SmoothStep eases x between waypoints; with lastPoint.x 0, next x 4 and lerp 0.5 the
+                // result is 2.
+                position.x = Mathf.SmoothStep(lastPoint.x, points[currentPointIndex].x, lerp);
+            }
             //set position
             newPosition = position;
             if (parented) {
@@ -126,7 +132,7 @@ public class FallingNPC : MonoBehaviour {
                 if (lastPos.x - position.x > 0.025f) fallerSprite.FlipX = true;
                 else fallerSprite.FlipX = false;
                 // Only x and y are replaced, so the transform keeps its own depth.
-                myTransform.localPosition = ReturnPosition(myTransform.localPosition);
+                myTransform.position = ReturnPosition(myTransform.position);
             }
             else myTransform.position = ReturnPosition(myTransform.position);
         }
@@ -153,11 +159,12 @@ public class FallingNPC : MonoBehaviour {
             // Places the faller 10 units below the player in local space.
             myTransform.localPosition = playerReference.transform.localPosition + new Vector3(0, -10, 0);
             playerReference.GetComponent<Animations>().ChangeAnimation("longFall");
-            position = myTransform.localPosition;
+            position = myTransform.position;
             velocity = new Vector3(0, -6, 0);
-            // Can return -1 when every point is already passed; FixedUpdate would then index
-            // points[-1] once enabled.
+            // Can return -1 when every point is already passed; the last point is then used so
+            // the run ends on the next step once enabled.
             currentPointIndex = CalculateCurrentIndex();
+            if (currentPointIndex < 0) currentPointIndex = points.Count - 1;
         }
         this.enabled = false;
     }
@@ -169,7 +176,7 @@ public class FallingNPC : MonoBehaviour {
         for (int index = 0; index < points.Count; index++) {
             if (!DirectionPointCheck(index)) {
                 if (index > 0) lastPoint = points[index - 1];
-                else lastPoint = myTransform.localPosition;
+                else lastPoint = myTransform.position;
                 return index;
             }
         }

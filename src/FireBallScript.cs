@@ -138,9 +138,8 @@ public class FireBallScript : MonoBehaviour
         if (explosionClipName != null && explosionClipName != string.Empty)
         {
             sprite.Play(explosionClipName);
-            // The delay is fps divided by frame count; 12 fps over 6 frames gives 2 seconds, not
-            // the clip length.
-            StartCoroutine("RemoveObject", sprite.CurrentClip.fps / sprite.CurrentClip.frames.Length);
+            // The delay is the clip length: frame count divided by fps.
+            StartCoroutine("RemoveObject", sprite.CurrentClip.frames.Length / sprite.CurrentClip.fps);
         }
         else if (explosionParticle)
         {

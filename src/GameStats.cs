@@ -143,6 +143,7 @@ public class GameStats : MonoBehaviour
                     else
                     {
                         Debug.LogError("Brightwick: Content [" + name + "] already exists in unseenMapContent list and you are trying to add it again.");
+                        return;
                     }
                 }
             }

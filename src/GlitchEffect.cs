@@ -39,6 +39,7 @@ public class GlitchEffect : MonoBehaviour {
 	void OnTriggerEnter(Collider other) {
 		if(other.tag == "Player") {
 			camScript.ShakeCameraPermanent(new Vector3(Random.Range(0.1f,0.2f), Random.Range(0.1f,0.2f)), 0.02f);
+			LevelAudioManager.Delete(loopingAudioIndex);
 			loopingAudioIndex = LevelAudioManager.PlayLoop("Distortion");
 		}
 	}

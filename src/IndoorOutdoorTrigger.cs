@@ -191,18 +191,18 @@ public class IndoorOutdoorTrigger : MonoBehaviour {
     }
 
     /// <summary>
-    /// Inverse variants test the player's world x, not the local point that the rotated midPoint of
-    /// 0 implies.
+    /// Inverse variants test the player's local x, matching the rotated midPoint of
+    /// 0.
     /// </summary>
     void OIOCompareInversed()
     {
-        if (player.position.x <= 0)
+        if (myTransform.InverseTransformPoint(player.position).x <= 0)
         {
-            lerp = Mathf.InverseLerp(point1, midPoint, player.position.x);
+            lerp = Mathf.InverseLerp(point1, midPoint, myTransform.InverseTransformPoint(player.position).x);
         }
         else
         {
-            lerp = Mathf.InverseLerp(point2, midPoint, player.position.x);
+            lerp = Mathf.InverseLerp(point2, midPoint, myTransform.InverseTransformPoint(player.position).x);
         }
     }
 
@@ -220,13 +220,13 @@ public class IndoorOutdoorTrigger : MonoBehaviour {
 
     void IOICompareInversed()
     {
-        if (player.position.x <= 0)
+        if (myTransform.InverseTransformPoint(player.position).x <= 0)
         {
-            lerp = Mathf.InverseLerp(midPoint, point1, player.position.x);
+            lerp = Mathf.InverseLerp(midPoint, point1, myTransform.InverseTransformPoint(player.position).x);
         }
         else
         {
-            lerp = Mathf.InverseLerp(midPoint, point2, player.position.x);
+            lerp = Mathf.InverseLerp(midPoint, point2, myTransform.InverseTransformPoint(player.position).x);
         }
     }
 

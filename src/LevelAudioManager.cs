@@ -1382,6 +1382,7 @@ public class LevelAudioManager : MonoBehaviour{
 			}
 		}
 		//because there are no available one-shots, uses the oldest one-shot as the new clip
+		ReleaseLoopKey(instantiatedOneShots[mostRecentIndex].gameObject);
 		ResetClip(mostRecentIndex);
 		return instantiatedOneShots[mostRecentIndex];
 	}
@@ -1393,6 +1394,18 @@ public class LevelAudioManager : MonoBehaviour{
 	void ResetClip(AudioManager manager)
 	{
 		manager.Reset();
+	}
+	//Frees any loop index that still points to a reused player
+	void ReleaseLoopKey(GameObject oneShot)
+	{
+		foreach (KeyValuePair<int, GameObject> pair in loopingObjects)
+		{
+			if (pair.Value == oneShot)
+			{
+				loopingObjects.Remove(pair.Key);
+				break;
+			}
+		}
 	}
 	/// <summary>
 	/// Puts a reused player back under the manager at its origin. This detaches it from any object
@@ -1439,6 +1452,7 @@ public class LevelAudioManager : MonoBehaviour{
 			}
 			else
 			{
+				SetDefaultParentAndPosition(newPlayer.transform);
 				return false;
 			}
 		}

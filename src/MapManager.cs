@@ -2720,13 +2720,13 @@ public class MapManager : MonoBehaviour
 			for (int n = 0; n < notificationIcons.Count; n++)
 			{
 				// The ID is read from the icon name after its first 16 characters. The active flag
-				// is saved under the level name plus the icon name, and a name of 16 characters or
+				// is saved under the icon name, and a name of 16 characters or
 				// fewer throws.
 				if (notificationIcons[n].name.Substring(16) == notificationIds[i].ToString())
 				{
 					notificationIcons[n].renderer.enabled = iconEnabled;
-					GameStats.stats.save.SetNotification(mapLevelName + notificationIcons[n].name, iconEnabled);
-					SetSelectableIconActive(mapLevelName + notificationIcons[n].name, notificationIcons[n].renderer.enabled);
+					GameStats.stats.save.SetNotification(notificationIcons[n].name, iconEnabled);
+					SetSelectableIconActive(notificationIcons[n].name, notificationIcons[n].renderer.enabled);
 				}
 			}
 		}

@@ -8,8 +8,9 @@ public class MuralDoor : MonoBehaviour
 
 	private void Update()
 	{
-		// Any dispenser still waiting for a plate turns open off; nothing here sets it back to
-		// true.
+		// Any dispenser still waiting for a plate turns open off; it is set back to true each
+		// frame before the check.
+		open = true;
 		for(int i = 0; i < dispensers.Count; i++)
 		{
 			if(dispensers[i].WaitingForPlate())

@@ -367,6 +367,10 @@ public class NameInput : MonoBehaviour {
         {
             SetSegment(6);
         }
+        else if (degrees >= -157.5f && degrees < -112.5f)
+        {
+            SetSegment(7);
+        }
 
         if (GameInputManager.JumpInput)
         {

@@ -37,9 +37,9 @@ public class ParticleKillSphere : MonoBehaviour {
 	        for (int i = 0; i < particles.Length; i++)
 	        {
 				Vector3 dist = particles[i].position - killPos; //distance from each particle
-	            // The magnitude is compared against radius squared, so for radius 2 the particles
-	            // pushed out are those within 4 units.
-	            if (dist.magnitude < killSphere.radius * killSphere.radius)
+	            // The squared distance is compared against radius squared, so for radius 2 the particles
+	            // pushed out are those within 2 units.
+	            if (dist.sqrMagnitude < killSphere.radius * killSphere.radius)
 	            { // Who's inside the killSphere's radius
 					// Z is dropped before normalizing, so particles are pushed out only in the XY
 					// plane; one sitting exactly on the centre in XY normalizes to zero and ends

@@ -69,6 +69,7 @@ public class PatternedDeath : MonoBehaviour
 			if (switchActivated && pingPong && eventCounter == 0)
 			{
 				enabled = false;
+				return;
 			}
 		}
 	}

@@ -28,6 +28,7 @@ public class PixelPathManager : MonoBehaviour {
 	
 	float nextAddPixelTime;
 	float nextApplyTextureTime;
+	float fadeElapsed;
 	
 	// Adding pixel speed
 	public float addPixelsFrameratePlay = 50f;
@@ -87,6 +88,7 @@ public class PixelPathManager : MonoBehaviour {
 		if (readingFromList == false) {
 			addPixelAtLocation.Clear();
 			addPixelOnFrame.Clear();
+			particleTriggeredFrame.Clear();
 			
 			// Create empty list of trigger frames equal to particle triggers
 			for (int i = 0; i < particlePixelTriggers.Count; i++)
@@ -151,6 +153,7 @@ public class PixelPathManager : MonoBehaviour {
 		
 		// Change pixel
 		if (pixelsToChange.Count > 0) {
+			fadeElapsed += Time.deltaTime;
 			// Texture writes are throttled to applyTextureFramerate rather than done every render
 			// frame.
 			if (nextApplyTextureTime < 0) {
@@ -223,6 +226,8 @@ public class PixelPathManager : MonoBehaviour {
 		}
 		
 		// Spawn particles
+		while (particleListIndex < particleTriggeredFrame.Count && particleTriggeredFrame[particleListIndex] < 0)
+			particleListIndex ++;
 		while (particleListIndex < particleTriggeredFrame.Count && particleTriggeredFrame[particleListIndex] == frame) {
 			GameObject particle = (GameObject)Instantiate(spawnedParticleEffect, 
 				startingPoint + new Vector3(particlePixelTriggers[particleListIndex].x / ppm + 0.5f / ppm, 
@@ -242,9 +247,9 @@ public class PixelPathManager : MonoBehaviour {
 		for (int i = pixelsToChange.Count-1; i >= 0; i --) {
 			
 			Color newColour = tex.GetPixel((int)pixelsToChange[i].x, (int)pixelsToChange[i].y);
-			// Each call adds deltaTime/fadeTime. With fadeTime 1 and 0.04 s per call, a pixel
-			// takes 25 calls to reach full alpha.
-			newColour.a = Mathf.Clamp (newColour.a + (Time.deltaTime / fadeTime), 0f, 1f);
+			// Each call adds the time since the last call over fadeTime, so a pixel takes fadeTime
+			// seconds to reach full alpha.
+			newColour.a = Mathf.Clamp (newColour.a + (fadeElapsed / fadeTime), 0f, 1f);
 			tex.SetPixel((int)pixelsToChange[i].x, (int)pixelsToChange[i].y, newColour);
 						
 			// The clamp makes exactly 1 reachable, so this test is reliable.
@@ -275,6 +280,7 @@ public class PixelPathManager : MonoBehaviour {
 				}
 			}
 		}
+		fadeElapsed = 0;
 
 		// Apply if it is not part of a multipath texture (in which caase the parent texture will do it)
 		if (multiPathTex == null)

@@ -194,6 +194,8 @@ public class PlayAnimation : MonoBehaviour {
 							sprites[0].Play(specificAnimation1);
 						}else if(animations[0] != null){
 							animations[0].Play(specificAnimation1);
+						}else if(bones.Length > 0 && bones[0] != null){
+							bones[0].Play(specificAnimation1);
 						}
 						Solve ();
 					}else{

@@ -28,7 +28,7 @@ public class Portal : MonoBehaviour
 
             // Keeps the object's height relative to the portal, so it leaves at the same offset it
             // entered.
-            float verticalDifference = transform.position.y - theObject.position.y;
+            float verticalDifference = theObject.position.y - transform.position.y;
 
             // Placed one unit beside the exit portal, on the side given by this portal's
             // enterFromLeft, so it clears the coupled trigger.

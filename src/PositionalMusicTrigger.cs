@@ -60,7 +60,7 @@ public class PositionalMusicTrigger : MonoBehaviour
 		{ // Box
 			boxCollider = GetComponent<BoxCollider>();
 			// Box zones use only the x size, matching the x-only distance in Update.
-			minDist = boxCollider.size.x * normalizedMinDist;
+			minDist = boxCollider.size.x / 2f * normalizedMinDist;
 		}
 		else if (triggerType == TriggerTypes.Sphere)
 		{ // Sphere

@@ -112,7 +112,7 @@ public class PrefabEmitter : MonoBehaviour {
 		for(;steps>0;steps--){
 			// Each step adds the mean of the curve at the start and end of that step (trapezoid
 			// rule).
-			totalEmitted += (emissionRate.Evaluate(time/(duration *(1f/sampleRate))) + emissionRate.Evaluate((time + duration/sampleRate)/(duration *(1f/sampleRate))))/2;
+			totalEmitted += (emissionRate.Evaluate(time/duration) + emissionRate.Evaluate((time + duration/sampleRate)/duration))/2;
 			time += 1/(duration*sampleRate); // increase by 0.0166'ed out
 			time = Mathf.Repeat(time, duration);
 		}
@@ -132,7 +132,7 @@ public class PrefabEmitter : MonoBehaviour {
 	/// rather than using a later free slot.
 	/// </summary>
 	void EmitNone(int count){
-		for(int i = 0; i < count; i++){
+		for(int i = 0; i < count && i < prefabs.Length; i++){
 			if(prefabs[i].LifeTime <= 0){
 				Vector3 rot = new Vector3(Random.Range(startRotation.x, startRotation2.x), Random.Range(startRotation.y, startRotation2.y), Random.Range(startRotation.z, startRotation2.z));
 				float spriteLocalScale = Random.Range(spriteScale, spriteScale2);
@@ -162,7 +162,7 @@ public class PrefabEmitter : MonoBehaviour {
 	/// Like EmitNone, only the first count slots are checked.
 	/// </summary>
 	void EmitSphere(int count){
-		for(int i = 0; i < count; i++){
+		for(int i = 0; i < count && i < prefabs.Length; i++){
 			if(prefabs[i].LifeTime <= 0){ // If a prefab is on cooldown
 				Vector3 rot = new Vector3(Random.Range(startRotation.x, startRotation2.x), Random.Range(startRotation.y, startRotation2.y), Random.Range(startRotation.z, startRotation2.z));
 				float spriteLocalScale = Random.Range(spriteScale, spriteScale2);

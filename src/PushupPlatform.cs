@@ -100,7 +100,7 @@ public class PushupPlatform : MonoBehaviour
 			platformScript.MovePlayer();
 			
 			// 99 marks that no loop is playing, so the sound starts only once per launch.
-			if (audioIndex == 99) // 99 is a bad number to start
+			if (audioIndex == 99 && myParticle.enableEmission) // 99 is a bad number to start
 			{
 				audioIndex = LevelAudioManager.PlayLoop("Lava Bubble_Sinking", 12.0f, parentTransform, new Vector3(0, 0, 0));
 			}
@@ -158,6 +158,7 @@ public class PushupPlatform : MonoBehaviour
 		}
 		currentLaunchTime = 0;
 		platform.position = basePoint;
+		platformScript.Reset();
 		currentGravity = 0;
 		overlapTime = 0;
 		currentLaunchTime = 0;

@@ -200,7 +200,14 @@ public class SaveLoad
         {
             try
             {
-                File.Delete("Saves\\APS-SaveSlot1.dat");
+                if(SteamManager.Initialized)
+                {
+                    Steamworks.SteamRemoteStorage.FileDelete("APS-SaveSlot1.dat");
+                }
+                else
+                {
+                    File.Delete("Saves\\APS-SaveSlot1.dat");
+                }
             }
             catch (System.Exception e)
             {

@@ -247,6 +247,13 @@ namespace Steamworks
 			return Usable(pchFile) && File.Exists(PathOf(pchFile));
 		}
 
+		public static bool FileDelete(string pchFile)
+		{
+			if (!FileExists(pchFile)) return false;
+			File.Delete(PathOf(pchFile));
+			return true;
+		}
+
 		public static int GetFileSize(string pchFile)
 		{
 			if (!FileExists(pchFile)) return 0;

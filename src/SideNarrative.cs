@@ -1059,6 +1059,7 @@ public class SideNarrative : MonoBehaviour
         isWriting = false;
         lineNumber = 0;
         waitingForExternalMoveOn = false;
+        ui.OnChatBoxAppear -= WaitForPan;
         NPCScript npc = NPC.GetComponent<NPCScript>();
         if (npc)
         {

@@ -126,19 +126,22 @@ public class StandardPlatform : MonoBehaviour
 		}
 		
 	
+		bool alreadyMoved = sameMovement;
+		List<PlayerController> moved = new List<PlayerController>();
 		for(int i=0; i < platform.Count; i++)
 		{
 			if(movement != Vector3.zero
-				&& sameMovement == false //This is so we don't move the player with the platform a second time when using LATE update (as they've already been moved by it this frame)
+				&& alreadyMoved == false //This is so we don't move the player with the platform a second time when using LATE update (as they've already been moved by it this frame)
 				&& platform[i].players.Count > 0)			
 			{
 				// This only runs here right now, but we could add the others later if need be by changing it out for a generic call
 				for(int j=0; j < platform[i].players.Count; j++)
 				{
 					
-					if(platform[i].players[j] != null)
+					if(platform[i].players[j] != null && !moved.Contains(platform[i].players[j]))
 					{
 						platform[i].players[j].PlatformMovement(movement);
+						moved.Add(platform[i].players[j]);
 					}
 				}
 				

@@ -555,11 +555,14 @@ public class Switch : MonoBehaviour
 
 		public void SetForward (bool fwds)
 		{
-				// Called with no caller, this passes the direction on to the partners. Only a
-				// partner that is mid-call sets its own actions.
+				// Called with no caller, this passes the direction on to the partners as their
+				// caller. Only a partner that is mid-call sets its own actions.
 				if (!callingPartner) {
 						foreach (Switch partner in partnerSwitches) {
+								Switch previousCaller = partner.callingPartner;
+								partner.callingPartner = this;
 								partner.SetForward (fwds);
+								partner.callingPartner = previousCaller;
 						}
 				} else {
 						foreach (SwitchAction2 animation in Animations) {
@@ -690,6 +693,8 @@ public class Switch : MonoBehaviour
 						timerAudioIndex = -1;
 						currentSwitchTimes.Clear ();
 				}
+
+				unlocking = false;
 
 				if (key) {
 						Destroy (key);

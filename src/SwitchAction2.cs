@@ -453,10 +453,9 @@ public class SwitchAction2 : MonoBehaviour {
         else {
             for(int i = 0; i < MovedObjects.Count; i++) {
                 // Doors and magic play the loop-list clip when opening or disabling, and the reach
-                // clip otherwise. The check looks at MovingObjectReachTarget but indexes
-                // MovingObjectLoops.
+                // clip otherwise.
                 if(type == SwitchType.openDoor && doorOpen || type == SwitchType.disableMagic && magicDisabled) {
-                    if(MovingObjectReachTarget.Count > i && MovingObjectReachTarget[i] != string.Empty) {
+                    if(MovingObjectLoops.Count > i && MovingObjectLoops[i] != string.Empty) {
 
                         LevelAudioManager.Play(MovingObjectLoops[i], Vector3.zero, MovedObjects[i]);
                     }
@@ -786,7 +785,7 @@ public class SwitchAction2 : MonoBehaviour {
                 foreach(Transform _platform in MovedObjects) {
                     //Animation states should be matching to the active ones so we only have to normalized one of them
                     foreach(AnimationState state in _platform.animation) {
-                        state.normalizedSpeed = 1 / MovementTimeFwd;
+                        state.normalizedSpeed = 1 / MovementTimeBkwd;
                     }
                     if(backAnimation != string.Empty) {
                         _platform.animation.Play(backAnimation);

@@ -41,7 +41,11 @@ public class TakeOffTutorial : MonoBehaviour {
 	/// </summary>
 	void EventCinematic(int actualScore, int maxScore){
 		if(actualScore >= maxScore){
-			if(eventCinematics[currentStage] != null){
+			//disable self once the last event is done
+			if(currentStage >= eventInfos.Count){
+				this.enabled = false;
+				LevelAudioManager.Delete(jetRevAudioIndex);
+			}else if(eventCinematics[currentStage] != null){
 				eventCinematics[currentStage].OnCinematicComplete += CinematicComplete;
 				eventCinematics[currentStage].StartCinematic();
 			}else{CinematicComplete();}
@@ -55,13 +59,10 @@ public class TakeOffTutorial : MonoBehaviour {
 			// tutorial again.
 			eventCinematics[currentStage].OnCinematicComplete -= CinematicComplete;
 		}
+		//begin this stage's event
+		BeginEvent();
 		//update the event index
 		currentStage++;
-		//disable self or begin the next event
-		if(currentStage >= eventInfos.Count){
-			this.enabled = false;
-			LevelAudioManager.Delete(jetRevAudioIndex);
-		}else{BeginEvent();}
 	}
 
 	void BeginEvent(){

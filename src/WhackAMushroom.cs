@@ -104,6 +104,7 @@ public class WhackAMushroom : MonoBehaviour {
 			return;
 		}
 		poppedTimer = 0;
+		button.renderer.enabled = false;
 		duckedTimer = duckedTime;
 		state = MushroomStates.Ducked;
 		PlayAnim("Duck");

@@ -191,4 +191,122 @@ public class CinematicTests
 		Assert.False(phoneCamera.enabled);
 		Assert.Empty(Engine.exceptions);
 	}
+
+	[Fact]
+	public void AOneShotMimicCommandFinishedAtStartCompletesItsStepOnlyOnce()
+	{
+		CinematicManager manager = null;
+		Engine.Build(() =>
+		{
+			HeroAndCamera();
+			GameObject scene = new GameObject("Cutscene");
+			manager = scene.AddComponent<CinematicManager>();
+			manager.calledByEvent = true;
+			manager.events = Steps(CinematicManager.eventTypes.MimicMovement, CinematicManager.eventTypes.Nothing);
+			manager.events[1].preEventDelay = 1f;
+			manager.cineMimic = scene.AddComponent<CinematicMimicPlayerInput>();
+			manager.cineMimic.players = new Transform[0];
+			manager.cineMimic.instances.Add(new CinematicMimicPlayerInput.Command { eventNumber = 1, command = CinematicMimicPlayerInput.CommandType.jump, finishExecuteAtStart = true });
+		});
+		Engine.RunSeconds(1.1f);
+		int completed = 0;
+		manager.OnCinematicComplete += () => { completed++; };
+		manager.StartCinematic();
+		// The jump's step is done at once; the next step still waits out its second.
+		Engine.RunSeconds(0.5f);
+		Assert.Equal(0, completed);
+		Engine.RunSeconds(1f);
+		Assert.Equal(1, completed);
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void ALocalNavigateUnderAnOffsetParentWalksTheHeroToTheLocalPoint()
+	{
+		CinematicManager manager = null;
+		Transform hero = null;
+		Engine.Build(() =>
+		{
+			Stats();
+			MainCamera();
+			Ground(40f);
+			Transform rig = new GameObject("Rig").transform;
+			rig.position = new Vector3(2f, 0f, 0f);
+			hero = Hero(2f, "idleHatless", "runHatless").transform;
+			hero.parent = rig;
+			GameObject scene = new GameObject("Cutscene");
+			manager = scene.AddComponent<CinematicManager>();
+			manager.calledByEvent = true;
+			manager.events = Steps(CinematicManager.eventTypes.MimicMovement);
+			manager.cineMimic = scene.AddComponent<CinematicMimicPlayerInput>();
+			manager.cineMimic.players = new Transform[0];
+			manager.cineMimic.instances.Add(new CinematicMimicPlayerInput.Command { eventNumber = 1, command = CinematicMimicPlayerInput.CommandType.leftRightNavigateToPoint, navigateXPoint = 3f, leeway = 0.1f, localMovement = true });
+		});
+		Engine.RunSeconds(1.2f);
+		bool complete = false;
+		manager.OnCinematicComplete += () => { complete = true; };
+		manager.StartCinematic();
+		// A walk of three units: well inside the five-second failsafe.
+		Engine.RunSeconds(1f);
+		Assert.True(complete);
+		Assert.Equal(3f, hero.localPosition.x, 1);
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void AReplayedLocalMoveEndsAtTheSameOffsetFromWhereTheObjectStarts()
+	{
+		CinematicManager manager = null;
+		Transform box = null;
+		Engine.Build(() =>
+		{
+			HeroAndCamera();
+			box = new GameObject("Box").transform;
+			box.position = new Vector3(5f, 1f, 0f);
+			GameObject scene = new GameObject("Cutscene");
+			manager = scene.AddComponent<CinematicManager>();
+			manager.calledByEvent = true;
+			manager.events = Steps(CinematicManager.eventTypes.Move);
+			manager.move = scene.AddComponent<CinematicMove>();
+			manager.move.instances = new[] { new CinematicMove.ObjectInfo { eventNumber = 1, objects = box.gameObject, targetPosition = new Vector3(0f, 2f, 0f), objectSpeed = 4f, localMovement = true, movingAudio = "", finishedAudio = "" } };
+		});
+		Engine.Frame();
+		// Each play puts the box back where it started and moves it 2 up again.
+		for (int run = 1; run <= 2; run++)
+		{
+			manager.StartCinematic();
+			Engine.RunSeconds(1f);
+			Assert.Equal(5f, box.position.x, 3);
+			Assert.Equal(3f, box.position.y, 3);
+		}
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void AFallerMovingRightReachesItsLastPointAndStartsItsCutscene()
+	{
+		FallingNPC faller = null;
+		CinematicManager manager = null;
+		Engine.Build(() =>
+		{
+			HeroAndCamera();
+			GameObject scene = new GameObject("Cutscene");
+			manager = scene.AddComponent<CinematicManager>();
+			manager.calledByEvent = true;
+			manager.events = Steps(CinematicManager.eventTypes.Nothing);
+			GameObject go = new GameObject("Faller");
+			go.AddComponent<tk2dSprite>();
+			faller = go.AddComponent<FallingNPC>();
+			faller.currentDirection = FallingNPC.MovementDirection.Right;
+			faller.points = new List<Vector3> { new Vector3(5f, 0f, 0f), new Vector3(10f, 0f, 0f) };
+			faller.cinematic = manager;
+		});
+		bool complete = false;
+		manager.OnCinematicComplete += () => { complete = true; };
+		Engine.RunSeconds(2f);
+		Assert.False(faller.enabled);
+		Assert.True(complete);
+		Assert.True(faller.transform.position.x > 9f, "the faller moved right: x = " + faller.transform.position.x);
+		Assert.Empty(Engine.exceptions);
+	}
 }

@@ -175,4 +175,60 @@ public class PhysicsTests
 		Assert.Empty(GameStats.stats.tempCoinsCollected);
 		Assert.Empty(Engine.exceptions);
 	}
+
+	[Fact]
+	public void ACoinWithNoSpriteAnimatorIsCollectedAndHidden()
+	{
+		Coin coin = null;
+		Engine.Build(delegate
+		{
+			Managers();
+			Box("Ground", 0f, 0f, 40f, 1f);
+			Hero(0f, 0f);
+			// A coin where the hero stands, its look a plain renderer with no animator.
+			GameObject go = new GameObject("Coin");
+			go.transform.position = new Vector3(0f, 1f, 0f);
+			go.AddComponent<SphereCollider>().isTrigger = true;
+			new GameObject("Sprite").AddComponent<MeshRenderer>().transform.SetParent(go.transform, false);
+			coin = go.AddComponent<Coin>();
+		});
+		Engine.RunSeconds(1.5f);
+		Assert.Contains(coin, GameStats.stats.tempCoinsCollected);
+		Assert.False(coin.GetComponentInChildren<Renderer>().enabled);
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void TheHeroEnteringAPortalAboveItsCentreLeavesTheOtherAtTheSameHeight()
+	{
+		PlayerController hero = null;
+		Engine.Build(delegate
+		{
+			Managers();
+			Box("Ground", 0f, 0f, 60f, 1f);
+			hero = Hero(0f, 0f);
+			TestScene.MainCamera().gameObject.AddComponent<Cam>();
+			// Two coupled portals, their centres 1 below the floor's top; the hero walks into the one at 3.
+			Portal[] portals = new Portal[2];
+			for (int i = 0; i < 2; i++)
+			{
+				GameObject go = new GameObject("Portal" + i);
+				go.transform.position = new Vector3(3f + 17f * i, -1f, 0f);
+				BoxCollider trigger = go.AddComponent<BoxCollider>();
+				trigger.isTrigger = true;
+				trigger.size = new Vector3(0.5f, 4f, 1f);
+				portals[i] = go.AddComponent<Portal>();
+			}
+			portals[0].coupledPortal = portals[1];
+			portals[1].coupledPortal = portals[0];
+		});
+		Engine.RunSeconds(1.1f);
+		Input.Hold(KeyCode.RightArrow, true);
+		for (int i = 0; i < 60 && hero.transform.position.x < 10f; i++) Engine.Frame();
+		Input.Hold(KeyCode.RightArrow, false);
+		// Out beside the portal at 20, feet 1 above its centre as they went in: on the floor.
+		Assert.InRange(hero.transform.position.x, 21f, 22f);
+		Assert.Equal(0f, hero.transform.position.y, 3);
+		Assert.Empty(Engine.exceptions);
+	}
 }

@@ -105,4 +105,58 @@ public class Tk2dTests
 		Assert.True(door.collider.enabled);
 		Assert.Empty(Engine.exceptions);
 	}
+
+	[Fact]
+	public void BothSwitchesOfADoubleDoorHearItOpenAndAreFreeAgain()
+	{
+		DoorScript door = null;
+		SwitchAction2[] actions = new SwitchAction2[2];
+		Engine.Build(() =>
+		{
+			TestScene.Stats();
+			TestScene.Ground(40f);
+			TestScene.Hero(0f, "idleHatless", "runHatless");
+			TestScene.MainCamera();
+			new GameObject("LevelManager") { tag = "LevelManager" }.AddComponent<LevelManager>();
+
+			// The double door at 12: its frame shows how many of its two switches are pulled.
+			GameObject go = new GameObject("Door");
+			go.transform.position = new Vector3(12f, 2f, 0f);
+			go.AddComponent<BoxCollider>().size = new Vector3(1f, 4f, 1f);
+			tk2dSpriteCollectionData frames = TestScene.Part<tk2dSpriteCollectionData>(go.transform, "Sprite0");
+			frames.spriteDefinitions = new[] { new tk2dSpriteDefinition { name = "GEN3_DOORFRAME_01" }, new tk2dSpriteDefinition { name = "GEN3_DOORFRAME_02" }, new tk2dSpriteDefinition { name = "GEN3_DOORFRAME_04" } };
+			frames.gameObject.AddComponent<tk2dSprite>().SetSprite(frames, 1);
+			AnimatedSprite(TestScene.Part<Transform>(go.transform, "DoorSprite").gameObject, Once("GateClose", 4), Once("GateOpen", 6));
+			door = go.AddComponent<DoorScript>();
+			door.doubleSwitch = true;
+
+			// Its two switches, invisible pads the hero runs over (at 3 and 4), each with an action opening it.
+			for (int i = 0; i < 2; i++)
+			{
+				GameObject pad = new GameObject("Pad" + i);
+				pad.transform.position = new Vector3(3f + i, 1f, 0f);
+				pad.AddComponent<BoxCollider>().isTrigger = true;
+				Switch pull = pad.AddComponent<Switch>();
+				pull.ActivatedOnMovement = true;
+				pull.switchEra = Switch.SwitchType.InvisibleSwitch;
+				actions[i] = TestScene.Part<SwitchAction2>(pad.transform, "Action");
+				actions[i].type = SwitchAction2.SwitchType.openDoor;
+				actions[i].MovedObjects.Add(go.transform);
+			}
+		});
+		Engine.RunSeconds(1.1f);
+		Input.Hold(KeyCode.RightArrow, true);
+		Engine.RunSeconds(0.6f);
+		Input.Hold(KeyCode.RightArrow, false);
+		Engine.RunSeconds(0.5f);
+		Assert.True(door.open);
+		Assert.False(door.collider.enabled);
+		// Each switch has the door's answer and is done, ready for its next pull.
+		foreach (SwitchAction2 action in actions)
+		{
+			Assert.True(action.doorOpen);
+			Assert.False(action.IsInAction());
+		}
+		Assert.Empty(Engine.exceptions);
+	}
 }

@@ -307,6 +307,36 @@ public class JobTestsA
 	}
 
 	[Fact]
+	public void TwoPartnerSwitchesWhoseActionTurnsByItselfKeepItGoing()
+	{
+		Transform block = null;
+		Engine.Build(delegate
+		{
+			Stats();
+			Ground(40f);
+			Hero(0f);
+			new GameObject("LevelManager") { tag = "LevelManager" }.AddComponent<LevelManager>();
+			// Two switches, each the other's partner; the first one's action moves a block 2 right and back,
+			// 0.5 s each way, turning with no press.
+			Switch first = new GameObject("Switch A").AddComponent<Switch>();
+			Switch second = new GameObject("Switch B").AddComponent<Switch>();
+			first.gameObject.AddComponent<BoxCollider>().isTrigger = second.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+			first.partnerSwitches.Add(second);
+			second.partnerSwitches.Add(first);
+			SwitchAction2 moves = Part<SwitchAction2>(first.transform, "Action");
+			moves.type = SwitchAction2.SwitchType.move;
+			moves.IsContinuous = moves.fwd = true;
+			moves.MoveBy = new Vector3(2f, 0f, 0f);
+			moves.MovementTimeFwd = moves.MovementTimeBkwd = 0.5f;
+			block = new GameObject("Block").transform;
+			moves.MovedObjects.Add(block);
+		});
+		Engine.RunSeconds(1.2f);   // out, back, and 0.2 s out again
+		Assert.InRange(block.position.x, 0.7f, 0.9f);
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
 	public void ARecordedCloneRunIsReplayedToTheSameEndPoint()
 	{
 		GameObject clone = null;

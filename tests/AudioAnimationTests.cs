@@ -97,6 +97,43 @@ public class AudioAnimationTests
 	}
 
 	[Fact]
+	public void ASoundOutOfRangeOfAParentThatIsThenDestroyedLeavesLaterSoundsPlaying()
+	{
+		new GameObject("Hero").tag = "Player";
+		AudioClip jingle = AudioClip.Create("SFX_Jingle", 44100, 1, 44100, false);
+		GameObject manager = AudioManagerWith(jingle, AudioClip.Create("SFX_DoorOpen", 22050, 1, 44100, false));
+		Engine.Frame();
+
+		// Too far from the hero to be heard: nothing plays, and the player taken for it stays in the pool.
+		GameObject far = new GameObject("Far");
+		far.transform.position = new Vector3(100f, 0f, 0f);
+		Assert.False(LevelAudioManager.Play(jingle, Vector3.zero, far.transform));
+		Object.Destroy(far);
+		Engine.Frame();
+
+		Assert.True(LevelAudioManager.Play("DoorOpen"));
+		Assert.Equal("SFX_DoorOpen", Playing(manager).clip.name);
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
+	public void ASoundTakingTheOldestLoopsPlayerIsNotStoppedWhenThatLoopIsDeleted()
+	{
+		GameObject manager = AudioManagerWith(AudioClip.Create("SFX_Hum", 44100, 1, 44100, false), AudioClip.Create("SFX_DoorOpen", 88200, 1, 44100, false));
+		Engine.Frame();
+
+		// Every player of the pool is busy with a loop, so the door sound takes the first loop's player.
+		for (int i = 0; i < 28; i++) Assert.Equal(i, LevelAudioManager.PlayLoop("Hum"));
+		Assert.True(LevelAudioManager.Play("DoorOpen"));
+		Engine.Frame();
+		LevelAudioManager.Delete(0);
+		Engine.RunSeconds(0.5f);
+
+		Assert.Contains(manager.GetComponentsInChildren<AudioSource>(), s => s.isPlaying && s.clip != null && s.clip.name == "SFX_DoorOpen");
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
 	public void ChangeStatePlaysThePopOutThenTheNewPosesPopIn()
 	{
 		CGullTemple temple;

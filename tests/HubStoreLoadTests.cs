@@ -207,10 +207,10 @@ public class HubStoreLoadTests : System.IDisposable
 			wheel.cinematic = new GameObject("Cinematic").AddComponent<CinematicManager>();
 			wheel.flowerInput = Part<Transform>(terminal.transform, "Flower");
 			Part<tk2dTextMesh>(wheel.flowerInput, "Name");
-			for (int i = 1; i <= 3; i++)
+			for (int i = 1; i <= 8; i++)
 			{
 				Part<Transform>(wheel.flowerInput, "Segment " + i);
-				wheel.wheelSegments.Add(new NameInput.InputWheelSegment { positionOnWheel = i, downInput = "A", upInput = "L" });
+				wheel.wheelSegments.Add(new NameInput.InputWheelSegment { positionOnWheel = i, downInput = i < 8 ? "A" : "Z", upInput = "L" });
 			}
 		});
 		Engine.RunSeconds(1.2f);   // the hero lands in the trigger and its controls unlock
@@ -222,9 +222,15 @@ public class HubStoreLoadTests : System.IDisposable
 		Press(KeyCode.Space);
 		Press(KeyCode.E);
 		Input.Hold(KeyCode.RightArrow, false);
+		// Up+Left picks the eighth segment (the sector between left and up): Jump adds its down entry.
+		Input.Hold(KeyCode.UpArrow, true);
+		Input.Hold(KeyCode.LeftArrow, true);
+		Press(KeyCode.Space);
+		Input.Hold(KeyCode.UpArrow, false);
+		Input.Hold(KeyCode.LeftArrow, false);
 		Press(KeyCode.P);
 
-		Assert.Equal("AL", File.ReadAllText(Path.Combine("Challenge Room Winners", "AL.txt")));
+		Assert.Equal("ALZ", File.ReadAllText(Path.Combine("Challenge Room Winners", "ALZ.txt")));
 		Assert.Empty(Engine.exceptions);
 	}
 }

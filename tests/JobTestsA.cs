@@ -337,6 +337,41 @@ public class JobTestsA
 	}
 
 	[Fact]
+	public void AChallengeRoomExitDoorWithoutAPromptIsLeftWithInteract()
+	{
+		Engine.Build(delegate
+		{
+			Stats();
+			Interface ui = Hud();
+			ui.banner = Part<tk2dSlicedSprite>(ui.transform, "UICamera/Banner").transform;   // the exit takes the banner out
+			tk2dTextMesh bannerText = Part<tk2dTextMesh>(ui.banner, "Text");
+			bannerText.color = Color.clear;
+			Set(ui, "text", bannerText);
+			Fadebox();
+			Ground(20f);
+			Hero(0f);
+			MainCamera();
+
+			// An exit door (no "Button" prompt child) where the hero stands; Interact starts its exit.
+			GameObject exit = new GameObject("Challenge Room Exit");
+			exit.transform.position = new Vector3(0f, 1f, 0f);
+			exit.AddComponent<BoxCollider>().isTrigger = true;
+			Clips(Part<Transform>(exit.transform, "ChallengeRoomSprite").gameObject, "ChallengeRoomDoorUnlockSewer");
+			LoadNewLevel loader = exit.AddComponent<LoadNewLevel>();
+			loader.callSetupExternally = true;
+			loader.exitMethod = LoadNewLevel.ExitMethod.Door;
+			loader.leeway = 0.5f;
+			loader.nextLevel = LoadNewLevel.NextLevel.HUB;
+			exit.AddComponent<ChallengeRoomTrigger>().challengeRoomExitDoor = true;
+		});
+		Engine.RunSeconds(1.1f);
+
+		Press(KeyCode.E);
+		Assert.Equal(FadeboxScript.FadeboxState.fadingGameOut, FadeboxScript.fadebox.fadeboxState);
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
 	public void ARecordedCloneRunIsReplayedToTheSameEndPoint()
 	{
 		GameObject clone = null;

@@ -314,6 +314,7 @@ public class JobTestsB : System.IDisposable
 		MuralSymbolDispenser dispenser = null;
 		Transform totem = null, door = null;
 		GoldPlate plate = null;
+		MuralDoor muralDoor = null;
 		Engine.Build(delegate
 		{
 			// Back from the level whose eighth gem completed plate 1.
@@ -345,6 +346,15 @@ public class JobTestsB : System.IDisposable
 			dispenser.energyLine.ppm = 32f;
 			dispenser.energyLine.addPixelAtLocation.Add(Vector2.zero);
 			dispenser.energyLine.addPixelOnFrame.Add(0);
+			// A spark where the line starts, after (sorted first) a trigger the recording never reached.
+			dispenser.energyLine.spawnedParticleEffect = Engine.NewPrefab("Spark");
+			dispenser.energyLine.particlePixelTriggers.AddRange(new[] { Vector2.one, Vector2.zero });
+			dispenser.energyLine.particleTriggeredFrame.AddRange(new[] { -1, 0 });
+
+			// The mural's door, shut (its collider off) while any dispenser waits for a plate.
+			muralDoor = new GameObject("Mural Door").AddComponent<MuralDoor>();
+			muralDoor.gameObject.AddComponent<BoxCollider>();
+			muralDoor.dispensers.Add(dispenser);
 
 			GameObject doorway = new GameObject("Mural Room Door");
 			doorway.tag = "MuralRoomDoor";
@@ -378,13 +388,17 @@ public class JobTestsB : System.IDisposable
 		Assert.True(dispenser.transform.Find("Animation").animation.IsPlaying("Waiting"));
 		Assert.Equal(0f, totem.position.y);
 		Assert.False(door.collider.enabled);
+		Assert.False(muralDoor.collider.enabled);
 
 		Input.Press(KeyCode.E);
-		Engine.RunSeconds(8f);
+		Engine.RunSeconds(2f);
+		Assert.NotNull(GameObject.Find("Spark(Clone)"));
+		Engine.RunSeconds(6f);
 		Assert.True(GameStats.stats.save.CheckSolve("Dispenser1"));
 		Assert.Equal(2.25f, totem.position.y, 3);
 		Assert.Equal(3.5f, door.position.y, 3);
 		Assert.True(door.collider.enabled);
+		Assert.True(muralDoor.collider.enabled);
 		Assert.Empty(Engine.exceptions);
 	}
 }

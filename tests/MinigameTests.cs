@@ -124,4 +124,27 @@ public class MinigameTests
 		Assert.Same(mainCam, Camera.main);
 		Assert.Empty(Engine.exceptions);
 	}
+
+	[Fact]
+	public void AWhackedMushroomDucksAndHidesItsPrompt()
+	{
+		tk2dSpriteAnimator button = null, mushroomButton = null;
+		Engine.Build(delegate
+		{
+			GameObject game = Level("WhackAMushroom");
+			game.AddComponent<WhackAMushroomManager>().button = button = Animator(Child(game, "Button"));
+			GameObject mushroom = Child(game, "Mushroom");
+			Child(mushroom, "Model").AddComponent<SmoothMoves.BoneAnimation>();
+			mushroomButton = Animator(Child(mushroom, "Button"));
+			mushroom.AddComponent<WhackAMushroom>();
+		});
+		WalkInAndInteract(button);
+
+		// The game ducks the mushroom; it pops up within eleven seconds and shows its prompt, and a whack ducks it.
+		for (int i = 0; i < 60 * 12 && !mushroomButton.renderer.enabled; i++) Engine.Frame();
+		Assert.True(mushroomButton.renderer.enabled);
+		Press(KeyCode.E);
+		Assert.False(mushroomButton.renderer.enabled);
+		Assert.Empty(Engine.exceptions);
+	}
 }

@@ -292,35 +292,35 @@ public class Interface : MonoBehaviour
 		leftEndTrans = leftEnd.transform;
 		GameStats.stats.UI = this;
 		overallCoinCount = GameStats.stats.save.coins;
-		uiCamera = base.transform.FindChild("UICamera").GetComponent<tk2dCamera>();
+		uiCamera = transform.FindChild("UICamera").GetComponent<tk2dCamera>();
 		uiCamera.UpdateCameraMatrix();
 		// Shifts the UI camera so its origin sits at the bottom-left of the screen. The division
 		// is integer, so 1920 px gives 960/64 = 15 units and 1366 px gives 683/64 = 10, which
 		// drops the fraction.
 		uiCamera.transform.localPosition = new Vector3(-Screen.width / 2 / 64, -Screen.height / 2 / 64, -10f);
-		coinSprite = base.transform.FindChild("UICamera/Anchor (UpperRight)/Coins/Coin Sprite").GetComponent<tk2dSprite>();
-		coinCountText = base.transform.FindChild("UICamera/Anchor (UpperRight)/Coins/Coin Text").GetComponent<tk2dTextMesh>();
+		coinSprite = transform.FindChild("UICamera/Anchor (UpperRight)/Coins/Coin Sprite").GetComponent<tk2dSprite>();
+		coinCountText = transform.FindChild("UICamera/Anchor (UpperRight)/Coins/Coin Text").GetComponent<tk2dTextMesh>();
 		coinCountText.color = new Color(1f, 1f, 1f, 0f);
 		coinCountText.text = overallCoinCount.ToString();
 		coinCountText.Commit();
-		newlyCollectedCoinsText = base.transform.FindChild("UICamera/Anchor (UpperRight)/EndTab/Newly Collected Coin Text").GetComponent<tk2dTextMesh>();
+		newlyCollectedCoinsText = transform.FindChild("UICamera/Anchor (UpperRight)/EndTab/Newly Collected Coin Text").GetComponent<tk2dTextMesh>();
 		newlyCollectedCoinsText.color = new Color(1f, 1f, 1f, 0f);
 		newlyCollectedCoinsText.Commit();
-		GameObject gameObject = GameObject.FindGameObjectWithTag("Player");
-		if ((bool)gameObject)
+		GameObject player = GameObject.FindGameObjectWithTag("Player");
+		if (player)
 		{
-			playerMechanics = gameObject.GetComponent<PlayerMechanics>();
-			if ((bool)playerMechanics)
+			playerMechanics = player.GetComponent<PlayerMechanics>();
+			if (playerMechanics)
 			{
 				playerCont = playerMechanics.GetComponent<PlayerController>();
 			}
 		}
-		finalGemAnim = base.transform.FindChild("UICamera/Anchor (MiddleCenter)/FinalGem").animation;
-		Transform transform = base.transform.FindChild("UICamera/Anchor (MiddleCenterY+60)/Banner/TextMesh");
-		if ((bool)transform && !Application.loadedLevelName.Contains("Demo"))
+		finalGemAnim = transform.FindChild("UICamera/Anchor (MiddleCenter)/FinalGem").animation;
+		Transform bannerText = transform.FindChild("UICamera/Anchor (MiddleCenterY+60)/Banner/TextMesh");
+		if (bannerText && !Application.loadedLevelName.Contains("Demo"))
 		{
 			string levelDisplayName = GameStats.stats.GetLevelDisplayName(Application.loadedLevelName);
-			transform.GetComponent<tk2dTextMesh>().text = levelDisplayName;
+			bannerText.GetComponent<tk2dTextMesh>().text = levelDisplayName;
 		}
 		FormatGems();
 		if (!Camera.main)
@@ -334,7 +334,7 @@ public class Interface : MonoBehaviour
 		string name = Application.loadedLevelName;
 		if (name.Contains("Core") && GameStats.stats.save.CheckSolve(name + "Intro"))
 		{
-			Animation animation = base.transform.FindChild("UICamera").animation;
+			Animation animation = transform.FindChild("UICamera").animation;
 			animation["LevelNameIntro"].normalizedSpeed = 0.34f;
 			animation.Play("LevelNameIntro");
 		}
@@ -346,31 +346,31 @@ public class Interface : MonoBehaviour
 	/// </summary>
 	public void FormatGems()
 	{
-		string text = Application.loadedLevelName;
+		string levelName = Application.loadedLevelName;
 		gems = new tk2dSprite[8];
 		for (int i = 0; i < gems.Length; i++)
 		{
 			gems[i] = gemHolderSprite.transform.FindChild("ChipSprite" + (i + 1)).GetComponent<tk2dSprite>();
 		}
-		switch (text)
+		switch (levelName)
 		{
 		case "Gen1Core1":
-			GemsToColour(GameStats.stats.GetGemColorFromLevelName(text), "Yellow");
+			GemsToColour(GameStats.stats.GetGemColorFromLevelName(levelName), "Yellow");
 			break;
 		case "Gen1Core2":
-			GemsToColour(GameStats.stats.GetGemColorFromLevelName(text), "Green");
+			GemsToColour(GameStats.stats.GetGemColorFromLevelName(levelName), "Green");
 			break;
 		case "Gen2Core1":
-			GemsToColour(GameStats.stats.GetGemColorFromLevelName(text), "Red");
+			GemsToColour(GameStats.stats.GetGemColorFromLevelName(levelName), "Red");
 			break;
 		case "Gen2Core2":
-			GemsToColour(GameStats.stats.GetGemColorFromLevelName(text), "Blue");
+			GemsToColour(GameStats.stats.GetGemColorFromLevelName(levelName), "Blue");
 			break;
 		case "Gen3Core1":
-			GemsToColour(GameStats.stats.GetGemColorFromLevelName(text), "Orange");
+			GemsToColour(GameStats.stats.GetGemColorFromLevelName(levelName), "Orange");
 			break;
 		case "Gen3Core2":
-			GemsToColour(GameStats.stats.GetGemColorFromLevelName(text), "Purple");
+			GemsToColour(GameStats.stats.GetGemColorFromLevelName(levelName), "Purple");
 			break;
 		case "Gen1Chal1":
 		case "Gen1Chal2":
@@ -380,7 +380,7 @@ public class Interface : MonoBehaviour
 		case "Gen3Chal2":
 		case "Gen1Chal3":
 		case "Gen3Chal5":
-			GemsToColour(GameStats.stats.GetGemColorFromLevelName(text), "Cyan");
+			GemsToColour(GameStats.stats.GetGemColorFromLevelName(levelName), "Cyan");
 			break;
 		case "Gen1Chal4":
 		case "Gen2Chal3":
@@ -390,7 +390,7 @@ public class Interface : MonoBehaviour
 		case "Gen2Chal5":
 		case "Gen3Chal4":
 		case "Gen4Core2":
-			GemsToColour(GameStats.stats.GetGemColorFromLevelName(text), "Magenta");
+			GemsToColour(GameStats.stats.GetGemColorFromLevelName(levelName), "Magenta");
 			break;
 		}
 	}
@@ -943,12 +943,12 @@ public class Interface : MonoBehaviour
 	{
 		bannerButton1Anim = newLayout.anim;
 		bannerButton2Anim = newLayout.alternateAnim;
-		if ((bool)button && newLayout.anim != string.Empty)
+		if (button && newLayout.anim != string.Empty)
 		{
 			button.Play(GameInputManager.GetButtonName(newLayout.anim, false, false));
-			if (newLayout.alternateAnim != string.Empty && (bool)button2)
+			if (newLayout.alternateAnim != string.Empty && button2)
 			{
-				if ((bool)symbol)
+				if (symbol)
 				{
 					symbol.text = newLayout.symbol;
 				}
@@ -978,69 +978,69 @@ public class Interface : MonoBehaviour
 			questIcon.Sprite.color = Color.clear;
 			questIcon.Stop();
 		}
-		if ((bool)text)
+		if (text)
 		{
 			text.text = newLayout.words;
 			text.Commit();
 			text.transform.localPosition = new Vector3(0f, text.transform.localPosition.y, text.transform.localPosition.z);
 		}
-		Vector3 vector = Vector3.zero;
-		int num = 1;
-		Transform transform = button.transform;
-		Transform transform2 = button2.transform;
+		Vector3 centreOffset = Vector3.zero;
+		int placedCount = 1;
+		Transform buttonTransform = button.transform;
+		Transform button2Transform = button2.transform;
 		if (newLayout.alternateAnim != string.Empty)
 		{
-			transform.position = text.renderer.bounds.center - new Vector3(text.renderer.bounds.extents.x + button.renderer.bounds.extents.x + 0.375f, 0f, 0f);
-			transform2.position = text.renderer.bounds.center - new Vector3(text.renderer.bounds.extents.x + button2.renderer.bounds.extents.x + 2f, 0f, 0f);
+			buttonTransform.position = text.renderer.bounds.center - new Vector3(text.renderer.bounds.extents.x + button.renderer.bounds.extents.x + 0.375f, 0f, 0f);
+			button2Transform.position = text.renderer.bounds.center - new Vector3(text.renderer.bounds.extents.x + button2.renderer.bounds.extents.x + 2f, 0f, 0f);
 			symbol.transform.position = text.renderer.bounds.center - new Vector3(text.renderer.bounds.extents.x + symbol.renderer.bounds.extents.x + 1.5f, 0f, 0f);
 			symbol.transform.localPosition = new Vector3(symbol.transform.localPosition.x, 0f, symbol.transform.localPosition.z);
-			transform.localPosition = new Vector3(transform.localPosition.x, 0f, transform.localPosition.z);
-			transform2.localPosition = new Vector3(transform2.localPosition.x, 0f, transform2.localPosition.z);
+			buttonTransform.localPosition = new Vector3(buttonTransform.localPosition.x, 0f, buttonTransform.localPosition.z);
+			button2Transform.localPosition = new Vector3(button2Transform.localPosition.x, 0f, button2Transform.localPosition.z);
 			// 0.015625 is 1/64, one UI pixel at 64 pixels per unit. Subtracting the remainder
 			// snaps the icon to the pixel grid so it doesn't render blurred.
-			transform.position -= new Vector3(transform.position.x % 0.015625f, transform.position.y % 0.015625f, 0f);
-			transform2.position -= new Vector3(transform2.position.x % 0.015625f, transform2.position.y % 0.015625f, 0f);
-			vector += transform2.localPosition - new Vector3(0.5f, 0f);
-			num++;
+			buttonTransform.position -= new Vector3(buttonTransform.position.x % 0.015625f, buttonTransform.position.y % 0.015625f, 0f);
+			button2Transform.position -= new Vector3(button2Transform.position.x % 0.015625f, button2Transform.position.y % 0.015625f, 0f);
+			centreOffset += button2Transform.localPosition - new Vector3(0.5f, 0f);
+			placedCount++;
 		}
 		else if (newLayout.anim != string.Empty)
 		{
-			transform.position = text.renderer.bounds.center - new Vector3(text.renderer.bounds.extents.x + button.renderer.bounds.extents.x + 0.375f, 0f, 0f);
-			transform.localPosition = new Vector3(transform.localPosition.x, 0f, transform.localPosition.z);
-			transform.position -= new Vector3(transform.position.x % 0.015625f, transform.position.y % 0.015625f, 0f);
-			vector += transform.localPosition - new Vector3(0.5f, 0f);
-			num++;
+			buttonTransform.position = text.renderer.bounds.center - new Vector3(text.renderer.bounds.extents.x + button.renderer.bounds.extents.x + 0.375f, 0f, 0f);
+			buttonTransform.localPosition = new Vector3(buttonTransform.localPosition.x, 0f, buttonTransform.localPosition.z);
+			buttonTransform.position -= new Vector3(buttonTransform.position.x % 0.015625f, buttonTransform.position.y % 0.015625f, 0f);
+			centreOffset += buttonTransform.localPosition - new Vector3(0.5f, 0f);
+			placedCount++;
 		}
 		if (newLayout.quest)
 		{
 			questIcon.transform.position = text.renderer.bounds.center + new Vector3(text.renderer.bounds.extents.x + questIcon.renderer.bounds.extents.x + 0.375f, 0f, 0f);
-			vector += questIcon.transform.localPosition;
-			num++;
+			centreOffset += questIcon.transform.localPosition;
+			placedCount++;
 		}
-		if (num > 1)
+		if (placedCount > 1)
 		{
 			if (newLayout.quest)
 			{
-				vector += text.renderer.bounds.center - banner.transform.position;
+				centreOffset += text.renderer.bounds.center - banner.transform.position;
 			}
 			else
 			{
-				vector += text.renderer.bounds.center + text.renderer.bounds.extents - banner.transform.position;
+				centreOffset += text.renderer.bounds.center + text.renderer.bounds.extents - banner.transform.position;
 			}
 		}
 		else
 		{
-			vector = text.renderer.bounds.center - banner.transform.position;
+			centreOffset = text.renderer.bounds.center - banner.transform.position;
 		}
-		// num counts the text plus each placed icon, so the summed offset becomes a mean. With no
-		// icons, num is 1 and the text alone is centred.
-		vector = new Vector3(vector.x / (float)num, 0f, 0f);
+		// placedCount counts the text plus each placed icon, so the summed offset becomes a mean.
+		// With no icons, placedCount is 1 and the text alone is centred.
+		centreOffset = new Vector3(centreOffset.x / placedCount, 0f, 0f);
 		for (int i = 0; i < banner.childCount; i++)
 		{
 			Transform child = banner.GetChild(i);
-			child.localPosition -= vector;
-			float num2 = vector.x % 0.015625f;
-			child.localPosition -= new Vector3(num2, 0f, 0f);
+			child.localPosition -= centreOffset;
+			float pixelRemainder = centreOffset.x % 0.015625f;
+			child.localPosition -= new Vector3(pixelRemainder, 0f, 0f);
 		}
 	}
 
@@ -1092,69 +1092,69 @@ public class Interface : MonoBehaviour
 	private void ChatBoxAppear()
 	{
 		chatBoxDisplayed = true;
-		Vector3 vector = Vector3.zero;
-		GameObject gameObject = GameObject.FindGameObjectWithTag("Player");
-		Vector3 zero = Vector3.zero;
-		if ((bool)gameObject)
+		Vector3 boxPosition = Vector3.zero;
+		GameObject player = GameObject.FindGameObjectWithTag("Player");
+		Vector3 playerPosition = Vector3.zero;
+		if (player)
 		{
-			zero = gameObject.transform.position;
+			playerPosition = player.transform.position;
 		}
-		tk2dSlicedSprite component = chatBox.GetComponent<tk2dSlicedSprite>();
+		tk2dSlicedSprite chatBoxSprite = chatBox.GetComponent<tk2dSlicedSprite>();
 		if (lastTalker != null)
 		{
 			// A nonzero setChatboxPosition means the caller used the faceRight overload and fixed
 			// the position. Zero means automatic placement.
 			if (setChatboxPosition != Vector2.zero)
 			{
-				vector = WorldToUIPixels(lastTalker, setChatboxPosition.AsVector3())[0];
-				component.scale = new Vector2((!chatBoxManualFaceRight) ? (-1) : 1, 1f);
-				float num = targetChatBoxHeight / 2f / 64f;
-				if (component.scale.x == -1f)
+				boxPosition = WorldToUIPixels(lastTalker, setChatboxPosition.AsVector3())[0];
+				chatBoxSprite.scale = new Vector2((!chatBoxManualFaceRight) ? (-1) : 1, 1f);
+				float halfHeightUnits = targetChatBoxHeight / 2f / 64f;
+				if (chatBoxSprite.scale.x == -1f)
 				{
-					float num2 = targetChatBoxWidth / 64f;
-					chatTextMesh.transform.localPosition = new Vector3(0f - num2 + 1.328125f, num - 0.40625f, -1f);
-					nameTextMesh.transform.localPosition = new Vector3(0f - num2 + 1.25f, num - 0.125f, -1f);
+					float widthUnits = targetChatBoxWidth / 64f;
+					chatTextMesh.transform.localPosition = new Vector3(-widthUnits + 1.328125f, halfHeightUnits - 0.40625f, -1f);
+					nameTextMesh.transform.localPosition = new Vector3(-widthUnits + 1.25f, halfHeightUnits - 0.125f, -1f);
 				}
 				else
 				{
-					chatTextMesh.transform.localPosition = new Vector3(0.21875f, num - 0.40625f, -1f);
-					nameTextMesh.transform.localPosition = new Vector3(0.140625f, num - 0.125f, -1f);
+					chatTextMesh.transform.localPosition = new Vector3(0.21875f, halfHeightUnits - 0.40625f, -1f);
+					nameTextMesh.transform.localPosition = new Vector3(0.140625f, halfHeightUnits - 0.125f, -1f);
 				}
 				// Keeps the box 65 px inside the top and bottom edges. As the cinematic letterbox
 				// closes (lerpAmount 0 to 1), the margin grows by an eighth of the screen height
 				// so the box stays clear of the bars.
-				vector.y = Mathf.Clamp(vector.y, Mathf.Lerp(65f, (float)(65 + Screen.height / 8), CinematicLetterbox.lerpAmount), Mathf.Lerp((float)(Screen.height - 65), (float)(Screen.height - (65 + Screen.height / 8)), CinematicLetterbox.lerpAmount));
+				boxPosition.y = Mathf.Clamp(boxPosition.y, Mathf.Lerp(65f, 65 + Screen.height / 8, CinematicLetterbox.lerpAmount), Mathf.Lerp(Screen.height - 65, Screen.height - (65 + Screen.height / 8), CinematicLetterbox.lerpAmount));
 				// A left-opening box needs 450 px (the target width) to its left, and a
 				// right-opening one needs 450 px to its right.
-				vector.x = Mathf.Clamp(vector.x, (component.scale.x < 0f) ? 450 : 0, (component.scale.x < 0f) ? Screen.width : (Screen.width - 450));
+				boxPosition.x = Mathf.Clamp(boxPosition.x, (chatBoxSprite.scale.x < 0f) ? 450 : 0, (chatBoxSprite.scale.x < 0f) ? Screen.width : (Screen.width - 450));
 				// Screen pixels become UI-camera units by dividing by 64, then offset by the UI
 				// camera's shifted origin.
-				vector = new Vector3(vector.x / 64f + uiCamera.transform.localPosition.x, vector.y / 64f + uiCamera.transform.localPosition.y, 2f);
+				boxPosition = new Vector3(boxPosition.x / 64f + uiCamera.transform.localPosition.x, boxPosition.y / 64f + uiCamera.transform.localPosition.y, 2f);
 				// Snaps the final UI position down to whole 1/64-unit pixels. For example, x =
 				// 3.51 becomes 3.5.
-				Vector2 vector2 = new Vector2(vector.x % 0.015625f, vector.y % 0.015625f);
-				vector -= vector2.AsVector3();
+				Vector2 pixelRemainder = new Vector2(boxPosition.x % 0.015625f, boxPosition.y % 0.015625f);
+				boxPosition -= pixelRemainder.AsVector3();
 			}
 			else
 			{
-				float num3 = targetChatBoxHeight / 2f / 64f;
-				Vector3 vector3 = WorldToUIPixels(lastTalker, Vector3.zero)[0];
-				float num4 = 1f;
+				float halfHeightUnits = targetChatBoxHeight / 2f / 64f;
+				Vector3 talkerPixels = WorldToUIPixels(lastTalker, Vector3.zero)[0];
+				float facing = 1f;
 				// A talker on the right half of the UI gets a box that opens leftward (scale.x =
 				// -1). A talker on the left gets one that opens rightward.
-				if (vector3.x > uiCamera.TargetResolution.x / 2f)
+				if (talkerPixels.x > uiCamera.TargetResolution.x / 2f)
 				{
-					num4 *= -1f;
+					facing *= -1f;
 				}
-				chatBoxOffset.x *= num4;
-				Vector3 vector4 = zero - (lastTalker.position + chatBoxOffset.AsVector3());
-				float num5 = 0f;
-				if ((bool)Camera.main)
+				chatBoxOffset.x *= facing;
+				Vector3 playerOffset = playerPosition - (lastTalker.position + chatBoxOffset.AsVector3());
+				float worldToUIScale = 0f;
+				if (Camera.main)
 				{
 					// Converts world units to UI units. It is UI height in units over the world
 					// height seen by the camera. For example, a 720 px target gives 11.25, and
 					// orthographic size 5 gives 11.25/10 = 1.125.
-					num5 = uiCamera.TargetResolution.y / 64f / (Camera.main.orthographicSize * 2f);
+					worldToUIScale = uiCamera.TargetResolution.y / 64f / (Camera.main.orthographicSize * 2f);
 				}
 				else
 				{
@@ -1166,115 +1166,114 @@ public class Interface : MonoBehaviour
 					{
 						if (camList[i].ContainedInView(lastTalker))
 						{
-							num5 = uiCamera.TargetResolution.y / 64f / (camList[i].orthographicSize * 2f);
+							worldToUIScale = uiCamera.TargetResolution.y / 64f / (camList[i].orthographicSize * 2f);
 							break;
 						}
 					}
 				}
-				vector4 *= num5;
-				float num6 = 2f * num5;
-				float num7 = 0f;
+				playerOffset *= worldToUIScale;
+				float margin = 2f * worldToUIScale;
+				float verticalShift = 0f;
 				// Moves the box vertically only when it would cover the player. That means the
 				// player is within the box width on the side the box opens (or within half a unit
 				// horizontally), and vertically within half the box height plus a 2-world-unit
 				// margin.
-				if (Mathf.Abs(vector4.x) < targetChatBoxWidth / 64f && (Mathf.Sign(vector4.x) == Mathf.Sign(num4) || Mathf.Abs(vector4.x) < 0.5f) && Mathf.Abs(vector4.y) < num3 + num6)
+				if (Mathf.Abs(playerOffset.x) < targetChatBoxWidth / 64f && (Mathf.Sign(playerOffset.x) == Mathf.Sign(facing) || Mathf.Abs(playerOffset.x) < 0.5f) && Mathf.Abs(playerOffset.y) < halfHeightUnits + margin)
 				{
-					num7 = Mathf.Abs(vector4.y) + num3;
+					verticalShift = Mathf.Abs(playerOffset.y) + halfHeightUnits;
 					// A talker in the upper half pushes the box down. One in the lower half pushes
 					// it up, with the extra margin added only on that side.
-					if (vector3.y > uiCamera.TargetResolution.y / 2f)
+					if (talkerPixels.y > uiCamera.TargetResolution.y / 2f)
 					{
-						num7 *= -1f;
+						verticalShift *= -1f;
 					}
 					else
 					{
-						num7 += num6;
+						verticalShift += margin;
 					}
-					// The shift was computed in UI units, so it is divided by num5 to turn it back
-					// into the world offset used by WorldToUIPixels.
-					chatBoxOffset.y += num7 / num5;
+					// The shift was computed in UI units, so it is divided by worldToUIScale to turn it
+					// back into the world offset used by WorldToUIPixels.
+					chatBoxOffset.y += verticalShift / worldToUIScale;
 				}
-				vector = WorldToUIPixels(lastTalker, chatBoxOffset.AsVector3())[0];
-				component.scale = new Vector2(num4, 1f);
-				if (component.scale.x > 0f)
+				boxPosition = WorldToUIPixels(lastTalker, chatBoxOffset.AsVector3())[0];
+				chatBoxSprite.scale = new Vector2(facing, 1f);
+				if (chatBoxSprite.scale.x > 0f)
 				{
-					if (vector.x < 0f)
+					if (boxPosition.x < 0f)
 					{
-						vector.x = 0f;
+						boxPosition.x = 0f;
 					}
 				}
-				else if (vector.x > (float)Screen.width)
+				else if (boxPosition.x > Screen.width)
 				{
-					vector.x = Screen.width;
+					boxPosition.x = Screen.width;
 				}
-				if (vector.y - targetChatBoxHeight / 2f < 0f)
+				if (boxPosition.y - targetChatBoxHeight / 2f < 0f)
 				{
-					vector.y = (float)(Screen.height / 8) + targetChatBoxHeight / 2f;
+					boxPosition.y = Screen.height / 8 + targetChatBoxHeight / 2f;
 				}
-				else if (vector.y + targetChatBoxHeight / 2f > (float)Screen.height)
+				else if (boxPosition.y + targetChatBoxHeight / 2f > Screen.height)
 				{
-					vector.y = (float)Screen.height - ((float)(Screen.height / 8) + targetChatBoxHeight / 2f);
+					boxPosition.y = Screen.height - (Screen.height / 8 + targetChatBoxHeight / 2f);
 				}
-				if (component.scale.x == -1f)
+				if (chatBoxSprite.scale.x == -1f)
 				{
-					float num8 = targetChatBoxWidth / 64f;
-					chatTextMesh.transform.localPosition = new Vector3(0f - num8 + 1.328125f, num3 - 0.40625f, -1f);
-					nameTextMesh.transform.localPosition = new Vector3(0f - num8 + 1.25f, num3 - 0.125f, -1f);
+					float widthUnits = targetChatBoxWidth / 64f;
+					chatTextMesh.transform.localPosition = new Vector3(-widthUnits + 1.328125f, halfHeightUnits - 0.40625f, -1f);
+					nameTextMesh.transform.localPosition = new Vector3(-widthUnits + 1.25f, halfHeightUnits - 0.125f, -1f);
 				}
 				else
 				{
-					chatTextMesh.transform.localPosition = new Vector3(0.21875f, num3 - 0.40625f, -1f);
-					nameTextMesh.transform.localPosition = new Vector3(0.140625f, num3 - 0.125f, -1f);
+					chatTextMesh.transform.localPosition = new Vector3(0.21875f, halfHeightUnits - 0.40625f, -1f);
+					nameTextMesh.transform.localPosition = new Vector3(0.140625f, halfHeightUnits - 0.125f, -1f);
 				}
-				vector = new Vector3(vector.x / 64f + uiCamera.transform.localPosition.x, vector.y / 64f + uiCamera.transform.localPosition.y, 2f);
-				Vector2 vector2 = new Vector2(vector.x % 0.015625f, vector.y % 0.015625f);
-				vector -= vector2.AsVector3();
+				boxPosition = new Vector3(boxPosition.x / 64f + uiCamera.transform.localPosition.x, boxPosition.y / 64f + uiCamera.transform.localPosition.y, 2f);
+				Vector2 pixelRemainder = new Vector2(boxPosition.x % 0.015625f, boxPosition.y % 0.015625f);
+				boxPosition -= pixelRemainder.AsVector3();
 			}
 		}
 		else if (setChatboxPosition != Vector2.zero)
 		{
-			component.scale = new Vector2((!chatBoxManualFaceRight) ? (-1) : 1, 1f);
-			float num9 = targetChatBoxHeight / 2f / 64f;
-			if (component.scale.x == -1f)
+			chatBoxSprite.scale = new Vector2((!chatBoxManualFaceRight) ? (-1) : 1, 1f);
+			float halfHeightUnits = targetChatBoxHeight / 2f / 64f;
+			if (chatBoxSprite.scale.x == -1f)
 			{
-				float num10 = targetChatBoxWidth / 64f;
-				chatTextMesh.transform.localPosition = new Vector3(0f - num10 + 1.328125f, num9 - 0.40625f, -1f);
-				nameTextMesh.transform.localPosition = new Vector3(0f - num10 + 1.25f, num9 - 0.125f, -1f);
+				float widthUnits = targetChatBoxWidth / 64f;
+				chatTextMesh.transform.localPosition = new Vector3(-widthUnits + 1.328125f, halfHeightUnits - 0.40625f, -1f);
+				nameTextMesh.transform.localPosition = new Vector3(-widthUnits + 1.25f, halfHeightUnits - 0.125f, -1f);
 			}
 			else
 			{
-				chatTextMesh.transform.localPosition = new Vector3(0.21875f, num9 - 0.40625f, -1f);
-				nameTextMesh.transform.localPosition = new Vector3(0.140625f, num9 - 0.125f, -1f);
+				chatTextMesh.transform.localPosition = new Vector3(0.21875f, halfHeightUnits - 0.40625f, -1f);
+				nameTextMesh.transform.localPosition = new Vector3(0.140625f, halfHeightUnits - 0.125f, -1f);
 			}
 			// With no talker, setChatboxPosition is a fraction of the screen. For example, (0.5,
 			// 0.5) on 1280x720 places the box 10 by 5.625 units from the UI origin.
-			vector = uiCamera.transform.localPosition + new Vector3(setChatboxPosition.x * (float)Screen.width / 64f, setChatboxPosition.y * (float)Screen.height / 64f, 2f);
-			Vector2 vector2 = new Vector2(vector.x % 0.015625f, vector.y % 0.015625f);
-			vector -= vector2.AsVector3();
+			boxPosition = uiCamera.transform.localPosition + new Vector3(setChatboxPosition.x * Screen.width / 64f, setChatboxPosition.y * Screen.height / 64f, 2f);
+			Vector2 pixelRemainder = new Vector2(boxPosition.x % 0.015625f, boxPosition.y % 0.015625f);
+			boxPosition -= pixelRemainder.AsVector3();
 		}
 		else
 		{
-			float num11 = targetChatBoxHeight / 2f / 64f;
-			float num12 = targetChatBoxWidth / 2f / 64f;
-			chatTextMesh.transform.localPosition = new Vector3(0f - num12 + 1.328125f, num11 - 0.40625f, -1f);
-			nameTextMesh.transform.localPosition = new Vector3(0f - num12 + 1.25f, num11 - 0.125f, -1f);
-			component.anchor = tk2dBaseSprite.Anchor.MiddleCenter;
-			component.scale = Vector3.one;
-			vector = new Vector3(0f, -11f, 0f);
-			vector += new Vector3(chatBoxOffset.x, chatBoxOffset.y, 0f);
+			float halfHeightUnits = targetChatBoxHeight / 2f / 64f;
+			float halfWidthUnits = targetChatBoxWidth / 2f / 64f;
+			chatTextMesh.transform.localPosition = new Vector3(-halfWidthUnits + 1.328125f, halfHeightUnits - 0.40625f, -1f);
+			nameTextMesh.transform.localPosition = new Vector3(-halfWidthUnits + 1.25f, halfHeightUnits - 0.125f, -1f);
+			chatBoxSprite.anchor = tk2dBaseSprite.Anchor.MiddleCenter;
+			chatBoxSprite.scale = Vector3.one;
+			boxPosition = new Vector3(0f, -11f, 0f);
+			boxPosition += new Vector3(chatBoxOffset.x, chatBoxOffset.y, 0f);
 		}
-		tk2dSlicedSprite component2 = chatBox.GetComponent<tk2dSlicedSprite>();
 		// Restarts the grow animation from zero whenever the box isn't already at full size. A box
 		// that is already open keeps its lerp at 1, so being placed again doesn't animate it.
-		if (component2.dimensions.y != targetChatBoxHeight || component2.dimensions.x != targetChatBoxWidth)
+		if (chatBoxSprite.dimensions.y != targetChatBoxHeight || chatBoxSprite.dimensions.x != targetChatBoxWidth)
 		{
 			chatBoxAnimateLerp = 0f;
 		}
 		chatTextMesh.Commit();
 		nameTextMesh.Commit();
-		component.Build();
-		chatBox.localPosition = vector;
+		chatBoxSprite.Build();
+		chatBox.localPosition = boxPosition;
 		// Coroutines started by name can only be stopped by name. Both ChatBoxAnimate calls use
 		// the string form so the stop takes effect.
 		StopCoroutine("ChatBoxAnimate");
@@ -1291,91 +1290,89 @@ public class Interface : MonoBehaviour
 	public void UpdateChatBox(Transform newNPC)
 	{
 		lastTalker = newNPC;
-		Vector3 vector = Vector3.zero;
-		Vector2 vector2 = Vector3.zero;
-		Vector3[] array = WorldToUIPixels(lastTalker, chatBoxOffset.AsVector3(), Vector3.zero);
-		vector = array[0];
-		vector2 = array[1];
-		tk2dSlicedSprite component = chatBox.GetComponent<tk2dSlicedSprite>();
-		Vector2 vector3 = chatBoxOffset;
-		if (component.scale.x > 0f)
+		Vector3[] pixels = WorldToUIPixels(lastTalker, chatBoxOffset.AsVector3(), Vector3.zero);
+		Vector3 boxPosition = pixels[0];
+		Vector2 talkerPixels = pixels[1];
+		tk2dSlicedSprite chatBoxSprite = chatBox.GetComponent<tk2dSlicedSprite>();
+		Vector2 newOffset = chatBoxOffset;
+		if (chatBoxSprite.scale.x > 0f)
 		{
-			if (vector.x + component.dimensions.x > (float)Screen.width)
+			if (boxPosition.x + chatBoxSprite.dimensions.x > Screen.width)
 			{
-				vector.x = (float)Screen.width - component.dimensions.x;
-				if (vector.x < vector2.x)
+				boxPosition.x = Screen.width - chatBoxSprite.dimensions.x;
+				if (boxPosition.x < talkerPixels.x)
 				{
-					vector3.x *= -1f;
-					Vector2 vector4 = component.scale;
-					vector4.x *= -1f;
-					component.scale = vector4;
+					newOffset.x *= -1f;
+					Vector2 flippedScale = chatBoxSprite.scale;
+					flippedScale.x *= -1f;
+					chatBoxSprite.scale = flippedScale;
 				}
 			}
-			else if (vector.x < 0f)
+			else if (boxPosition.x < 0f)
 			{
-				vector.x = 0f;
+				boxPosition.x = 0f;
 			}
 		}
-		else if (vector.x > (float)Screen.width)
+		else if (boxPosition.x > Screen.width)
 		{
-			vector.x = Screen.width;
+			boxPosition.x = Screen.width;
 		}
-		else if (vector.x - component.dimensions.x < 0f)
+		else if (boxPosition.x - chatBoxSprite.dimensions.x < 0f)
 		{
-			vector.x = component.dimensions.x;
-			if (vector.x > vector2.x)
+			boxPosition.x = chatBoxSprite.dimensions.x;
+			if (boxPosition.x > talkerPixels.x)
 			{
-				vector3.x *= -1f;
-				Vector2 vector5 = component.scale;
-				vector5.x *= -1f;
-				component.scale = vector5;
+				newOffset.x *= -1f;
+				Vector2 flippedScale = chatBoxSprite.scale;
+				flippedScale.x *= -1f;
+				chatBoxSprite.scale = flippedScale;
 			}
 		}
-		if (vector.y + component.dimensions.y / 2f > (float)Screen.height)
+		if (boxPosition.y + chatBoxSprite.dimensions.y / 2f > Screen.height)
 		{
-			vector.y = (float)Screen.height - component.dimensions.y;
+			boxPosition.y = Screen.height - chatBoxSprite.dimensions.y;
 		}
-		else if (vector.y - component.dimensions.y / 2f < 0f)
+		else if (boxPosition.y - chatBoxSprite.dimensions.y / 2f < 0f)
 		{
-			vector.y = component.dimensions.y;
+			boxPosition.y = chatBoxSprite.dimensions.y;
 		}
-		chatBoxOffset = vector3;
-		float num = targetChatBoxHeight / 2f / 64f;
-		if (component.scale.x == -1f)
+		chatBoxOffset = newOffset;
+		float halfHeightUnits = targetChatBoxHeight / 2f / 64f;
+		if (chatBoxSprite.scale.x == -1f)
 		{
-			float num2 = targetChatBoxWidth / 64f;
-			chatTextMesh.transform.localPosition = new Vector3(0f - num2 + 1.328125f, num - 0.40625f, -1f);
-			nameTextMesh.transform.localPosition = new Vector3(0f - num2 + 1.25f, num - 0.125f, -1f);
-		}
-		else
-		{
-			chatTextMesh.transform.localPosition = new Vector3(0.21875f, num - 0.40625f, -1f);
-			nameTextMesh.transform.localPosition = new Vector3(0.140625f, num - 0.125f, -1f);
-		}
-		vector = new Vector3(vector.x / 64f + uiCamera.transform.localPosition.x, vector.y / 64f + uiCamera.transform.localPosition.y, 2f);
-		Vector2 vector6 = new Vector2(vector.x % 0.015625f, vector.y % 0.015625f);
-		if (vector6.x < 0.5f)
-		{
-			vector6.x *= -1f;
-			vector6.x *= 0f;
+			float widthUnits = targetChatBoxWidth / 64f;
+			chatTextMesh.transform.localPosition = new Vector3(-widthUnits + 1.328125f, halfHeightUnits - 0.40625f, -1f);
+			nameTextMesh.transform.localPosition = new Vector3(-widthUnits + 1.25f, halfHeightUnits - 0.125f, -1f);
 		}
 		else
 		{
-			vector6.x = 1f - vector6.x;
-			vector6.x *= 0f;
+			chatTextMesh.transform.localPosition = new Vector3(0.21875f, halfHeightUnits - 0.40625f, -1f);
+			nameTextMesh.transform.localPosition = new Vector3(0.140625f, halfHeightUnits - 0.125f, -1f);
 		}
-		if (vector6.y < 0.5f)
+		boxPosition = new Vector3(boxPosition.x / 64f + uiCamera.transform.localPosition.x, boxPosition.y / 64f + uiCamera.transform.localPosition.y, 2f);
+		Vector2 pixelRemainder = new Vector2(boxPosition.x % 0.015625f, boxPosition.y % 0.015625f);
+		if (pixelRemainder.x < 0.5f)
 		{
-			vector6.y *= -1f;
-			vector6.y *= 0f;
+			pixelRemainder.x *= -1f;
+			pixelRemainder.x *= 0f;
 		}
 		else
 		{
-			vector6.y = 1f - vector6.y;
-			vector6.y *= 0f;
+			pixelRemainder.x = 1f - pixelRemainder.x;
+			pixelRemainder.x *= 0f;
 		}
-		vector += vector6.AsVector3();
-		chatBox.localPosition = vector;
+		if (pixelRemainder.y < 0.5f)
+		{
+			pixelRemainder.y *= -1f;
+			pixelRemainder.y *= 0f;
+		}
+		else
+		{
+			pixelRemainder.y = 1f - pixelRemainder.y;
+			pixelRemainder.y *= 0f;
+		}
+		boxPosition += pixelRemainder.AsVector3();
+		chatBox.localPosition = boxPosition;
 	}
 
 	/// <summary>
@@ -1387,7 +1384,7 @@ public class Interface : MonoBehaviour
 	{
 		tk2dSlicedSprite chat = chatBox.GetComponent<tk2dSlicedSprite>();
 		tk2dSlicedSprite line = null;
-		if ((bool)chatBoxLine)
+		if (chatBoxLine)
 		{
 			line = chatBoxLine.GetComponent<tk2dSlicedSprite>();
 		}
@@ -1398,7 +1395,7 @@ public class Interface : MonoBehaviour
 			// be, and the line is stretched to reach it.
 			talkerLoc = WorldToUIPixels(lastTalker, Vector3.up * 2f)[0].y;
 			float sub = 0f;
-			if ((bool)chatBoxLine)
+			if (chatBoxLine)
 			{
 				sub = (chatBoxLine.localPosition.y + (chatBox.localPosition.y - uiCamera.transform.localPosition.y)) * 64f;
 			}
@@ -1423,7 +1420,7 @@ public class Interface : MonoBehaviour
 				{
 					line.dimensions = new Vector2(3f, Mathf.Lerp(line.dimensions.y, Mathf.Abs(Mathf.RoundToInt(talkerLoc - sub)), (chatBoxAnimateLerp - 0.625f) * 2.667f));
 				}
-				if ((bool)chatBoxLine)
+				if (chatBoxLine)
 				{
 					chatBoxLine.localPosition = new Vector3(Mathf.Sign(chat.scale.x) * -0.046785f, ((!(line.scale.y > 0f)) ? 0.046875f : (-0.015625f)) - (chat.dimensions.y - 88f) / 2f / 64f, 0f);
 				}
@@ -1485,29 +1482,29 @@ public class Interface : MonoBehaviour
 	public void YesButtonIn()
 	{
 		drawYes = true;
-		tk2dSlicedSprite component = chatBox.GetComponent<tk2dSlicedSprite>();
-		if (component.anchor == tk2dBaseSprite.Anchor.MiddleLeft)
+		tk2dSlicedSprite chatBoxSprite = chatBox.GetComponent<tk2dSlicedSprite>();
+		if (chatBoxSprite.anchor == tk2dBaseSprite.Anchor.MiddleLeft)
 		{
-			if (component.scale.x > 0f)
+			if (chatBoxSprite.scale.x > 0f)
 			{
-				float num = targetChatBoxWidth / 64f;
-				yesButton.localPosition = new Vector3(num - 0.25f, 0.40625f, -0.1f);
+				float widthUnits = targetChatBoxWidth / 64f;
+				yesButton.localPosition = new Vector3(widthUnits - 0.25f, 0.40625f, -0.1f);
 			}
 			else
 			{
-				float num2 = targetChatBoxWidth / 64f;
-				yesButton.localPosition = new Vector3(0f - num2 + 0.9f, 0.40625f, -0.1f);
+				float widthUnits = targetChatBoxWidth / 64f;
+				yesButton.localPosition = new Vector3(-widthUnits + 0.9f, 0.40625f, -0.1f);
 			}
 		}
-		else if (component.anchor == tk2dBaseSprite.Anchor.MiddleCenter)
+		else if (chatBoxSprite.anchor == tk2dBaseSprite.Anchor.MiddleCenter)
 		{
-			float num3 = targetChatBoxWidth / 2f / 64f;
-			yesButton.localPosition = new Vector3(num3 - 0.25f, 0.40625f, -0.1f);
+			float halfWidthUnits = targetChatBoxWidth / 2f / 64f;
+			yesButton.localPosition = new Vector3(halfWidthUnits - 0.25f, 0.40625f, -0.1f);
 		}
-		tk2dSprite component2 = yesButton.GetComponent<tk2dSprite>();
-		if ((bool)component2)
+		tk2dSprite yesSprite = yesButton.GetComponent<tk2dSprite>();
+		if (yesSprite)
 		{
-			component2.color = Color.white;
+			yesSprite.color = Color.white;
 		}
 	}
 
@@ -1515,10 +1512,10 @@ public class Interface : MonoBehaviour
 	{
 		drawYes = false;
 		yesButton.localPosition = new Vector3(4f, -30f, -0.1f);
-		tk2dSprite component = yesButton.GetComponent<tk2dSprite>();
-		if ((bool)component)
+		tk2dSprite yesSprite = yesButton.GetComponent<tk2dSprite>();
+		if (yesSprite)
 		{
-			component.color = Color.clear;
+			yesSprite.color = Color.clear;
 		}
 	}
 
@@ -1533,29 +1530,29 @@ public class Interface : MonoBehaviour
 			endButton.GetComponent<tk2dSpriteAnimator>().Play(GameInputManager.GetButtonName("Cancel", false, true));
 		}
 		showingEndButton = true;
-		tk2dSlicedSprite component = chatBox.GetComponent<tk2dSlicedSprite>();
-		if (component.anchor == tk2dBaseSprite.Anchor.MiddleLeft)
+		tk2dSlicedSprite chatBoxSprite = chatBox.GetComponent<tk2dSlicedSprite>();
+		if (chatBoxSprite.anchor == tk2dBaseSprite.Anchor.MiddleLeft)
 		{
-			if (component.scale.x > 0f)
+			if (chatBoxSprite.scale.x > 0f)
 			{
-				float num = targetChatBoxWidth / 64f;
-				endButton.localPosition = new Vector3(num - 0.25f, 0f, -0.1f);
+				float widthUnits = targetChatBoxWidth / 64f;
+				endButton.localPosition = new Vector3(widthUnits - 0.25f, 0f, -0.1f);
 			}
 			else
 			{
-				float num2 = targetChatBoxWidth / 64f;
-				endButton.localPosition = new Vector3(0f - num2 + 0.90625f, 0f, -0.1f);
+				float widthUnits = targetChatBoxWidth / 64f;
+				endButton.localPosition = new Vector3(-widthUnits + 0.90625f, 0f, -0.1f);
 			}
 		}
-		else if (component.anchor == tk2dBaseSprite.Anchor.MiddleCenter)
+		else if (chatBoxSprite.anchor == tk2dBaseSprite.Anchor.MiddleCenter)
 		{
-			float num3 = targetChatBoxWidth / 2f / 64f;
-			endButton.localPosition = new Vector3(num3 - 0.25f, 0f, -0.1f);
+			float halfWidthUnits = targetChatBoxWidth / 2f / 64f;
+			endButton.localPosition = new Vector3(halfWidthUnits - 0.25f, 0f, -0.1f);
 		}
-		tk2dSprite component2 = endButton.GetComponent<tk2dSprite>();
-		if ((bool)component2)
+		tk2dSprite endSprite = endButton.GetComponent<tk2dSprite>();
+		if (endSprite)
 		{
-			component2.color = Color.white;
+			endSprite.color = Color.white;
 		}
 	}
 
@@ -1563,10 +1560,10 @@ public class Interface : MonoBehaviour
 	{
 		endButton.localPosition = new Vector3(7.5f, -30f, -0.1f);
 		showingEndButton = false;
-		tk2dSprite component = endButton.GetComponent<tk2dSprite>();
-		if ((bool)component)
+		tk2dSprite endSprite = endButton.GetComponent<tk2dSprite>();
+		if (endSprite)
 		{
-			component.color = Color.clear;
+			endSprite.color = Color.clear;
 		}
 	}
 
@@ -1574,19 +1571,19 @@ public class Interface : MonoBehaviour
 	{
 		chipAsset.transform.localPosition = new Vector3(0f, 0f, 0f);
 		coinCountText.transform.localPosition = new Vector3(-21f, 10.1f, 0f);
-		tk2dSprite component = chipAsset.GetComponent<tk2dSprite>();
-		if ((bool)component)
+		tk2dSprite chipSprite = chipAsset.GetComponent<tk2dSprite>();
+		if (chipSprite)
 		{
-			component.color = Color.white;
+			chipSprite.color = Color.white;
 		}
-		if ((bool)coinSprite)
+		if (coinSprite)
 		{
 			coinSprite.color = Color.white;
 		}
-		tk2dSprite component2 = coinCountText.GetComponent<tk2dSprite>();
-		if ((bool)component2)
+		tk2dSprite coinTextSprite = coinCountText.GetComponent<tk2dSprite>();
+		if (coinTextSprite)
 		{
-			component2.color = Color.white;
+			coinTextSprite.color = Color.white;
 		}
 	}
 
@@ -1594,26 +1591,26 @@ public class Interface : MonoBehaviour
 	{
 		chipAsset.transform.localPosition = new Vector3(-32.5f, 12f, 0f);
 		coinCountText.transform.localPosition = new Vector3(-32.8f, 10.1f, 0f);
-		tk2dSprite component = chipAsset.GetComponent<tk2dSprite>();
-		if ((bool)component)
+		tk2dSprite chipSprite = chipAsset.GetComponent<tk2dSprite>();
+		if (chipSprite)
 		{
-			component.color = Color.clear;
+			chipSprite.color = Color.clear;
 		}
-		tk2dSprite component2 = coinSprite.GetComponent<tk2dSprite>();
-		if ((bool)component2)
+		tk2dSprite coinSpriteComponent = coinSprite.GetComponent<tk2dSprite>();
+		if (coinSpriteComponent)
 		{
-			component2.color = Color.clear;
+			coinSpriteComponent.color = Color.clear;
 		}
-		tk2dSprite component3 = coinCountText.GetComponent<tk2dSprite>();
-		if ((bool)component3)
+		tk2dSprite coinTextSprite = coinCountText.GetComponent<tk2dSprite>();
+		if (coinTextSprite)
 		{
-			component3.color = Color.clear;
+			coinTextSprite.color = Color.clear;
 		}
 	}
 
 	public void BlipOut()
 	{
-		if ((bool)blipOutSprite)
+		if (blipOutSprite)
 		{
 			blipOutSprite.gameObject.layer = 0;
 			StartCoroutine(BlipOutTime(0.25f));
@@ -1671,16 +1668,16 @@ public class Interface : MonoBehaviour
 
 	public void FinalGem(int plateNumber)
 	{
-		if ((bool)finalGemAnim)
+		if (finalGemAnim)
 		{
 			Fade(FadeboxScript.FadeboxState.fadingGameOut, 1f);
 			LevelAudioManager.FadeListenerFinalGem();
-			GameObject gameObject = GameObject.FindGameObjectWithTag("MapManager");
-			if ((bool)gameObject)
+			GameObject mapManager = GameObject.FindGameObjectWithTag("MapManager");
+			if (mapManager)
 			{
-				gameObject.GetComponent<MapManager>().ForceMapCloseOverride();
+				mapManager.GetComponent<MapManager>().ForceMapCloseOverride();
 			}
-			if ((bool)playerMechanics)
+			if (playerMechanics)
 			{
 				playerMechanics.FinalGemHatBack();
 			}
@@ -1722,21 +1719,21 @@ public class Interface : MonoBehaviour
 	/// </summary>
 	public Vector3[] WorldToUIPixels(Transform target, params Vector3[] positions)
 	{
-		Vector3[] array = new Vector3[positions.Length];
-		if ((bool)Camera.main)
+		Vector3[] results = new Vector3[positions.Length];
+		if (Camera.main)
 		{
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < results.Length; i++)
 			{
 				// Vector3 null checks on Transform use Unity's implicit bool, so a destroyed
 				// target also takes the absolute-position branch.
-				array[i] = Camera.main.WorldToScreenPoint(target ? (target.position + positions[i]) : positions[i]);
-				float num = array[i].x % 0.015625f;
-				array[i].x -= num;
-				num = array[i].y % 0.015625f;
-				array[i].y -= num;
+				results[i] = Camera.main.WorldToScreenPoint(target ? (target.position + positions[i]) : positions[i]);
+				float remainder = results[i].x % 0.015625f;
+				results[i].x -= remainder;
+				remainder = results[i].y % 0.015625f;
+				results[i].y -= remainder;
 			}
 		}
-		else if ((bool)target)
+		else if (target)
 		{
 			if (camList == null)
 			{
@@ -1746,37 +1743,37 @@ public class Interface : MonoBehaviour
 			{
 				if (camList[j].ContainedInView(target))
 				{
-					for (int k = 0; k < array.Length; k++)
+					for (int k = 0; k < results.Length; k++)
 					{
-						array[k] = camList[j].WorldToScreenPoint(target.position + positions[k]);
-						float num2 = array[k].x % 0.015625f;
-						array[k].x -= num2;
-						num2 = array[k].y % 0.015625f;
-						array[k].y -= num2;
+						results[k] = camList[j].WorldToScreenPoint(target.position + positions[k]);
+						float remainder = results[k].x % 0.015625f;
+						results[k].x -= remainder;
+						remainder = results[k].y % 0.015625f;
+						results[k].y -= remainder;
 					}
 					break;
 				}
 			}
 		}
-		return array;
+		return results;
 	}
 
 	public Vector3[] WorldToUICameraLocal(Transform target, params Vector3[] positions)
 	{
-		Vector3[] array = new Vector3[positions.Length];
-		if ((bool)Camera.main)
+		Vector3[] results = new Vector3[positions.Length];
+		if (Camera.main)
 		{
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < results.Length; i++)
 			{
-				array[i] = Camera.main.WorldToScreenPoint(target ? (target.position + positions[i]) : positions[i]);
-				array[i] = uiCamera.transform.position + new Vector3(array[i].x / 64f, array[i].y / 64f, array[i].z);
-				float num = array[i].x % 0.015625f;
-				array[i].x -= num;
-				num = array[i].y % 0.015625f;
-				array[i].y -= num;
+				results[i] = Camera.main.WorldToScreenPoint(target ? (target.position + positions[i]) : positions[i]);
+				results[i] = uiCamera.transform.position + new Vector3(results[i].x / 64f, results[i].y / 64f, results[i].z);
+				float remainder = results[i].x % 0.015625f;
+				results[i].x -= remainder;
+				remainder = results[i].y % 0.015625f;
+				results[i].y -= remainder;
 			}
 		}
-		else if ((bool)target)
+		else if (target)
 		{
 			if (camList == null)
 			{
@@ -1786,39 +1783,39 @@ public class Interface : MonoBehaviour
 			{
 				if (camList[j].ContainedInView(target))
 				{
-					for (int k = 0; k < array.Length; k++)
+					for (int k = 0; k < results.Length; k++)
 					{
-						array[k] = camList[j].WorldToScreenPoint(target.position + positions[k]);
-						array[k] = uiCamera.camera.ScreenToWorldPoint(array[k]);
-						float num2 = array[k].x % 0.015625f;
-						array[k].x -= num2;
-						num2 = array[k].y % 0.015625f;
-						array[k].y -= num2;
+						results[k] = camList[j].WorldToScreenPoint(target.position + positions[k]);
+						results[k] = uiCamera.camera.ScreenToWorldPoint(results[k]);
+						float remainder = results[k].x % 0.015625f;
+						results[k].x -= remainder;
+						remainder = results[k].y % 0.015625f;
+						results[k].y -= remainder;
 					}
 					break;
 				}
 			}
 		}
-		return array;
+		return results;
 	}
 
 	public Vector3[] WorldToUICameraLocal(Transform target, Vector2 additionalUIMetres, params Vector3[] positions)
 	{
-		Vector3[] array = new Vector3[positions.Length];
-		if ((bool)Camera.main)
+		Vector3[] results = new Vector3[positions.Length];
+		if (Camera.main)
 		{
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < results.Length; i++)
 			{
-				array[i] = Camera.main.WorldToScreenPoint(target ? (target.position + positions[i]) : positions[i]);
-				array[i] = uiCamera.transform.position + new Vector3(array[i].x / 64f, array[i].y / 64f, array[i].z);
-				array[i] += additionalUIMetres.AsVector3();
-				float num = array[i].x % 0.015625f;
-				array[i].x -= num;
-				num = array[i].y % 0.015625f;
-				array[i].y -= num;
+				results[i] = Camera.main.WorldToScreenPoint(target ? (target.position + positions[i]) : positions[i]);
+				results[i] = uiCamera.transform.position + new Vector3(results[i].x / 64f, results[i].y / 64f, results[i].z);
+				results[i] += additionalUIMetres.AsVector3();
+				float remainder = results[i].x % 0.015625f;
+				results[i].x -= remainder;
+				remainder = results[i].y % 0.015625f;
+				results[i].y -= remainder;
 			}
 		}
-		else if ((bool)target)
+		else if (target)
 		{
 			if (camList == null)
 			{
@@ -1828,21 +1825,21 @@ public class Interface : MonoBehaviour
 			{
 				if (camList[j].ContainedInView(target))
 				{
-					for (int k = 0; k < array.Length; k++)
+					for (int k = 0; k < results.Length; k++)
 					{
-						array[k] = camList[j].WorldToScreenPoint(target.position + positions[k]);
-						array[k] = uiCamera.camera.ScreenToWorldPoint(array[k]);
-						array[k] += additionalUIMetres.AsVector3();
-						float num2 = array[k].x % 0.015625f;
-						array[k].x -= num2;
-						num2 = array[k].y % 0.015625f;
-						array[k].y -= num2;
+						results[k] = camList[j].WorldToScreenPoint(target.position + positions[k]);
+						results[k] = uiCamera.camera.ScreenToWorldPoint(results[k]);
+						results[k] += additionalUIMetres.AsVector3();
+						float remainder = results[k].x % 0.015625f;
+						results[k].x -= remainder;
+						remainder = results[k].y % 0.015625f;
+						results[k].y -= remainder;
 					}
 					break;
 				}
 			}
 		}
-		return array;
+		return results;
 	}
 
 	/// <summary>
@@ -1851,17 +1848,16 @@ public class Interface : MonoBehaviour
 	/// </summary>
 	public Vector3[] WorldToUICameraLocalClamped(Transform target, Vector2 bleeds, params Vector3[] positions)
 	{
-		Vector3[] array = new Vector3[positions.Length];
-		if ((bool)Camera.main)
+		Vector3[] results = new Vector3[positions.Length];
+		if (Camera.main)
 		{
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < results.Length; i++)
 			{
-				array[i] = Camera.main.WorldToScreenPoint(target ? (target.position + positions[i]) : positions[i]);
-				Transform transform = uiCamera.transform;
-				array[i] = transform.position + new Vector3(Mathf.Clamp(array[i].x / 64f, bleeds.x, uiCamera.TargetResolution.x / 64f - bleeds.x), Mathf.Clamp(array[i].y / 64f, bleeds.y, uiCamera.TargetResolution.y / 64f - bleeds.y), array[i].z);
+				results[i] = Camera.main.WorldToScreenPoint(target ? (target.position + positions[i]) : positions[i]);
+				results[i] = uiCamera.transform.position + new Vector3(Mathf.Clamp(results[i].x / 64f, bleeds.x, uiCamera.TargetResolution.x / 64f - bleeds.x), Mathf.Clamp(results[i].y / 64f, bleeds.y, uiCamera.TargetResolution.y / 64f - bleeds.y), results[i].z);
 			}
 		}
-		return array;
+		return results;
 	}
 
 	public bool Paused

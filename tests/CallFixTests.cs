@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Jobs that run through calls mended under issue 9 (a call and its definition disagreed).
+// Jobs that run through one script calling a method of another.
 public class CallFixTests
 {
 	Cam cam;

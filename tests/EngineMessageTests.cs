@@ -2,7 +2,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// What the game's scripts get from the engine under issue 14: trigger messages to disabled scripts
+// What the game's scripts get from the engine: trigger messages to disabled scripts
 // and OnRenderImage on the camera.
 public class EngineMessageTests
 {

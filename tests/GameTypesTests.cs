@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// The game's own types of issue 8, reached the way the game's scripts reach them.
+// The game's own types, reached the way the game's scripts reach them.
 public class GameTypesTests
 {
 	public GameTypesTests()

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using static TestScene;
 
-// Jobs mended under issue 19: loads after a seamless one, the hub's store and Gen4 terminal, the winners' names.
+// Loads after a seamless one, the hub's store and Gen4 terminal, the winners' names.
 public class HubStoreLoadTests : System.IDisposable
 {
 	public HubStoreLoadTests()

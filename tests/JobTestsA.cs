@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 using static TestScene;
 
-// Issue 21, first part: one test per job, through the game's own scripts as a scene holds them (art blank).
+// One test per job, through the game's own scripts as a scene holds them (art blank).
 public class JobTestsA
 {
 	public JobTestsA()

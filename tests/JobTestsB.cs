@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using static TestScene;
 
-// Issue 21, second half: the HUD, the hub's level select, the mural room, quick-time events and the intro,
+// The HUD, the hub's level select, the mural room, quick-time events and the intro,
 // each through the game's own scripts with the objects a level holds for them (art blank).
 public class JobTestsB : System.IDisposable
 {

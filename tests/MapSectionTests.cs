@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 using static TestScene;
 
-// Issue 17: the hero walking into a map section's area tells the level's MapManager, so the checkpoints it
+// The hero walking into a map section's area tells the level's MapManager, so the checkpoints it
 // touches there become fast-travel points on the phone's map.
 public class MapSectionTests
 {

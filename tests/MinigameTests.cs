@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 using static TestScene;
 
-// Issue 18: the hero walks into a minigame's trigger and presses Interact (E).
+// The hero walks into a minigame's trigger and presses Interact (E).
 public class MinigameTests
 {
 	PlayerController hero;

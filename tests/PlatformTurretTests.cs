@@ -2,8 +2,8 @@ using UnityEngine;
 using Xunit;
 using static TestScene;
 
-// Issue 23: platforms that wait for their partners, and a turret sequence that repeats. Issue 29: riders,
-// resets, partner switches and the cannonball's explosion.
+// Platforms that wait for their partners, a turret sequence that repeats, riders on resets and on
+// several decks, and the cannonball's explosion.
 public class PlatformTurretTests
 {
 	public PlatformTurretTests()

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 using static TestScene;
 
-// An NPC's side narrative reading its lines from the shipped narrative script (issue 20).
+// An NPC's side narrative reading its lines from the shipped narrative script.
 public class SideNarrativeTests
 {
 	public SideNarrativeTests()

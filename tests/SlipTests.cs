@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Slips mended under issue 22: a camera with no bounds, looping parallax wraps, LightFlicker's hang.
+// A camera with no bounds, looping parallax wraps, and LightFlicker running without hanging.
 public class SlipTests
 {
 	public SlipTests()

@@ -691,8 +691,8 @@ public class CinematicManager : MonoBehaviour
 	
 	/// <summary>
 	/// Advances only once the chat box has reached the requested state: at once if already there,
-	/// otherwise from the UI appear or disappear event. The handler is added with += and never
-	/// removed here, so it runs again on every later appear or disappear.
+	/// otherwise from the UI appear or disappear event. The UI clears that event once it has run it,
+	/// so the handler runs once.
 	/// </summary>
 	void ShowChatBox(bool show)
 	{

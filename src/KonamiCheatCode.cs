@@ -16,9 +16,9 @@ public class KonamiCheatCode : MonoBehaviour
 	{
 		// The secret is removed once the achievement is recorded, so it can only be completed
 		// once.
-		if ((bool)SteamAchievements.steamAchievements && SteamAchievements.steamAchievements.AchievementTriggered(SteamAchievements.Achievements.ACHI_KONAMICODE))
+		if (SteamAchievements.steamAchievements && SteamAchievements.steamAchievements.AchievementTriggered(SteamAchievements.Achievements.ACHI_KONAMICODE))
 		{
-			Object.Destroy(base.gameObject);
+			Destroy(gameObject);
 		}
 		cam = Camera.main.GetComponent<Cam>();
 		anim = GetComponentInChildren<Animation>();
@@ -110,11 +110,11 @@ public class KonamiCheatCode : MonoBehaviour
 			// Blocks further input while the door animation plays. The object is destroyed when
 			// the clip ends.
 			canEnterCode = false;
-			if ((bool)SteamAchievements.steamAchievements)
+			if (SteamAchievements.steamAchievements)
 			{
 				SteamAchievements.steamAchievements.TriggerAchievement(SteamAchievements.Achievements.ACHI_KONAMICODE);
 			}
-			Object.Destroy(base.gameObject, anim.clip.length);
+			Destroy(gameObject, anim.clip.length);
 		}
 	}
 

@@ -37,6 +37,15 @@ public class CinematicTests
 		return steps;
 	}
 
+	// A cutscene object that runs the given steps when it is started.
+	static CinematicManager Cutscene(params CinematicManager.eventTypes[] types)
+	{
+		CinematicManager manager = new GameObject("Cutscene").AddComponent<CinematicManager>();
+		manager.calledByEvent = true;
+		manager.events = Steps(types);
+		return manager;
+	}
+
 	static void Press(KeyCode key)
 	{
 		Input.Press(key);
@@ -56,13 +65,10 @@ public class CinematicTests
 			phone.SetActive(false);
 			map = phone.AddComponent<MapManager>();
 
-			GameObject scene = new GameObject("Cutscene");
-			manager = scene.AddComponent<CinematicManager>();
-			manager.calledByEvent = true;
-			manager.events = Steps(CinematicManager.eventTypes.WaitForInput, CinematicManager.eventTypes.WaitForInput, CinematicManager.eventTypes.StatsWriteCommand);
-			manager.cineInput = scene.AddComponent<CinematicInput>();
+			manager = Cutscene(CinematicManager.eventTypes.WaitForInput, CinematicManager.eventTypes.WaitForInput, CinematicManager.eventTypes.StatsWriteCommand);
+			manager.cineInput = manager.gameObject.AddComponent<CinematicInput>();
 			manager.cineInput.instances = new[] { new CinematicInput.ObjectInfo { input = CinematicInput.InputCommand.Cache }, new CinematicInput.ObjectInfo { input = CinematicInput.InputCommand.Jump } };
-			manager.statsWrite = scene.AddComponent<CinematicStatsWrite>();
+			manager.statsWrite = manager.gameObject.AddComponent<CinematicStatsWrite>();
 			manager.statsWrite.mapManager = phone;
 			manager.statsWrite.commands = new[] { CinematicStatsWrite.CommandType.DisableMap };
 		});
@@ -136,11 +142,8 @@ public class CinematicTests
 		{
 			HeroAndCamera();
 			MapManager map = Phone();
-			GameObject scene = new GameObject("Cutscene");
-			manager = scene.AddComponent<CinematicManager>();
-			manager.calledByEvent = true;
-			manager.events = Steps(CinematicManager.eventTypes.WaitForAction);
-			manager.animActionWait = scene.AddComponent<CinematicWaitForAction>();
+			manager = Cutscene(CinematicManager.eventTypes.WaitForAction);
+			manager.animActionWait = manager.gameObject.AddComponent<CinematicWaitForAction>();
 			CinematicWaitForAction.ObjectInfo wait = new CinematicWaitForAction.ObjectInfo { eventNumber = 1, type = CinematicWaitForAction.ListenType.EnteredInventory };
 			wait.listenObjects.Add(map.gameObject);
 			manager.animActionWait.instances = new[] { wait };
@@ -171,12 +174,9 @@ public class CinematicTests
 		{
 			HeroAndCamera();
 			map = Phone();
-			GameObject scene = new GameObject("Cutscene");
-			manager = scene.AddComponent<CinematicManager>();
-			manager.calledByEvent = true;
-			manager.events = Steps(CinematicManager.eventTypes.StatsWriteCommand, CinematicManager.eventTypes.StatsWriteCommand);
+			manager = Cutscene(CinematicManager.eventTypes.StatsWriteCommand, CinematicManager.eventTypes.StatsWriteCommand);
 			manager.events[1].preEventDelay = 1f;
-			manager.statsWrite = scene.AddComponent<CinematicStatsWrite>();
+			manager.statsWrite = manager.gameObject.AddComponent<CinematicStatsWrite>();
 			manager.statsWrite.commands = new[] { CinematicStatsWrite.CommandType.OpenMemory, CinematicStatsWrite.CommandType.CloseMemory };
 		});
 		Engine.RunSeconds(1.1f);
@@ -199,12 +199,9 @@ public class CinematicTests
 		Engine.Build(() =>
 		{
 			HeroAndCamera();
-			GameObject scene = new GameObject("Cutscene");
-			manager = scene.AddComponent<CinematicManager>();
-			manager.calledByEvent = true;
-			manager.events = Steps(CinematicManager.eventTypes.MimicMovement, CinematicManager.eventTypes.Nothing);
+			manager = Cutscene(CinematicManager.eventTypes.MimicMovement, CinematicManager.eventTypes.Nothing);
 			manager.events[1].preEventDelay = 1f;
-			manager.cineMimic = scene.AddComponent<CinematicMimicPlayerInput>();
+			manager.cineMimic = manager.gameObject.AddComponent<CinematicMimicPlayerInput>();
 			manager.cineMimic.players = new Transform[0];
 			manager.cineMimic.instances.Add(new CinematicMimicPlayerInput.Command { eventNumber = 1, command = CinematicMimicPlayerInput.CommandType.jump, finishExecuteAtStart = true });
 		});
@@ -234,11 +231,8 @@ public class CinematicTests
 			rig.position = new Vector3(2f, 0f, 0f);
 			hero = Hero(2f, "idleHatless", "runHatless").transform;
 			hero.parent = rig;
-			GameObject scene = new GameObject("Cutscene");
-			manager = scene.AddComponent<CinematicManager>();
-			manager.calledByEvent = true;
-			manager.events = Steps(CinematicManager.eventTypes.MimicMovement);
-			manager.cineMimic = scene.AddComponent<CinematicMimicPlayerInput>();
+			manager = Cutscene(CinematicManager.eventTypes.MimicMovement);
+			manager.cineMimic = manager.gameObject.AddComponent<CinematicMimicPlayerInput>();
 			manager.cineMimic.players = new Transform[0];
 			manager.cineMimic.instances.Add(new CinematicMimicPlayerInput.Command { eventNumber = 1, command = CinematicMimicPlayerInput.CommandType.leftRightNavigateToPoint, navigateXPoint = 3f, leeway = 0.1f, localMovement = true });
 		});
@@ -263,11 +257,8 @@ public class CinematicTests
 			HeroAndCamera();
 			box = new GameObject("Box").transform;
 			box.position = new Vector3(5f, 1f, 0f);
-			GameObject scene = new GameObject("Cutscene");
-			manager = scene.AddComponent<CinematicManager>();
-			manager.calledByEvent = true;
-			manager.events = Steps(CinematicManager.eventTypes.Move);
-			manager.move = scene.AddComponent<CinematicMove>();
+			manager = Cutscene(CinematicManager.eventTypes.Move);
+			manager.move = manager.gameObject.AddComponent<CinematicMove>();
 			manager.move.instances = new[] { new CinematicMove.ObjectInfo { eventNumber = 1, objects = box.gameObject, targetPosition = new Vector3(0f, 2f, 0f), objectSpeed = 4f, localMovement = true, movingAudio = "", finishedAudio = "" } };
 		});
 		Engine.Frame();
@@ -290,10 +281,7 @@ public class CinematicTests
 		Engine.Build(() =>
 		{
 			HeroAndCamera();
-			GameObject scene = new GameObject("Cutscene");
-			manager = scene.AddComponent<CinematicManager>();
-			manager.calledByEvent = true;
-			manager.events = Steps(CinematicManager.eventTypes.Nothing);
+			manager = Cutscene(CinematicManager.eventTypes.Nothing);
 			GameObject go = new GameObject("Faller");
 			go.AddComponent<tk2dSprite>();
 			faller = go.AddComponent<FallingNPC>();

@@ -17,6 +17,8 @@ public class StandardPlatform : MonoBehaviour
 	private bool sameMovement = false;
 	private Transform myTransform;
 	public List<Platform> platform = new List<Platform>();
+	// Riders already moved in this MovePlayer call, so one standing on two decks moves once.
+	private List<PlayerController> moved = new List<PlayerController>();
 	
 	public BobbingPlatform bob = new BobbingPlatform();
 	public FallingPlatform fall = new FallingPlatform();
@@ -127,7 +129,7 @@ public class StandardPlatform : MonoBehaviour
 		
 	
 		bool alreadyMoved = sameMovement;
-		List<PlayerController> moved = new List<PlayerController>();
+		moved.Clear();
 		for(int i=0; i < platform.Count; i++)
 		{
 			if(movement != Vector3.zero

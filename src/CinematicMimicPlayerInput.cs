@@ -140,21 +140,24 @@ public class CinematicMimicPlayerInput : MonoBehaviour {
                     {
                         // A player still needs to move if it is outside leeway in world x, or,
                         // with localMovement, in local x instead.
-                        if (Mathf.Abs((executingCommands[a].localMovement ? players[i].localPosition.x : players[i].position.x)-executingCommands[a].navigateXPoint) > executingCommands[a].leeway)
+                        float x = executingCommands[a].localMovement ? players[i].localPosition.x : players[i].position.x;
+                        // The controller stops at a world x, so a local target is shifted by the
+                        // parent's offset.
+                        float worldTarget = executingCommands[a].navigateXPoint + (players[i].position.x - x);
+                        if (Mathf.Abs(x-executingCommands[a].navigateXPoint) > executingCommands[a].leeway)
                         {
-                            if ((executingCommands[a].localMovement ? players[i].localPosition.x : players[i].position.x) < executingCommands[a].navigateXPoint)
+                            if (x < executingCommands[a].navigateXPoint)
                             {
                                 playerScripts[i].SetInput(false, false, true, false, false, false);
                                 // mimicMovementXPoint is set alongside the direction press so the
-                                // movement code knows where to stop; it is a world x, so a local
-                                // target is shifted by the parent's offset. It is cleared once all
+                                // movement code knows where to stop; it is cleared once all
                                 // players arrive.
-                                playerScripts[i].characterMovement.mimicMovementXPoint = executingCommands[a].navigateXPoint + (executingCommands[a].localMovement ? players[i].position.x - players[i].localPosition.x : 0f);
+                                playerScripts[i].characterMovement.mimicMovementXPoint = worldTarget;
                             }
-                            else if((executingCommands[a].localMovement ? players[i].localPosition.x : players[i].position.x) > executingCommands[a].navigateXPoint)
+                            else if(x > executingCommands[a].navigateXPoint)
                             {
                                 playerScripts[i].SetInput(false, true, false, false, false, false);
-                                playerScripts[i].characterMovement.mimicMovementXPoint = executingCommands[a].navigateXPoint + (executingCommands[a].localMovement ? players[i].position.x - players[i].localPosition.x : 0f);
+                                playerScripts[i].characterMovement.mimicMovementXPoint = worldTarget;
                             }
                             finished = false;
                         }

@@ -191,18 +191,18 @@ public class IndoorOutdoorTrigger : MonoBehaviour {
     }
 
     /// <summary>
-    /// Inverse variants test the player's local x, matching the rotated midPoint of
-    /// 0.
+    /// Inverse variants test the player's local x, matching the rotated midPoint of 0.
     /// </summary>
     void OIOCompareInversed()
     {
-        if (myTransform.InverseTransformPoint(player.position).x <= 0)
+        float localX = myTransform.InverseTransformPoint(player.position).x;
+        if (localX <= 0)
         {
-            lerp = Mathf.InverseLerp(point1, midPoint, myTransform.InverseTransformPoint(player.position).x);
+            lerp = Mathf.InverseLerp(point1, midPoint, localX);
         }
         else
         {
-            lerp = Mathf.InverseLerp(point2, midPoint, myTransform.InverseTransformPoint(player.position).x);
+            lerp = Mathf.InverseLerp(point2, midPoint, localX);
         }
     }
 
@@ -220,13 +220,14 @@ public class IndoorOutdoorTrigger : MonoBehaviour {
 
     void IOICompareInversed()
     {
-        if (myTransform.InverseTransformPoint(player.position).x <= 0)
+        float localX = myTransform.InverseTransformPoint(player.position).x;
+        if (localX <= 0)
         {
-            lerp = Mathf.InverseLerp(midPoint, point1, myTransform.InverseTransformPoint(player.position).x);
+            lerp = Mathf.InverseLerp(midPoint, point1, localX);
         }
         else
         {
-            lerp = Mathf.InverseLerp(midPoint, point2, myTransform.InverseTransformPoint(player.position).x);
+            lerp = Mathf.InverseLerp(midPoint, point2, localX);
         }
     }
 

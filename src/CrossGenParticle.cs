@@ -38,6 +38,7 @@ public class CrossGenParticle : MonoBehaviour {
 		if(playerOutTicker > 0){
 			playerOutTicker--;
 			if(playerOutTicker <= 0){
+				mimicPlayerMovement = false;
 				for(int i = 0; i < players.Length; i++){
 					if(wasLocked)
 						players[i].LockInput(0.5f);
@@ -53,10 +54,13 @@ public class CrossGenParticle : MonoBehaviour {
 		if(other.tag == "Player" && !playerInTrigger){
 			playerInTrigger = true;
 			mimicRight = other.transform.position.x < myTransform.position.x;
+			// The players are held locked and fed the launch direction until shortly after they leave.
+			mimicPlayerMovement = doLockingAndMimic;
 			
 			for(int i = 0; i < players.Length; i++){
 				// Every player is pushed, not only the one that entered.
 				players[i].ApplyExternalForce(new Vector3(mimicRight ? 7.5f : -7.5f, 12, 0), true, false);
+				if(doLockingAndMimic) players[i].LockInput(0.02f, true);
 				animation.Play();
 			}
 			
@@ -77,6 +81,7 @@ public class CrossGenParticle : MonoBehaviour {
 		if(playerInTrigger){
 			if(other.tag == "Player"){
 				playerInTrigger = false;
+				if(mimicPlayerMovement) playerOutTicker = 10;
 			}
 		}
 	}

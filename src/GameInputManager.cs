@@ -184,6 +184,8 @@ public class GameInputManager : MonoBehaviour
 		}
 		else if(displayedControlMethod == ControlMethods.Keyboard)
 		{
+			// A pad unplugged while the keyboard prompts show leaves its fields to be cleared too.
+			if(controllerCountLastFrame > 0 && controllerCountThisFrame == 0) ResetXboxInput();
 			// If the player plugs in an Xbox controller after using a keyboard...
 			if((controllerCountLastFrame == 0 && controllerCountThisFrame > 0 && !keyboardInputDetected) || (!keyboardInputDetected && xboxInputDetected))
 			{

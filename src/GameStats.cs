@@ -288,8 +288,8 @@ public class GameStats : MonoBehaviour
             int castlesCrashed = 0;
             for (int i = 0; i < solve.Count; i++)
             {
-                // Counts every registered entry containing "AchiCastle", whatever its value.
-                if (solve[i].boolName.Contains("AchiCastle")) castlesCrashed++;
+                // Counts the solved entries containing "AchiCastle"; CheckSolve registers unsolved ones as false.
+                if (solve[i].boolName.Contains("AchiCastle") && solve[i].boolValue) castlesCrashed++;
             }
             return castlesCrashed;
         }
@@ -383,8 +383,8 @@ public class GameStats : MonoBehaviour
             for (int i = 0; i < items.Count; i++)
             {
                 string itemName = items[i].name;
-                // Counts every registered item containing "Iconic", whatever its state.
-                if (itemName.Contains("Iconic")) iconicItems++;
+                // Counts the collected items containing "Iconic"; CheckItem registers unseen ones as available.
+                if (itemName.Contains("Iconic") && items[i].itemState != Item.ItemState.Available) iconicItems++;
             }
             return iconicItems;
         }

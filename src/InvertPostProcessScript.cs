@@ -15,8 +15,7 @@ public class InvertPostProcessScript : ImageEffectBase {
 	}
 	
 	void OnRenderImage (RenderTexture source, RenderTexture destination) {
-		// While paused no blit happens, so this camera's image is not passed through for those
-		// frames.
+		// While paused the material keeps the last tear, so the held frame is still drawn.
 		if(!Pause.gamePaused) {
 			// Each frame uses a random tear between plus and minus tearAmount, which gives the
 			// jitter.
@@ -25,5 +24,6 @@ public class InvertPostProcessScript : ImageEffectBase {
 			material.SetFloat("_BandAmount", bandAmount);
 			Graphics.Blit (source, destination, material);
 		}
+		else Graphics.Blit (source, destination, material);
 	}
 }

@@ -12,10 +12,11 @@ public class MushroomPostProcessScript : ImageEffectBase {
 	}
 	
 	private void OnRenderImage (RenderTexture source, RenderTexture destination) {
-		// While paused nothing is blitted to the destination.
+		// While paused the material keeps its last time, so the held frame is still drawn.
 		if(!Pause.gamePaused) {
 			material.SetFloat("_SineTime", sineTime);
 			Graphics.Blit (source, destination, material);
 		}
+		else Graphics.Blit (source, destination, material);
 	}
 }

@@ -69,12 +69,11 @@ public class ParallaxLoopingMovement : MonoBehaviour {
                 }
                 if (movement.y != 0) {
                     if (first.localPosition.y > extents.y) {
-                        // Wrapping on y also sets x to extents.x.
-                        first.localPosition = new Vector3(extents.x, -extents.y + (first.localPosition.y - extents.y), first.localPosition.z);
+                        first.localPosition = new Vector3(first.localPosition.x, -extents.y + (first.localPosition.y - extents.y), first.localPosition.z);
                         recalculate = true;
                     }
                     if (first.localPosition.y < -extents.y) {
-                        first.localPosition = new Vector3(extents.x, extents.y + (first.localPosition.y + extents.y), first.localPosition.z);
+                        first.localPosition = new Vector3(first.localPosition.x, extents.y + (first.localPosition.y + extents.y), first.localPosition.z);
                         recalculate = true;
                     }
                 }

@@ -128,6 +128,16 @@ public class JobTestsA
 		Press(KeyCode.DownArrow);
 		for (int i = 0; i < 3; i++) Assert.Equal("BUTTON_KEY_" + actions[i] + "_NOBKG", prompts[i].CurrentClip.name);
 		Assert.Equal(GameInputManager.ControlMethods.Keyboard, GameInputManager.displayedControlMethod);
+
+		// The stick held right with a key down keeps the key prompts; unplugged, the pad no longer moves anything.
+		Input.SetAxis("Xbox Horizontal", 1f);
+		Input.Hold(KeyCode.LeftArrow, true);
+		Engine.Frame();
+		Assert.Equal(GameInputManager.ControlMethods.Keyboard, GameInputManager.displayedControlMethod);
+		Input.PlugJoysticks();
+		Input.Hold(KeyCode.LeftArrow, false);
+		Engine.RunFrames(2);
+		Assert.False(GameInputManager.RightInput);
 		Assert.Empty(Engine.exceptions);
 	}
 

@@ -126,6 +126,41 @@ public class PhysicsTests
 	}
 
 	[Fact]
+	public void ALockingLauncherCarriesTheHeroOnThenHandsBackTheControlsAfterItLeaves()
+	{
+		PlayerController hero = null;
+		Engine.Build(delegate
+		{
+			Managers();
+			Box("Ground", 0f, 0f, 40f, 1f);
+			hero = TestScene.Hero(0f, "idleHatless", "runHatless", "jumpHatless", "fallHatless", "landHatless");
+			GameObject launcher = new GameObject("Launcher");
+			launcher.transform.position = new Vector3(2f, 1f, 0f);
+			launcher.AddComponent<BoxCollider>().isTrigger = true;
+			launcher.AddComponent<Animation>();
+			CrossGenParticle particle = launcher.AddComponent<CrossGenParticle>();
+			particle.particle1 = particle.particle2 = new GameObject("Spark");
+			particle.doLockingAndMimic = true;
+		});
+		Engine.RunSeconds(1.1f);
+		Input.Hold(KeyCode.RightArrow, true);
+		for (int i = 0; i < 120 && GameObject.Find("Spark(Clone)") == null; i++) Engine.Frame();
+		Input.Hold(KeyCode.RightArrow, false);
+		Input.Hold(KeyCode.LeftArrow, true);
+
+		// Launched to the right and held there against the key: the controls stay locked while it flies.
+		Engine.RunFrames(10);
+		Assert.True(hero.GetLockControlsTime > 0f);
+		// Ten frames after it has left the trigger the controls are its own again: it walks back left.
+		Engine.RunFrames(30);
+		Assert.Equal(0f, hero.GetLockControlsTime);
+		float x = hero.transform.position.x;
+		Engine.RunFrames(5);
+		Assert.True(hero.transform.position.x < x, "the hero walks left: " + x + " to " + hero.transform.position.x);
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
 	public void AJumpUnderACeilingStopsAtItAndFallsBackAtOnce()
 	{
 		PlayerController hero = null;

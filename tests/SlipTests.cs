@@ -53,14 +53,20 @@ public class SlipTests
 	}
 
 	[Fact]
-	public void LeftAndDownMovingLoopingLayersKeepTheirPlaceInTheBand()
+	public void LoopingLayersMovingLeftDownOrUpKeepTheirPlaceInTheBand()
 	{
 		Transform left = Layer(new Vector3(-60f, 0f, 0f));
 		Transform down = Layer(new Vector3(0f, -45f, 0f));
+		Transform up = Layer(new Vector3(0f, 45f, 0f));
+		up.parent.GetComponent<ParallaxLoopingMovement>().myLoopType = ParallaxLoopingMovement.LoopType.LoopingSegments;
+		up.localPosition = new Vector3(3f, 0f, 0f);
 		// 40 frames take them 40 and 30 units along: whole laps of their 20- and 10-unit bands.
 		Engine.RunFrames(40);
 		Assert.Equal(0f, left.localPosition.x, 2);
 		Assert.Equal(0f, down.localPosition.y, 2);
+		// A segmented layer wraps on y and keeps its x.
+		Assert.Equal(3f, up.localPosition.x, 2);
+		Assert.Equal(0f, up.localPosition.y, 2);
 	}
 
 	[Fact]

@@ -86,6 +86,29 @@ public class SteamTests : System.IDisposable
 	}
 
 	[Fact]
+	public void ASavedGameStoresTheStatsOfCrashedCastlesAndCollectedIconicItemsOnly()
+	{
+		TestScene.InactiveStats();
+		SteamAchievements achievements = StartAchievements();
+		GameStats.stats.save.CheckSolve("AchiCastle1");
+		GameStats.stats.save.CheckSolve("AchiCastle2");
+		GameStats.stats.save.SetSolve("AchiCastle2");
+		GameStats.stats.save.CheckItem("Iconic1");
+		GameStats.stats.save.CheckItem("Iconic2");
+		GameStats.stats.save.SetItem("Iconic2", Item.ItemState.PickedUp);
+
+		achievements.GameSaved();
+		Engine.Frame();
+		int crashed;
+		Assert.True(SteamUserStats.GetStat("TOTAL_CASTLES_CRASHED", out crashed));
+		Assert.Equal(1, crashed);
+		int iconic;
+		Assert.True(SteamUserStats.GetStat("TOTAL_ICONIC_ITEMS", out iconic));
+		Assert.Equal(1, iconic);
+		Assert.Empty(Engine.exceptions);
+	}
+
+	[Fact]
 	public void WithSteamRunningTheSaveGoesToRemoteStorageAndLoadsBack()
 	{
 		SteamManager.StartStandIn();

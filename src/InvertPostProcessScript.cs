@@ -22,8 +22,7 @@ public class InvertPostProcessScript : ImageEffectBase {
 			float tAmount = Random.Range(-tearAmount,tearAmount);
 			material.SetFloat("_TearAmount", tAmount);
 			material.SetFloat("_BandAmount", bandAmount);
-			Graphics.Blit (source, destination, material);
 		}
-		else Graphics.Blit (source, destination, material);
+		Graphics.Blit (source, destination, material);
 	}
 }

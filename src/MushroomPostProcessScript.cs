@@ -15,8 +15,7 @@ public class MushroomPostProcessScript : ImageEffectBase {
 		// While paused the material keeps its last time, so the held frame is still drawn.
 		if(!Pause.gamePaused) {
 			material.SetFloat("_SineTime", sineTime);
-			Graphics.Blit (source, destination, material);
 		}
-		else Graphics.Blit (source, destination, material);
+		Graphics.Blit (source, destination, material);
 	}
 }
